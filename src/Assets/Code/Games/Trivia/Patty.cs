@@ -1,0 +1,10 @@
+using Assets.Code.Sounds;
+using UnityEngine;
+
+namespace Assets.Code.Games.Trivia {
+    /// <summary>
+    /// Declares no members of its own, so all behavior comes from Presentor.
+    /// </summary>
+    public class Patty : Presentor {
+    }
+}

@@ -1,0 +1,7 @@
+using Spine;
+using Spine.Unity;
+using UnityEngine;
+
+public class Walkie : MonoBehaviour
+{
+}
