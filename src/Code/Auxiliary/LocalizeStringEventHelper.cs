@@ -1,4 +1,4 @@
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using RTLTMPro;
 using UnityEngine;
 using UnityEngine.Localization.Components;

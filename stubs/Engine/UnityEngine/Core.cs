@@ -17,6 +17,8 @@ namespace UnityEngine
         public static RuntimePlatform Platform = RuntimePlatform.Android;
         public static bool DevelopmentBuild;
         public static string Version = "1.0";
+        /// <summary>What the microphone hears next (the player's say command).</summary>
+        public static readonly Queue<string> Heard = new Queue<string>();
         /// <summary>Where Application.OpenURL and Quit say what they would do.</summary>
         public static Action<string> Say = s => Console.WriteLine(s);
     }

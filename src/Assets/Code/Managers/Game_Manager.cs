@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Globals;
 using LitJson;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using System.Xml.XPath;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using UnityEngine;
 
 namespace Assets.Code.Managers

@@ -1,7 +1,7 @@
 using System;
 using SmartFoxClientAPI.Data;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Globals;
 using Assets.Code.Network;
 using Assets.Code.UI;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Globals;
 using UnityEngine;
 
 namespace Assets.Code.Managers

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Globals;
 using Assets.Code.Managers;
 using LitJson;
 using UnityEngine;

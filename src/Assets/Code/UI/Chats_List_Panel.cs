@@ -3,7 +3,7 @@ using Assets.Code.Games.trivia;
 using Assets.Code.Games.Trivia;
 using Assets.Code.Managers;
 using Assets.Code.Network;
-using Assets.Code.Player.Me;
+using static Assets.Code.Player.Me;
 using Assets.Code.UI.Chats;
 using Assets.Code.UI.Prompts;
 using Code.UI.Chats;

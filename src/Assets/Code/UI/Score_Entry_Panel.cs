@@ -1,4 +1,4 @@
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;

@@ -1,6 +1,6 @@
 using System.Linq;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Globals;
 using Assets.Code.UI;
 using Assets.Code.UI.Prompts.Create_User;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.CILA;
 using Assets.Code.Managers;
 using Assets.Code.Network;

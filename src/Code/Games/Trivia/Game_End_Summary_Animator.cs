@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Managers;
 using DG.Tweening;
 using Spine.Unity;

@@ -1,5 +1,5 @@
 using System.Collections;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Controllers.Events;
 using RTLTMPro;
 using UnityEngine;

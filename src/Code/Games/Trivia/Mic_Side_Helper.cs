@@ -1,5 +1,5 @@
-using Assets.Code.Auxiliary.Globals;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Games.Trivia;
 using Code.UI.Chats;
 using DG.Tweening;

@@ -1,7 +1,7 @@
 using System.Collections;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Globals;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Managers;
 using Assets.Code.UI;
 using Code.Games.Trivia;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 
 namespace Code.UI.Wheels
 {

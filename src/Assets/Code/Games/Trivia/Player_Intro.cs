@@ -5,7 +5,7 @@ using SmartFoxClientAPI;
 using SmartFoxClientAPI.Data;
 using Assets.Code.Managers;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Games.trivia;
 
 namespace Assets.Code.Games.Trivia

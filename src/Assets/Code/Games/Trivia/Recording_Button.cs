@@ -6,7 +6,7 @@ using RTLTMPro;
 
 using Assets.Code.Auxiliary;
 using Assets.Code.Managers;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Trivia;
 using SmartFoxClientAPI;
 using Code.Auxiliary;

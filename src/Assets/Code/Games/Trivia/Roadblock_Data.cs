@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 
 namespace Assets.Code.Games.Trivia
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Games._Common;
 using Assets.Code.Games.Trivia;
 using Assets.Code.Games.Trivia.Game_Modes;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Globals;
 using Assets.Code.Games._Common;
 using Assets.Code.Games.Trivia.Game_Modes;
 using Assets.Code.Games.trivia;

@@ -8,8 +8,8 @@ namespace Assets.Code.Managers.Lobby_Managers
     using System.Text.RegularExpressions;
     using UI;
     using Auxiliary;
-    using Auxiliary.Globals;
-    using Auxiliary.Util;
+    using static Auxiliary.Globals;
+    using static Auxiliary.Util;
     using Games.Trivia;
     using Network;
     using Player;

@@ -3,7 +3,7 @@ namespace Assets.Code.Managers.Lobby_Managers
     using System;
     using System.Collections;
     using Auxiliary;
-    using Auxiliary.Globals;
+    using static Auxiliary.Globals;
     using JetBrains.Annotations;
     using Network;
     using SmartFoxClientAPI.Data;

@@ -1,7 +1,7 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Globals;
 using Assets.Code.Auxiliary.UI;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Network;
 using Assets.Code.Player;
 using Assets.Code.UI;

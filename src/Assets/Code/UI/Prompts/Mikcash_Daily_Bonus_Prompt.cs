@@ -1,6 +1,6 @@
 using Abilities;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Managers;
 using Assets.Code.Network;
 using UnityEngine;

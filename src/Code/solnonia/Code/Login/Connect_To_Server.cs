@@ -10,7 +10,7 @@ using LitJson;
 using UnityEngine;
 using Code.solnonia.Code.Login.MVC;
 using Code.solnonia.Code.Cache.Users;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 
 namespace Code.solnonia.Code.Login
 {

@@ -1,5 +1,5 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Games._Common;
 using Assets.Code.Games.trivia;
 using Assets.Code.Managers;

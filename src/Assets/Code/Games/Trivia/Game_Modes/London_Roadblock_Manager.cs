@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Games.trivia;
 using Assets.Code.Managers;
 using Assets.Code.Network;

@@ -7,7 +7,7 @@ using Code.Games.Trivia;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using RTLTMPro;
 using TMPro;
 

@@ -11,7 +11,7 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Assets.Code.Auxiliary;
 using Assets.Code.Auxiliary.Event_Args;
-using Assets.Code.Auxiliary.Globals;
+using static Assets.Code.Auxiliary.Globals;
 using Assets.Code.Games._Common;
 using Assets.Code.Managers;
 using Code.Games.Trivia;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Assets.Code.Player;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Util;
+using static Assets.Code.Auxiliary.Util;
 using JsonData = LitJson.JsonData;
 using UnityEngine;
 using Assets.Code.Managers;

@@ -1,0 +1,174 @@
+// Stand-in for the engine's player: builds the boot scene, runs frames in simulated time and carries
+// out typed commands (click, type, call, say, wait, show, quit) as a person or the editor would.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+    public class Player_Session
+    {
+        public static readonly string[] Scenes = { "boot", "splash", "login", "l", "Trivia_Intro" };
+
+        private readonly TextWriter _out;
+
+        public Player_Session(TextWriter output)
+        {
+            _out = output;
+        }
+
+        /// <summary>
+        /// Settings: --data DIR (PlayerPrefs and saved files), --dev (a development build),
+        /// --platform NAME (RuntimePlatform), --scenes DIR (the scene lists), --verbose (every log line).
+        /// </summary>
+        public void Start(IEnumerable<string> settings)
+        {
+            var args = settings.ToList();
+            string Value(string name, string fallback)
+            {
+                var i = args.IndexOf(name);
+                return i >= 0 && i + 1 < args.Count ? args[i + 1] : fallback;
+            }
+            bool verbose = args.Contains("--verbose");
+            Engine_Loop.Reset();
+            Engine_Settings.DataFolder = Path.GetFullPath(Value("--data", Path.Combine(Path.GetTempPath(), "player-data")));
+            Engine_Settings.DevelopmentBuild = args.Contains("--dev");
+            Engine_Settings.Platform = Enum.Parse<RuntimePlatform>(Value("--platform", "Android"));
+            Engine_Settings.Say = line => _out.WriteLine(line);
+            PlayerPrefs.Reload();
+            Application.Console_Log = (message, type) =>
+            {
+                if (verbose || type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
+                    _out.WriteLine("[" + type.ToString().ToLowerInvariant() + "] " + message);
+            };
+            Scene_List.Folder = Value("--scenes", Path.Combine(AppContext.BaseDirectory, "Scenes"));
+            Scene_List.BuildOrder = Scenes.ToList();
+            // The game's scripts are looked up by name, so their assembly must be loaded.
+            typeof(Assets.Code.UI.Startpoint).Assembly.GetTypes();
+            SceneManager.LoadScene("boot");
+        }
+
+        /// <summary>Carries out one command line; false once the command was quit.</summary>
+        public bool Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return true;
+            var space = line.IndexOf(' ');
+            var verb = space < 0 ? line : line.Substring(0, space);
+            var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            try
+            {
+                switch (verb)
+                {
+                    case "quit": return false;
+                    case "wait": Engine_Loop.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+                    case "show": _out.Write(Show()); break;
+                    case "click": Click(rest); break;
+                    case "type": Type(rest); break;
+                    case "call": Call(rest); break;
+                    case "say": Engine_Settings.Heard.Enqueue(rest); break;
+                    default: _out.WriteLine("unknown command: " + verb); break;
+                }
+            }
+            catch (Exception ex)
+            {
+                _out.WriteLine("! " + (ex is TargetInvocationException t ? t.InnerException : ex).Message);
+            }
+            return true;
+        }
+
+        /// <summary>An active object by its full path, or by the end of its path.</summary>
+        public static GameObject Find(string path)
+        {
+            var live = Engine_Loop.LiveObjects().Where(g => g.activeInHierarchy).ToList();
+            return live.FirstOrDefault(g => g.transform.Path() == path)
+                ?? live.FirstOrDefault(g => g.transform.Path().EndsWith("/" + path))
+                ?? throw new InvalidOperationException("no active object " + path);
+        }
+
+        private static void Click(string path)
+        {
+            var target = Find(path);
+            foreach (var c in target.GetComponents<Component>())
+            {
+                var press = c.GetType().GetMethod("Press", Type.EmptyTypes);
+                if (press != null) { press.Invoke(c, null); return; }
+            }
+            var handlers = target.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>();
+            if (handlers.Length == 0) throw new InvalidOperationException(path + " takes no click");
+            foreach (var h in handlers)
+                h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+        }
+
+        private static void Type(string rest)
+        {
+            var space = rest.IndexOf(' ');
+            var path = space < 0 ? rest : rest.Substring(0, space);
+            var text = space < 0 ? "" : rest.Substring(space + 1);
+            var target = Find(path);
+            var field = target.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetProperty("text") != null && c.GetType().GetProperty("onEndEdit") != null)
+                ?? throw new InvalidOperationException(path + " is no input field");
+            field.GetType().GetProperty("text").SetValue(field, text);
+            var endEdit = field.GetType().GetProperty("onEndEdit").GetValue(field);
+            endEdit.GetType().GetMethod("Invoke", new[] { typeof(string) }).Invoke(endEdit, new object[] { text });
+        }
+
+        private static void Call(string rest)
+        {
+            var parts = rest.Split(' ', 2);
+            var dot = parts[0].LastIndexOf('.');
+            var type = Scene_List.FindType(parts[0].Substring(0, dot)) ?? throw new InvalidOperationException("no type " + parts[0]);
+            var name = parts[0].Substring(dot + 1);
+            var args = parts.Length > 1 ? parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+            var target = UnityEngine.Object.FindObjectOfType(type) ?? throw new InvalidOperationException("no live " + type.Name);
+            var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .FirstOrDefault(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+                ?? throw new InvalidOperationException("no public method " + parts[0]);
+            var ps = method.GetParameters();
+            var values = ps.Select((p, i) => i < args.Length ? Convert(p.ParameterType, args[i]) : p.DefaultValue).ToArray();
+            method.Invoke(target, values);
+        }
+
+        private static object Convert(System.Type type, string value) =>
+            type.IsEnum ? Enum.Parse(type, value) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+
+        /// <summary>The scene, the open prompts and every visible text.</summary>
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            sb.AppendLine($"scene: {SceneManager.GetActiveScene().name}  time: {Time.time.ToString("F2", CultureInfo.InvariantCulture)}");
+            foreach (var root in Engine_Loop.Roots()) ShowTree(root.transform, 1, sb);
+            var prompts = Engine_Loop.LiveObjects().Where(g => g.activeInHierarchy)
+                .SelectMany(g => g.GetComponents<MonoBehaviour>())
+                .Where(c => c.GetType().Name.Contains("Prompt") || c.GetType().Name.Contains("Popup"))
+                .Select(c => c.GetType().Name).ToList();
+            sb.AppendLine("prompts: " + (prompts.Count == 0 ? "none" : string.Join(", ", prompts)));
+            return sb.ToString();
+        }
+
+        private static void ShowTree(Transform t, int depth, StringBuilder sb)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            var parts = new List<string>();
+            foreach (var c in t.gameObject.GetComponents<Component>().Skip(1))
+            {
+                var type = c.GetType();
+                var text = type.GetProperty("text", typeof(string));
+                var fill = type.GetProperty("fillAmount");
+                var on = type.GetProperty("isOn");
+                if (text != null) parts.Add($"{type.Name} \"{text.GetValue(c)}\"");
+                else if (fill != null) parts.Add($"{type.Name} fill={((float)fill.GetValue(c)).ToString("F2", CultureInfo.InvariantCulture)}");
+                else if (on != null) parts.Add($"{type.Name} {((bool)on.GetValue(c) ? "on" : "off")}");
+                else parts.Add(type.Name);
+            }
+            sb.AppendLine(new string(' ', depth * 2) + t.gameObject.name + (parts.Count > 0 ? "  [" + string.Join(", ", parts) + "]" : ""));
+            foreach (Transform child in t) ShowTree(child, depth + 1, sb);
+        }
+    }
+}

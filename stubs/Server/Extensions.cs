@@ -1,0 +1,83 @@
+// Part of the game's server stand-in (see Program.cs): the zone's extensions. An extension request
+// (the client's SendXtMessage) is routed by its target extension and command name to a handler.
+// The handlers are listed in Extensions_Register.Register below: that is the place where the game's
+// commands get their handlers. Target extensions the client names: "ExtManager" (lobby, login, chat,
+// store), "extTriviaYork" (the game), "extTriviaGameShow" (the game show).
+// A command with no handler is logged on the console and gets no answer.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace Server_Stand_In
+{
+    /// <summary>One extension request, with what a handler needs to answer it.</summary>
+    public sealed class Request
+    {
+        public readonly Zone Zone;
+        public readonly Session User;
+        public readonly string Extension;
+        public readonly string Command;
+        public readonly JsonObject Data;
+        /// <summary>The room the client named (its active room) if the user is in it, else null.</summary>
+        public readonly Room Room;
+
+        public Request(Zone zone, Session user, string extension, string command, JsonObject data, Room room)
+        {
+            Zone = zone; User = user; Extension = extension; Command = command; Data = data; Room = room;
+        }
+
+        /// <summary>A json extension response to the user who asked; data gets "_cmd".</summary>
+        public void Reply(string cmd, JsonObject data = null) => Zone.SendExtension(User, cmd, data);
+
+        public string Str(string name) => Json.Str(Data, name);
+    }
+
+    public delegate void Extension_Handler(Request request);
+
+    public sealed class Extensions
+    {
+        private readonly Dictionary<(string extension, string command), Extension_Handler> _handlers =
+            new Dictionary<(string, string), Extension_Handler>();
+
+        /// <summary>
+        /// What happens to a public message in a room the sender is in; by default it is relayed to
+        /// everyone in the room. A later issue may replace it (the game's chat answers with "msg").
+        /// </summary>
+        public Action<Zone, Session, Room, string> PublicMessage = (zone, from, room, text) => zone.RelayPublicMessage(from, room, text);
+
+        public void Add(string extension, string command, Extension_Handler handler) =>
+            _handlers[(extension, command)] = handler;
+
+        public bool Has(string extension, string command) => _handlers.ContainsKey((extension, command));
+
+        public void Route(Request request)
+        {
+            if (_handlers.TryGetValue((request.Extension, request.Command), out var handler)) handler(request);
+            else Log.Line(request.User + ": no handler for " + request.Extension + "/" + request.Command + " " + request.Data.ToJsonString(Json.Options));
+        }
+    }
+
+    public static class Extensions_Register
+    {
+        /// <summary>Every extension command that the stand-in answers.</summary>
+        public static void Register(Extensions x)
+        {
+            // Lobby: the client asks for the lobby room after its login answer.
+            x.Add("ExtManager", "multi_joinLobby", Lobby.JoinLobby);
+
+            // Later issues: the game's commands (rooms and games, turns, answers, results, km, fuel,
+            // checkpoints, roadblocks, summary, chat, store...) are added here, one x.Add a command.
+        }
+    }
+
+    /// <summary>The lobby room "l".</summary>
+    public static class Lobby
+    {
+        /// <summary>Joins the user to "l", leaving its other rooms; joinKO if the lobby is full.</summary>
+        public static void JoinLobby(Request r)
+        {
+            if (!r.Zone.JoinRoom(r.User, r.Zone.Lobby))
+                r.Reply("joinKO", new JsonObject { ["res"] = "full" });
+        }
+    }
+}
