@@ -70,7 +70,7 @@ namespace Player
                     case "wait": Engine_Loop.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
                     case "show": _out.Write(Show()); break;
                     case "click": Click(rest); break;
-                    case "type": Type(rest); break;
+                    case "type": TypeInto(rest); break;
                     case "call": Call(rest); break;
                     case "say": Engine_Settings.Heard.Enqueue(rest); break;
                     default: _out.WriteLine("unknown command: " + verb); break;
@@ -97,7 +97,7 @@ namespace Player
             var target = Find(path);
             foreach (var c in target.GetComponents<Component>())
             {
-                var press = c.GetType().GetMethod("Press", Type.EmptyTypes);
+                var press = c.GetType().GetMethod("Press", System.Type.EmptyTypes);
                 if (press != null) { press.Invoke(c, null); return; }
             }
             var handlers = target.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>();
@@ -106,7 +106,7 @@ namespace Player
                 h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
         }
 
-        private static void Type(string rest)
+        private static void TypeInto(string rest)
         {
             var space = rest.IndexOf(' ');
             var path = space < 0 ? rest : rest.Substring(0, space);

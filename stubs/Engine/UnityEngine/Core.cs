@@ -17,6 +17,9 @@ namespace UnityEngine
         public static RuntimePlatform Platform = RuntimePlatform.Android;
         public static bool DevelopmentBuild;
         public static string Version = "1.0";
+        /// <summary>Where web requests go: the server stand-in on this machine (none: no network).</summary>
+        public static string WebHost;
+        public static int WebPort = 80;
         /// <summary>What the microphone hears next (the player's say command).</summary>
         public static readonly Queue<string> Heard = new Queue<string>();
         /// <summary>Where Application.OpenURL and Quit say what they would do.</summary>
@@ -196,6 +199,8 @@ namespace UnityEngine
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
+    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier => "player-device-1";
@@ -203,6 +208,13 @@ namespace UnityEngine
         public static string deviceName => "player";
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static int systemMemorySize => 4096;
+        public static DeviceType deviceType => DeviceType.Handheld;
+        public static int processorCount => Environment.ProcessorCount;
+        public static string processorType => "player";
+        public static string graphicsDeviceName => "none";
+        public static string graphicsDeviceVendor => "none";
+        public static int graphicsMemorySize => 0;
+        public static int maxTextureSize => 4096;
     }
 
     // ---- attributes ----

@@ -26,6 +26,13 @@ namespace Assets.Code.Auxiliary
         Initiated = 2,
     }
 
+    public enum Exception_Severity_Level
+    {
+        Low = 0,
+        High = 1,
+        Severe = 2,
+    }
+
     internal interface IResponse_Timeout
     {
         /// <summary>

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-using Assets.Code.Model;
-using Assets.Code.Auxiliary.General_Variables;
-using Assets.Code.General;
 
 using Code.Managers.Login;
 

@@ -1,5 +1,4 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Common;
 using Assets.Code.Managers;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
