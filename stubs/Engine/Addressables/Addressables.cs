@@ -180,6 +180,7 @@ namespace UnityEngine.AddressableAssets
         public AssetReference(string guid) { _key = guid ?? ""; }
 
         public object RuntimeKey => _key;
+        public bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(_key);
         public string AssetGUID => _key;
         public bool IsDone => _op != null && _op.Done;
         public bool IsValid() => _op != null && !_op.Released;

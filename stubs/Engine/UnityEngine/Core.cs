@@ -190,6 +190,7 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
         public static int sleepTimeout { get; set; }
         public static ScreenOrientation orientation { get; set; }
+        public static Resolution[] resolutions => new[] { currentResolution };
         public static Resolution currentResolution => new Resolution { width = width, height = height };
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
@@ -303,11 +304,26 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => Parameters[name] = value;
         public void SetFloat(string name, float value) => Parameters[name] = value;
         public void Play(string state) => Triggers.Add(state);
+        public void Play(int stateNameHash, int layer, float normalizedTime) => Triggers.Add(stateNameHash.ToString());
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
         public void Play(string state, int layer, float time) => Triggers.Add(state);
+    }
+
+    public struct AnimatorStateInfo { public int fullPathHash; }
+
+    public enum KeyCode { Return = 13, Escape = 27, KeypadEnter = 271, RightAlt = 307, LeftAlt = 308 }
+
+    /// <summary>The player has no keyboard or mouse: no key is ever down and every axis is at rest.</summary>
+    public static class Input
+    {
+        public static bool GetKey(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => false;
+        public static float GetAxis(string axisName) => 0f;
     }
 
     public class Camera : Behaviour
     {
+        public float fieldOfView = 60f;
         public static Camera main => Object.FindObjectOfType<Camera>();
         public float orthographicSize = 5f;
         public Color backgroundColor;
@@ -317,4 +333,10 @@ namespace UnityEngine
 
     public class Renderer : Component { public bool enabled = true; public Material material = new Material(); }
     public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
+}
+
+namespace UnityEngine.Serialization
+{
+    [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class FormerlySerializedAsAttribute : System.Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
 }

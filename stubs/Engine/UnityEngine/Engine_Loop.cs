@@ -44,7 +44,11 @@ namespace UnityEngine
         /// <summary>Forgets every object and all state: a new, empty player.</summary>
         public static void Reset()
         {
-            foreach (var g in Objects.ToList()) g._destroyed = true;
+            foreach (var g in Objects.ToList())
+            {
+                g._destroyed = true;
+                foreach (var c in g._components) c._destroyed = true;
+            }
             Objects.Clear(); Awoken.Clear(); Enabled.Clear(); Started.Clear();
             Routines.Clear(); Doomed.Clear(); Invocations.Clear();
             while (MainThread.TryTake(out _)) { }
