@@ -7,10 +7,10 @@ namespace Game.Tests
     public class Util_Tests
     {
         [Fact]
-        public void Login_hash_is_lower_case_sha256_of_key_and_password_with_final_letters_fixed()
+        public void Device_hash_is_lower_case_md5_of_the_text_in_the_named_encoding()
         {
-            Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", Util.Crypto.GetSHA256HashString("abc"));
-            Assert.Equal(Util.Crypto.GetSHA256HashString("key" + "שלומ"), Util.Crypto.GetSHA256HashString("key" + Util.Text.FixHebrewCharacters("שלום")));
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Util.Crypto.GetMD5HashString("abc"));
+            Assert.NotEqual(Util.Crypto.GetMD5HashString("שלום"), Util.Crypto.GetMD5HashString("שלום", "utf-16"));
         }
 
         [Fact]

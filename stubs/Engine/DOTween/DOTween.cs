@@ -50,14 +50,6 @@ namespace DG.Tweening
                 new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t));
 
         public static Sequence Sequence() => new Sequence();
-
-        /// <summary>Kills every running tween (a new player or test starts clean); returns how many.</summary>
-        public static int KillAll(bool complete = false)
-        {
-            var all = Tween_Manager.Running();
-            foreach (var t in all) t.Kill(complete);
-            return all.Length;
-        }
     }
 
     /// <summary>The tweens that are not inside a sequence; each is moved once a frame.</summary>
@@ -72,7 +64,6 @@ namespace DG.Tweening
 
         internal static void Add(Tween t) => Roots.Add(t);
         internal static void Remove(Tween t) => Roots.Remove(t);
-        internal static Tween[] Running() => Roots.ToArray();
 
         private static void Update()
         {
