@@ -37,12 +37,6 @@ namespace DG.Tweening
             return t.SetLoops(loops);
         }
 
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            if (t != null && t.active && t.sequenceParent == null) t.delay = delay;
-            return t;
-        }
-
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {
             if (t != null && t.active) t.target = target;
@@ -55,21 +49,9 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active) t.onUpdate = action;
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.active) t.onComplete = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active) t.onKill = action;
             return t;
         }
 
@@ -92,21 +74,9 @@ namespace DG.Tweening
             return s;
         }
 
-        public static Sequence Prepend(this Sequence s, Tween t)
-        {
-            if (s != null && s.active) s.DoPrepend(t);
-            return s;
-        }
-
         public static Sequence AppendInterval(this Sequence s, float interval)
         {
             if (s != null && s.active) s.DoAppendInterval(interval);
-            return s;
-        }
-
-        public static Sequence PrependInterval(this Sequence s, float interval)
-        {
-            if (s != null && s.active) s.DoPrependInterval(interval);
             return s;
         }
 
@@ -116,11 +86,6 @@ namespace DG.Tweening
             return s;
         }
 
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
-        {
-            if (s != null && s.active && callback != null) s.DoInsertCallback(atPosition, callback);
-            return s;
-        }
     }
 
     public static class TweenExtensions

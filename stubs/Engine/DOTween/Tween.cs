@@ -254,25 +254,6 @@ namespace DG.Tweening
             duration += interval;
         }
 
-        internal void DoPrepend(Tween t)
-        {
-            if (t == null || !t.active || t.sequenceParent != null) return;
-            Shift(t.delay + t.duration * Math.Max(1, t.loops));
-            DoInsert(0f, t);
-        }
-
-        internal void DoPrependInterval(float interval)
-        {
-            Shift(interval);
-            _lastInsert = 0f;
-        }
-
-        private void Shift(float by)
-        {
-            foreach (var item in _items) item.Start += by;
-            duration += by;
-        }
-
         private void Add(Item item)
         {
             item.Order = _order++;
