@@ -170,30 +170,30 @@ namespace Server_Stand_In
         /// <summary>Sets (null: deletes) user variables and tells the user and everyone in its rooms.</summary>
         public void SetUserVariables(Session s, JsonObject vars)
         {
-            var changed = new JsonObject();
-            foreach (var pair in vars)
-            {
-                if (!Json.IsPlain(pair.Value)) continue;
-                if (pair.Value == null) s.Variables.Remove(pair.Key);
-                else s.Variables[pair.Key] = pair.Value.DeepClone();
-                changed[pair.Key] = pair.Value?.DeepClone();
-            }
+            var changed = Apply(s.Variables, vars);
             if (changed.Count == 0) return;
             var line = Json.Message("uVars", ("user", s.Brief()), ("vars", changed)).ToJsonString(Json.Options);
             foreach (var to in Neighbours(s, true)) to.Send(line);
         }
 
-        /// <summary>Sets (null: deletes) room variables and tells the room's users.</summary>
-        public void SetRoomVariables(Room room, JsonObject vars)
+        /// <summary>Sets (null: deletes) the plain variables among vars; returns those that were set.</summary>
+        private static JsonObject Apply(Dictionary<string, JsonNode> variables, JsonObject vars)
         {
             var changed = new JsonObject();
             foreach (var pair in vars)
             {
                 if (!Json.IsPlain(pair.Value)) continue;
-                if (pair.Value == null) room.Variables.Remove(pair.Key);
-                else room.Variables[pair.Key] = pair.Value.DeepClone();
+                if (pair.Value == null) variables.Remove(pair.Key);
+                else variables[pair.Key] = pair.Value.DeepClone();
                 changed[pair.Key] = pair.Value?.DeepClone();
             }
+            return changed;
+        }
+
+        /// <summary>Sets (null: deletes) room variables and tells the room's users.</summary>
+        public void SetRoomVariables(Room room, JsonObject vars)
+        {
+            var changed = Apply(room.Variables, vars);
             if (changed.Count == 0) return;
             var line = Json.Message("rVars", ("room", room.Id), ("vars", changed)).ToJsonString(Json.Options);
             foreach (var to in room.Users) to.Send(line);

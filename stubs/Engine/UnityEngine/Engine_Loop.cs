@@ -280,8 +280,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool Has(Component c, string name) => Find(c.GetType(), name) != null;
-
         /// <summary>Calls a message method by name if the script has it; an exception is logged and the frame goes on.</summary>
         public static void Call(Component c, string name, params object[] args)
         {
@@ -461,17 +459,6 @@ namespace UnityEngine
             while (Time.time < end - 1e-4f) Frame();
         }
 
-        /// <summary>Runs frames until the condition holds or the game time runs out; true if it held.</summary>
-        public static bool RunUntil(Func<bool> condition, float seconds)
-        {
-            var end = Time.time + seconds;
-            while (!condition())
-            {
-                if (Time.time >= end) return false;
-                Frame();
-            }
-            return true;
-        }
     }
 
     public class YieldInstruction { }
