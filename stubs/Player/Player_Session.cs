@@ -25,7 +25,8 @@ namespace Player
 
         /// <summary>
         /// Settings: --data DIR (PlayerPrefs and saved files), --dev (a development build),
-        /// --platform NAME (RuntimePlatform), --scenes DIR (the scene lists), --verbose (every log line).
+        /// --platform NAME (RuntimePlatform), --scenes DIR (the scene lists), --assets DIR (StreamingAssets),
+        /// --verbose (every log line).
         /// </summary>
         public void Start(IEnumerable<string> settings)
         {
@@ -47,6 +48,7 @@ namespace Player
                 if (verbose || type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
                     _out.WriteLine("[" + type.ToString().ToLowerInvariant() + "] " + message);
             };
+            Engine_Settings.StreamingAssets = Value("--assets", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
             Scene_List.Folder = Value("--scenes", Path.Combine(AppContext.BaseDirectory, "Scenes"));
             Scene_List.BuildOrder = Scenes.ToList();
             // The game's scripts are looked up by name, so their assembly must be loaded.

@@ -53,10 +53,11 @@ namespace Game.Tests
             Assert.Equal(6, _sent);
 
             _sent = 0;
+            var prompts = Object.FindObjectsOfType<Prompt_Accept>().Length;
             mediator.InvokeMethod(Request);
             Engine_Loop.Run(30);
             Assert.Equal(1, _sent);
-            Assert.Null(Object.FindObjectOfType<Prompt_Accept>());
+            Assert.Equal(prompts, Object.FindObjectsOfType<Prompt_Accept>().Length);
         }
     }
 }

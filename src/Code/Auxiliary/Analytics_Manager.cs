@@ -1,5 +1,4 @@
 using Assets.Code.Auxiliary;
-using UnityEngine.Analytics;
 using Analytics = UnityEngine.Analytics.Analytics;
 
 namespace Code.Auxiliary

@@ -1,3 +1,4 @@
+using System;
 using Assets.Code.Auxiliary;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -6,12 +7,15 @@ namespace Code.IAP
 {
     /// <summary>
     /// The platform's store. InitStore asks the store once per run; the mobile store counts as
-    /// ready only once it has answered.
+    /// ready only once it has answered. Nothing is bought until the store is ready, so
+    /// OnMikcashBoughtEvent is raised only for a purchase that the store has paid.
     /// </summary>
     [DisallowMultipleComponent]
     public class IAP_Controller : MonoBehaviour, IStoreListener
     {
         private bool _initializing;
+
+        public event Action<int> OnMikcashBoughtEvent;
 
         public void InitStore()
         {
@@ -22,6 +26,23 @@ namespace Code.IAP
 
             _initializing = true;
             UnityPurchasing.Initialize(this, new ConfigurationBuilder());
+        }
+
+        /// <summary>
+        /// A purchase left pending ("purchase_pending") is completed by the store once it is ready.
+        /// </summary>
+        public void InitPendingPurchase()
+        {
+            InitStore();
+        }
+
+        public void Purchase(string productId)
+        {
+            if (!Globals.General.STORE_READY_MOBILE)
+            {
+                Debug.Log("Store not ready, not bought: " + productId);
+                InitStore();
+            }
         }
 
         public void OnInitialized(IStoreController controller, IExtensionProvider extensions)

@@ -29,7 +29,7 @@ namespace Code.Managers
             _freeDollarsManager = Object_Mapper.FindObjectOfType<Free_Dollars_Manager>();
             // While the manager is locked the timer area stays in its serialized state until a
             // TimerStarted event arrives.
-            if (_freeDollarsManager.State != Free_Dollars_Manager.EnState.Locked)
+            if (_freeDollarsManager.State != Dollars_Timer_State.Inactive)
                 ToggleTimerVisibility(true);
         }
 

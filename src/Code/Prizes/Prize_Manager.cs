@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Code.Core;
 using Assets.Code.Managers;
 using DG.Tweening;
 using RTLTMPro;
@@ -15,7 +14,6 @@ using System;
 using Assets.Code.Player;
 using Assets.Code.Auxiliary;
 using UnityEngine.SceneManagement;
-using UnityExtensions;
 using Assets.Code.UI;
 
 

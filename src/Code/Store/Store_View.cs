@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Types;
 using Assets.Code.UI;
 using Code.Auxiliary;
 using Code.IAP;

@@ -14,6 +14,8 @@ namespace UnityEngine
     public static class Engine_Settings
     {
         public static string DataFolder = Path.Combine(Path.GetTempPath(), "player-data");
+        /// <summary>The files shipped as they are with the game (Application.streamingAssetsPath).</summary>
+        public static string StreamingAssets = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static RuntimePlatform Platform = RuntimePlatform.Android;
         public static bool DevelopmentBuild;
         public static string Version = "1.0";
@@ -101,7 +103,7 @@ namespace UnityEngine
         public static string identifier => "com.game.player";
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine_Settings.DataFolder); return Engine_Settings.DataFolder; } }
         public static string dataPath => persistentDataPath;
-        public static string streamingAssetsPath => persistentDataPath;
+        public static string streamingAssetsPath => Engine_Settings.StreamingAssets;
         public static string temporaryCachePath => persistentDataPath;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage => SystemLanguage.Hebrew;
@@ -255,7 +257,14 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
             new Sprite { texture = texture, rect = rect, name = texture?.name };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
     }
+    /// <summary>Thrown where a script uses an engine object that was destroyed.</summary>
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Material : Object { public Color color = Color.white; }
     public class Font : Object { }
 
@@ -273,12 +282,19 @@ namespace UnityEngine
             new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / Math.Max(1, frequency) };
     }
 
+    /// <summary>The device's microphones: the player's, which hears what the say command gives.</summary>
+    public static class Microphone
+    {
+        public static string[] devices => new[] { "player" };
+    }
+
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
+        public float spatialBlend;
         public bool mute;
         public bool playOnAwake;
         public float time;
@@ -311,13 +327,15 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo { public int fullPathHash; }
 
-    public enum KeyCode { Return = 13, Escape = 27, KeypadEnter = 271, RightAlt = 307, LeftAlt = 308 }
+    public enum KeyCode { Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260, KeypadEnter = 271, RightAlt = 307, LeftAlt = 308 }
 
     /// <summary>The player has no keyboard or mouse: no key is ever down and every axis is at rest.</summary>
     public static class Input
     {
         public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKeyUp(KeyCode key) => false;
+        public static bool anyKeyDown => false;
         public static float GetAxis(string axisName) => 0f;
     }
 

@@ -41,9 +41,12 @@ namespace UnityEngine
         /// <summary>Runs on the main thread between frames, in the order posted.</summary>
         public static void Post(Action action) => MainThread.Add(action);
 
-        /// <summary>Forgets every object and all state: a new, empty player.</summary>
+        /// <summary>Destroys every object (OnDisable, OnDestroy) and forgets all state: a new, empty player.</summary>
         public static void Reset()
         {
+            foreach (var g in Objects.ToList())
+                foreach (var c in g._components.ToList())
+                    if (!c._destroyed) Guard(() => DestroyComponent(c));
             foreach (var g in Objects.ToList())
             {
                 g._destroyed = true;

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Networking (UnityWebRequest, WWWForm, WWW): real HTTP through HttpClient,
-// but only to this machine: every address is sent to Engine_Settings.WebHost (the server
-// stand-in) with its path kept; with no WebHost set, the request fails as with no network.
+// Stand-in for UnityEngine.Networking (UnityWebRequest, WWWForm, WWW) and UnityEngine.Ping: real HTTP
+// through HttpClient and a real ping, but only to this machine: every address is sent to
+// Engine_Settings.WebHost (the server stand-in), HTTP with its path kept; with no WebHost set, the
+// request fails as with no network.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -15,6 +16,18 @@ namespace UnityEngine
         internal readonly Dictionary<string, string> Fields = new Dictionary<string, string>();
         public void AddField(string fieldName, string value) => Fields[fieldName] = value;
         public void AddField(string fieldName, int i) => Fields[fieldName] = i.ToString();
+    }
+
+    /// <summary>Pings Engine_Settings.WebHost in place of the address given; done once it answers.</summary>
+    public class Ping
+    {
+        private readonly Task<System.Net.NetworkInformation.PingReply> _reply;
+        public Ping(string address)
+        {
+            _reply = string.IsNullOrEmpty(Engine_Settings.WebHost) ? Task.FromResult<System.Net.NetworkInformation.PingReply>(null)
+                : new System.Net.NetworkInformation.Ping().SendPingAsync(Engine_Settings.WebHost);
+        }
+        public bool isDone => _reply.IsCompletedSuccessfully && _reply.Result?.Status == System.Net.NetworkInformation.IPStatus.Success;
     }
 
     /// <summary>The older request type: starts on creation, done when isDone.</summary>

@@ -26,6 +26,18 @@ namespace Assets.Code.Auxiliary
         Initiated = 2,
     }
 
+    /// <summary>
+    /// The store a purchase goes through: the mobile stores, the iOS store, the PC build's web
+    /// store, or a trial build's.
+    /// </summary>
+    public enum Store_Type
+    {
+        Mobile = 0,
+        IOS = 1,
+        PC = 2,
+        Trial = 3,
+    }
+
     public enum Exception_Severity_Level
     {
         Low = 0,

@@ -1,5 +1,6 @@
 using System.Collections;
 using Assets.Code.Managers;
+using Assets.Code.Managers.Login;
 using Assets.Code.UI.Prompts;
 using UnityEngine;
 
@@ -24,6 +25,12 @@ namespace Assets.Code.Auxiliary
         private int _triesLeft;
         private bool _showPrompt;
         private Coroutine _timeout;
+
+        /// <summary>
+        /// The login page that is open, set by the page itself when it opens.
+        /// </summary>
+        [System.NonSerialized]
+        public Login_Page _login;
 
         /// <summary>
         /// Sends once; a timeout neither sends again nor opens a prompt.

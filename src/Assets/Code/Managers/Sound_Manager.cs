@@ -50,10 +50,10 @@ namespace Assets.Code.Managers
 
         /// <summary>
         /// The unloadData argument is accepted but not read here; the outgoing clip's name alone
-        /// decides unloading.
+        /// decides unloading. A 2D sound plays without spatial blend.
         /// </summary>
         private void PlaySoundFromSource(AudioSource source, AudioClip clip, float volume = 1f, float delay = 0f,
-            float pitch = 1f, bool unloadData = true)
+            float pitch = 1f, bool unloadData = true, bool loop = false, bool is2d = false)
         {
             // Unloads the outgoing clip's data before reuse, except question and answer clips,
             // which stay loaded.
@@ -66,6 +66,11 @@ namespace Assets.Code.Managers
 
             source.volume = volume;
             source.pitch = pitch;
+            source.loop = loop;
+            if (is2d)
+            {
+                source.spatialBlend = 0f;
+            }
 
             if (delay > 0)
             {
@@ -86,7 +91,7 @@ namespace Assets.Code.Managers
         /// are busy.
         /// </summary>
         public void PlaySound(AudioClip clip, float volume = 1f, float delay = 0f, float pitch = 1f,
-            bool unloadData = true)
+            bool unloadData = true, bool loop = false, bool is2d = false)
         {
             if (efxSource == null)
             {
@@ -105,7 +110,7 @@ namespace Assets.Code.Managers
                         // If the backup source is not playing then play the sound
                         if (!backupSource.isPlaying)
                         {
-                            PlaySoundFromSource(backupSource, clip, volume, delay, pitch, unloadData);
+                            PlaySoundFromSource(backupSource, clip, volume, delay, pitch, unloadData, loop, is2d);
 
                             // Exit the foreach loop
                             break;
@@ -115,7 +120,7 @@ namespace Assets.Code.Managers
                 else
                 {
                     // Play the sound at the main source if it is not playing
-                    PlaySoundFromSource(efxSource, clip, volume, delay, pitch, unloadData);
+                    PlaySoundFromSource(efxSource, clip, volume, delay, pitch, unloadData, loop, is2d);
                 }
             }
         }

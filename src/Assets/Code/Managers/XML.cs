@@ -212,7 +212,7 @@ namespace Assets.Code.Managers
                     else
                     {
                         var itemElement = w.CreateNavigator();
-                        if (type == ChatType.TriviaGame)
+                        if (type == ChatType.Game)
                         {
                             // Duplicate ids across calls throw here, since the maps are never
                             // cleared.
@@ -228,7 +228,7 @@ namespace Assets.Code.Managers
                         }
                     }
                 }
-                if (type == ChatType.TriviaGame)
+                if (type == ChatType.Game)
                 {
                     if (TrivaChatGame.Count == 0)
                     {

@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Globals;
 using Assets.Code.Managers;
+using Assets.Code.UI;
 using LitJson;
 using RTLTMPro;
 using TMPro;

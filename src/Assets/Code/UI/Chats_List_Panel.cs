@@ -495,7 +495,7 @@ namespace Assets.Code.UI
                 {
                     message = data["msg"].ToString();
 
-                    if (_chatType == ChatType.Trivia)
+                    if (_chatType == ChatType.Game)
                         fontSize = 30.0f;
                     else
                         fontSize = 20.0f;

@@ -168,7 +168,7 @@ namespace Assets.Code.UI
                 // ignored here.
                 if (status != null && status == "NOT_ACTIVE")
                 {
-                    Mono_Singleton<Managers.UI_Manager>.Instance.GetPrompt<Prompt_Accept>(n => n.Setup("ההזמנה לא בתוקף", null, message: "אישור", full: true));
+                    Mono_Singleton<Managers.UI_Manager>.Instance.GetPrompt<Prompt_Accept>(n => n.Setup("ההזמנה לא בתוקף", null, buttonText: "אישור"));
                 }
             }
         }
@@ -219,7 +219,7 @@ namespace Assets.Code.UI
                 // early return.
                 if (!int.TryParse((string)jd["ne"], out int room))
                 {
-                    Mono_Singleton<Exceptions_Handler>.Instance.SendInitiatedReportForObservation("Lobby_Room_Manager", "JoinGameFailed", "JoinGameFailed: with params: user= " + (string)jd["ne"]);
+                    Mono_Singleton<Exceptions_Handler>.Instance.SendInitiatedReportForObservation("Lobby_Room_Manager", "JoinGameFailed", "JoinGameFailed: with params: user= " + (string)jd["ne"], this);
                     return;
                 }
                 string info = jd["info"].ToString();
@@ -506,7 +506,7 @@ namespace Assets.Code.UI
         {
             // Players whose status equals the enum default cannot start a game show, so the
             // request is not sent.
-            if (Globals.Player.Myself._cabStatus == default(Player_Statistics.Cab_Status))
+            if (Globals.Player.Myself._cabStatus == default(Me.CabType))
             {
                 return;
             }
@@ -635,7 +635,7 @@ namespace Assets.Code.UI
 
             // The extra "up" field is sent only for players whose status is not the enum default,
             // the same condition that CreateGameShowRoom checks.
-            if (Globals.Player.Myself._cabStatus != default(Player_Statistics.Cab_Status))
+            if (Globals.Player.Myself._cabStatus != default(Me.CabType))
             {
                 sendParams.Add("up", 11);
             }
@@ -733,7 +733,7 @@ namespace Assets.Code.UI
         {
             if (Application.isMobilePlatform && !Globals.General.STORE_READY_MOBILE)
             {
-                Mono_Singleton<Managers.UI_Manager>.Instance.GetPrompt<Prompt_Accept>(n => n.Setup("החנות תיפתח בקרוב", message: "אישור", full: true));
+                Mono_Singleton<Managers.UI_Manager>.Instance.GetPrompt<Prompt_Accept>(n => n.Setup("החנות תיפתח בקרוב", buttonText: "אישור"));
                 return false;
             }
             return true;

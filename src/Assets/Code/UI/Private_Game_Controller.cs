@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Assets.Code.Auxiliary;
 using Assets.Code.Managers;
 using Assets.Code.Network;
-using Assets.Code.Network.EventArgs;
-using Assets.Code.Network.LobbyExtension;
 using Assets.Code.UI.Prompts;
 using SmartFoxClientAPI;
 using SmartFoxClientAPI.Data;

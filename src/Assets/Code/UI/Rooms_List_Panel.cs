@@ -1,6 +1,5 @@
 using UnityEngine;
 using LitJson;
-using Code.Sound;
 using System.Collections.Generic;
 using System;
 using Assets.Code.Games;
@@ -9,12 +8,10 @@ using Assets.Code.Network;
 using Assets.Code.Managers;
 using Assets.Code.Player;
 using Assets.Code.UI.Prompts;
-using Assets.Code.UI.Screens;
 using Assets.Code.UI.Loading_Screen;
 using System.Linq;
 using Assets.Code.Games._Common;
 using System.Text.RegularExpressions;
-using Assets.Code.Player.Profile.Main;
 
 namespace Assets.Code.UI
 {

@@ -2,7 +2,6 @@ using System.Linq;
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Globals;
 using Assets.Code.UI;
-using Assets.Code.UI.Prompts.Create_User;
 using UnityEngine;
 
 namespace Assets.Code.UI

@@ -1,12 +1,9 @@
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Util;
-using Assets.Code.CILA;
 using Assets.Code.Managers;
 using Assets.Code.Network;
 using SmartFoxClientAPI;
 using SmartFoxClientAPI.Data;
-using SmartFoxClientAPI.Requests;
-using SmartFoxClientAPI.Util;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -119,7 +119,7 @@ namespace Code.Games.Trivia
             }
 
 
-            if (_data.GameType == Game_Types.Benny)
+            if (_data.GameType == Assets.Code.Games._Common.Game_Type.London)
             {
                 _presentor = _benny;
                 SOUNDS_PATH = SOUNDS_PATH.Replace("XXX", "benny");

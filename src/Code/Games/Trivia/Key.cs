@@ -1,6 +1,5 @@
 using System.Collections;
 using static Assets.Code.Auxiliary.Util;
-using Assets.Code.Controllers.Events;
 using RTLTMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

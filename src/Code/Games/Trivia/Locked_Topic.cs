@@ -35,7 +35,7 @@ namespace Code.Games.Trivia
             // first.
             EndOtherSequences();
             
-            _rankImage.SetSpriteToImage(_rankRequired);
+            _rankImage.SetSpriteToImage(_rankRequired, false);
             _rankRequiredText.text = _rankRequired.ToString();
             
             Sound_Manager.Instance.PlaySound(_errorSound);

@@ -83,7 +83,7 @@ namespace Code.Managers.Lobby_Managers
         /// </summary>
         public void SetupMilestone(int startKm, int endKm)
         {
-            var hasRank = Globals.Player.Myself._cabStatus != Common.EnMyCabStatus.None;
+            var hasRank = Globals.Player.Myself._cabStatus != Me.CabType.NoCab;
             var passed = Globals.Player.Myself._starsAccumilated > endKm;
             LoadPresent(hasRank, passed);
 

@@ -25,7 +25,7 @@ namespace Assets.Code.Games.Trivia
         public void StartIntro()
         {
             string path;
-            if (Object_Mapper.FindObjectOfType<Trivia_Board>().GameMode.GetGameType() == GameModes.benny)
+            if (Object_Mapper.FindObjectOfType<Trivia_Board>().GameMode.GetGameType() == Games._Common.Game_Type.London)
             {
                 _presentor = _calculatingBenny;
                 path = "Assets/Sounds/Trivia/Presentors/benny/calculating_route.wav";

@@ -55,7 +55,7 @@ namespace Assets.Code.Games.Trivia
             // The game-over voice follows the same presenter choice as the intro, based on the
             // board's game type.
             Addressables.LoadAssetAsync<AudioClip>(Object_Mapper.FindObjectOfType<Trivia_Board>().GameMode.
-                GetGameType() == GameModes.benny ? "Assets/Sounds/Trivia/Presentors/benny/game_over.wav" : "Assets/Sounds/Trivia/Presentors/patty/game_over.wav").Completed += (handle) =>
+                GetGameType() == Games._Common.Game_Type.London ? "Assets/Sounds/Trivia/Presentors/benny/game_over.wav" : "Assets/Sounds/Trivia/Presentors/patty/game_over.wav").Completed += (handle) =>
             {
                 Sound_Manager.Instance.PlaySound(handle.Result, 1, 0, 1, true);
             };

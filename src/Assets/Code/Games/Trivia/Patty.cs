@@ -1,7 +1,6 @@
-using Assets.Code.Sounds;
 using UnityEngine;
 
-namespace Assets.Code.Games.Trivia {
+namespace Code.Games.Trivia {
     /// <summary>
     /// Declares no members of its own, so all behavior comes from Presentor.
     /// </summary>

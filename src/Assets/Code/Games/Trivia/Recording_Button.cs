@@ -7,7 +7,6 @@ using RTLTMPro;
 using Assets.Code.Auxiliary;
 using Assets.Code.Managers;
 using static Assets.Code.Auxiliary.Util;
-using Assets.Code.Trivia;
 using SmartFoxClientAPI;
 using Code.Auxiliary;
 using Assets.Code.UI;

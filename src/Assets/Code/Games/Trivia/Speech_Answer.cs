@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Auxiliary;
-using Assets.Code.Network.Packets.Data;
 using UnityEngine;
 
 namespace Assets.Code.Games.Trivia

@@ -6,7 +6,6 @@ using Assets.Code.Auxiliary;
 using Assets.Code.Games.Trivia;
 using Assets.Code.Games.trivia;
 using Assets.Code.Managers;
-using Assets.Code.Network.Packets.Data;
 
 namespace Assets.Code.Games.Trivia
 {

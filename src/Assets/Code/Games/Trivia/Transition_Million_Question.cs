@@ -80,9 +80,9 @@ namespace Assets.Code.Games.Trivia {
             gameObject.SetActive(true);
             _animator.SetTrigger("lose");
 
-            // The presenter's voice depends on the game type: Vegas loads one clip, every other
+            // The presenter's voice depends on the game type: London loads one clip, every other
             // type loads the other.
-            var handle = Addressables.LoadAssetAsync<AudioClip>(Object_Mapper.FindObjectOfType<Trivia_Board>().GameMode.GetGameType() == Games._Common.Game_Type.Vegas
+            var handle = Addressables.LoadAssetAsync<AudioClip>(Object_Mapper.FindObjectOfType<Trivia_Board>().GameMode.GetGameType() == Games._Common.Game_Type.London
                 ? "Assets/Sounds/Trivia/Presentors/benny/game_over.wav"
                 : "Assets/Sounds/Trivia/Presentors/patty/game_over.wav");
             // The clip plays only once the asynchronous load completes, looped, so it may start

@@ -302,7 +302,7 @@ namespace Assets.Code.Games.trivia {
 					_recordingButton.SuccessColor();
 					break;
 				case Round_Status_All.Partial:
-					_roofManager.CorrectAnswer();
+					_roofManager.CorrectAnswer(false);
 					break;
 				case Round_Status_All.Wrong:
 					_roofManager.WrongAnswer();

@@ -94,14 +94,14 @@ namespace Assets.Code.Games.Trivia {
         public override void SetupMode() {
             _tutorialMode = true;
             foreach (Answer_Entry entry in _answers) {
-                entry.SetAnswerType(multipleChoice: false);
+                entry.SetAnswerType(hebrew: false);
             }
             _exitButton.onClick.RemoveAllListeners();
             _exitButton.onClick.AddListener(SkipTutorial);
             Object_Mapper.FindObjectOfType<Trivia_Intro_Logic>().SwitchToGame();
             // Stores a per-user marker and clears the global flag so the tutorial is not offered
             // again to this user name.
-            PlayerPrefs.SetString("tutorial" + Player.Myself.UserName, "tutorial");
+            PlayerPrefs.SetString("tutorial" + Globals.Player.Myself.UserName, "tutorial");
             General.START_TUTORIAL = false;
             ShowAnswers(show: false);
             _board.SetMyAvatarForTutorial();
@@ -207,9 +207,9 @@ namespace Assets.Code.Games.Trivia {
             raScParams["name"] = "apptrivia";
             raScParams["type"] = "york";
             // Guests are identified by user name, registered players by database id.
-            raScParams["nameExtended"] = Player.Myself._guest
-                ? Player.Myself.UserName
-                : Player.Myself._databaseId.ToString();
+            raScParams["nameExtended"] = Globals.Player.Myself._guest
+                ? Globals.Player.Myself.UserName
+                : Globals.Player.Myself._databaseId.ToString();
             Comm.Get.SendExtension("multi_join", raScParams, "ExtManager", "json");
             // The handler is added after the request is sent; it removes itself on the first
             // joined room.
@@ -357,7 +357,7 @@ namespace Assets.Code.Games.Trivia {
 
         private void ProceedToRoom() {
             Object_Mapper.FindObjectOfType<Server_Request_Mediator>().StopTimeout();
-            Object_Mapper.FindObjectOfType<Room_Manager>().SetSuspension(suspend: false);
+            Object_Mapper.FindObjectOfType<Room_Manager>().SetSuspension(suspended: false);
             StartCoroutine(GoToRoom(room: "Trivia_Intro"));
         }
 

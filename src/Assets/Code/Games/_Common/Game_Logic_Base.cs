@@ -3,11 +3,8 @@ using LitJson;
 using Assets.Code.Managers;
 using Assets.Code.UI;
 using DG.Tweening;
-using Sfs2X.Util;
 using System.Collections.Generic;
 using UnityEngine;
-using Assets.Code.Sound;
-using Code.Games.SimpleInvestor;
 using Object = UnityEngine.Object;
 using System;
 

@@ -22,7 +22,7 @@ namespace Assets.Code.Managers.Lobby_Managers
     using UnityEngine.ResourceManagement.ResourceProviders;
     using UnityEngine.SceneManagement;
     using UnityEngine.UI;
-    using Myself = Auxiliary.Globals.Player.Myself;
+    using static Auxiliary.Globals.Player;
 
     /// <summary>
     /// Leaderboard panel for the two competitions. Rankings arrive as server responses routed by

@@ -1,14 +1,11 @@
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Globals;
-using Assets.Code.Auxiliary.UI;
 using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Network;
 using Assets.Code.Player;
 using Assets.Code.UI;
 using Assets.Code.UI.Prompts;
 using Code.solnonia.Code.Cache.Users;
-using Code.solnonia.Code.Cache.Users.Interfaces;
-using Code.solnonia.Code.Content.Competition.Interfaces;
 using DG.Tweening;
 using LitJson;
 using System;

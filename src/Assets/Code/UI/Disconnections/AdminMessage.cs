@@ -1,10 +1,7 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Events;
 using Assets.Code.Managers;
 using Code.Auxiliary;
-using Code.Auxiliary.Enums;
 using Code.Managers;
-using Code.MyEvent;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -40,7 +37,7 @@ namespace Assets.Code.UI.Disconnections
 
         private void ShowKickedPopup()
         {
-            UI_Manager.Instance.GetPrompt<UI.Prompts.Prompt_Accept>(n => n.Setup("נותקת מהשרת עקב התנהגות בלתי הולמת", _actionAfterRestart, _actionAfterRestart, "אוקיי", inheritText: false));
+            UI_Manager.Instance.GetPrompt<UI.Prompts.Prompt_Accept>(n => n.Setup("נותקת מהשרת עקב התנהגות בלתי הולמת", _actionAfterRestart, _actionAfterRestart, "אוקיי"));
         }
 
         public AdminMessage()

@@ -1,22 +1,14 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Events;
 using Assets.Code.Managers;
 using Assets.Code.Network;
-using Assets.Code.Audio;
 using Assets.Code.UI.Prompts;
 using Code.Auxiliary;
-using Code.Auxiliary.Enums;
 using Code.Managers;
-using Code.MyEvent;
 using LitJson;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using UI;
-using UI.Prompts;
-using Code.UI.Prompts;
-using Code.Jackpot;
 using TMPro;
 
 namespace Assets.Code.UI.Disconnections
@@ -67,7 +59,7 @@ namespace Assets.Code.UI.Disconnections
         {
             ResetUser();
 
-            UI_Manager.Instance.GetPrompt<Prompt_Accept>(n => n.Setup("נותקת מהשרת בשל שימוש בשפה לא נעימה", MoveToLogin, MoveToLogin, "אישור", inheritText: true));
+            UI_Manager.Instance.GetPrompt<Prompt_Accept>(n => n.Setup("נותקת מהשרת בשל שימוש בשפה לא נעימה", MoveToLogin, MoveToLogin, "אישור"));
         }
 
         public void SubscribeToResponses()
@@ -143,7 +135,7 @@ namespace Assets.Code.UI.Disconnections
             }
             else
             {
-                UI_Manager.Instance.GetPrompt<Prompt_Accept>(n => n.Setup(errorMessage, MoveToLogin, MoveToLogin, "אוקיי", inheritText: false));
+                UI_Manager.Instance.GetPrompt<Prompt_Accept>(n => n.Setup(errorMessage, MoveToLogin, MoveToLogin, "אוקיי"));
             }   
         }
 

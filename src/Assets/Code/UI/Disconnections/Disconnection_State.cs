@@ -1,14 +1,10 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Events;
 using Assets.Code.Managers;
 using Assets.Code.UI;
 using Code.Auxiliary;
 using Code.Managers;
-using Code.MyEvent;
 using DG.Tweening;
 using LitJson;
-using UI;
-using UI.Prompts;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,14 +1,9 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Events;
 using Assets.Code.Managers;
 using Assets.Code.UI.Prompts;
 using Code.Auxiliary;
-using Code.Auxiliary.Enums;
 using Code.Managers;
-using Code.MyEvent;
 using LitJson;
-using UI;
-using UI.Prompts;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,14 +1,9 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Events;
 using Assets.Code.Managers;
 using Assets.Code.UI.Prompts;
 using Code.Auxiliary;
-using Code.Auxiliary.Enums;
 using Code.Managers;
-using Code.MyEvent;
 using LitJson;
-using UI;
-using UI.Prompts;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -30,7 +25,7 @@ namespace Assets.Code.UI.Disconnections
 
             if (message["platform"] != null)
             {
-                UI_Manager.Instance.GetPrompt<Prompt_Accept>(n => n.Setup("נותקת מהמשחק עקב חיבור ממכשיר אחר", actionAfterLogout, actionAfterLogout, "אישור", inheritText: false));
+                UI_Manager.Instance.GetPrompt<Prompt_Accept>(n => n.Setup("נותקת מהמשחק עקב חיבור ממכשיר אחר", actionAfterLogout, actionAfterLogout, "אישור"));
             }
         }
     }

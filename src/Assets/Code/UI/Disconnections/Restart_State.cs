@@ -1,16 +1,11 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Events;
 using Assets.Code.Managers;
 using Assets.Code.UI;
-using Code.Auxiliary.Enums;
 using Code.Managers;
 using DG.Tweening;
 using LitJson;
-using UI;
-using UI.Prompts;
 using UnityEngine;
 using UnityEngine.Events;
-using Code.MyEvent;
 
 namespace Assets.Code.UI.Disconnections
 {

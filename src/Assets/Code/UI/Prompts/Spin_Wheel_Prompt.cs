@@ -1,5 +1,4 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Enums;
 using Assets.Code.Managers;
 using Assets.Code.UI.Highscores;
 using Code.UI.Wheels;

@@ -1,5 +1,6 @@
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Util;
+using Text = Assets.Code.Auxiliary.Util.Text;
 using Assets.Code.Games._Common;
 using Assets.Code.Games.trivia;
 using Assets.Code.Managers;

@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Assets.Code.Auxiliary;
-using Assets.Code.Auxiliary.Event_Args;
 using static Assets.Code.Auxiliary.Globals;
 using Assets.Code.Games._Common;
 using Assets.Code.Managers;
@@ -107,10 +106,10 @@ namespace Assets.Code.Games.Trivia.Game_Modes
         protected int _highlightedAnswer;
         private int _attmepts;
 
-        public abstract void SetPicturesRoadblock(Roadblock_Data data);
-        public abstract void ShowPicturesRoadblock();
-        public abstract void PicturesRoadblockCorrect();
-        public abstract void PicturesRoadblockIncorrect(float delay, string spokenAnswer);
+        public virtual void SetPicturesRoadblock(Roadblock_Data data) { }
+        public virtual void ShowPicturesRoadblock() { }
+        public virtual void PicturesRoadblockCorrect() { }
+        public virtual void PicturesRoadblockIncorrect(float delay, string spokenAnswer) { }
         public abstract void PicturesSetRelevantAnswer(string relaventAnswer);
 
         public abstract Game_Type GetGameType();
@@ -130,10 +129,10 @@ namespace Assets.Code.Games.Trivia.Game_Modes
         protected int _questionId;
         protected Game_Name _gameName;
         private IGameMode _gameModeImplementation;
-        public abstract List<string> GetAnswers();
-        public abstract void SendAnswer(int index);
+        public virtual List<string> GetAnswers() { return new List<string>(); }
+        public virtual void SendAnswer(int index) { }
 
-        public abstract void SetTutorialQuestion(string question, string[] answers, float delayTime);
+        public virtual void SetTutorialQuestion(string question, string[] answers, float delayTime) { }
 
         /// <summary>
         /// Clears per-round audio state before a subclass reads the new question. The preloaded

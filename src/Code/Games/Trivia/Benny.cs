@@ -1,0 +1,10 @@
+namespace Code.Games.Trivia
+{
+    /// <summary>
+    /// The London presenter. Declares no members of its own, so all behavior comes from
+    /// Presentor.
+    /// </summary>
+    public class Benny : Presentor
+    {
+    }
+}
