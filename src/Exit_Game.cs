@@ -1,6 +1,5 @@
 using Assets.Code.Auxiliary;
 using Assets.Code.Games._Common;
-using Assets.Code.UI.Game;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
 using Assets.Code.Network;
-using SFS2X.Entities;
-using SFS2X.Requests;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -17,6 +17,13 @@ namespace Code.IAP
 
         public event Action<int> OnMikcashBoughtEvent;
 
+        /// <summary>
+        /// Testing flags that the store's test buttons toggle: a purchase sends a fake product, or
+        /// the same purchase twice, so the server's checks of both can be seen.
+        /// </summary>
+        public bool sendFakePurchase;
+        public bool sendSamePurchaseTwice;
+
         public void InitStore()
         {
             if (_initializing || Globals.General.STORE_READY_MOBILE)

@@ -14,6 +14,8 @@ namespace UnityEngine
     public class WWWForm
     {
         internal readonly Dictionary<string, string> Fields = new Dictionary<string, string>();
+        /// <summary>Headers sent with the form (Host and Content-Type are the client's own).</summary>
+        public Dictionary<string, string> headers = new Dictionary<string, string>();
         public void AddField(string fieldName, string value) => Fields[fieldName] = value;
         public void AddField(string fieldName, int i) => Fields[fieldName] = i.ToString();
     }
@@ -101,7 +103,12 @@ namespace UnityEngine.Networking
                     if (string.IsNullOrEmpty(Engine_Settings.WebHost)) throw new HttpRequestException("Cannot resolve destination host");
                     var target = new UriBuilder(url) { Host = Engine_Settings.WebHost, Port = Engine_Settings.WebPort, Scheme = "http" }.Uri;
                     var message = new HttpRequestMessage(_method, target);
-                    if (_form != null) message.Content = new FormUrlEncodedContent(_form.Fields);
+                    if (_form != null)
+                    {
+                        message.Content = new FormUrlEncodedContent(_form.Fields);
+                        foreach (var header in _form.headers)
+                            if (header.Key != "Host" && header.Key != "Content-Type") message.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                    }
                     var timeoutSeconds = timeout > 0 ? timeout : 30;
                     using (var cancel = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(timeoutSeconds)))
                     {

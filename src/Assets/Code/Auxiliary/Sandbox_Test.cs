@@ -1,6 +1,5 @@
 using Assets.Code.Player;
 using Code.Core;
-using Code.Core.Managers;
 using Spine.Unity;
 using System;
 using System.Collections;

@@ -496,6 +496,24 @@ namespace Assets.Code.Auxiliary
             }
         }
 
+        public static class Vector
+        {
+            /// <summary>
+            /// Reads "x,y" (invariant numbers) as a Vector2; anything else gives Vector2.zero.
+            /// </summary>
+            public static Vector2 FromString(string text)
+            {
+                var parts = (text ?? string.Empty).Split(',');
+                if (parts.Length == 2
+                    && float.TryParse(parts[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x)
+                    && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
+                {
+                    return new Vector2(x, y);
+                }
+                return Vector2.zero;
+            }
+        }
+
         public static class Internet
         {
             /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Assets.Code.Auxiliary;
 using Assets.Code.Managers;
+using Code.Games.Trivia;
 using RTLTMPro;
 using TMPro;
 using UnityEngine;

@@ -9,7 +9,7 @@ namespace Assets.Code.Managers.Lobby_Managers
     using SmartFoxClientAPI.Data;
     using UnityEngine;
     using UnityEngine.SceneManagement;
-    using Myself = Auxiliary.Globals.Player.Myself;
+    using static Auxiliary.Globals.Player;
 
     /// <summary>
     /// Asks the server to join the multiplayer trivia room and changes to the intro scene once a

@@ -1,4 +1,3 @@
-using Abilities;
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Util;
 using Assets.Code.Managers;

@@ -1,8 +1,5 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Cache.Data.Cached_Objects;
-using Assets.Code.Cache.Users;
 using Assets.Code.Managers;
-using GameDataEditor;
 using LitJson;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Cache.Users;
 using Assets.Code.Managers;
 using Assets.Code.Network;
 using Assets.Code.Player;

@@ -1,13 +1,8 @@
 using Assets.Code.Auxiliary;
-using Assets.Code.Cache;
-using Assets.Code.Cache.Data.Cached_Objects;
-using Assets.Code.Cache.Protection_Manager;
 using Assets.Code.Managers;
 using Assets.Code.Network;
-using Assets.Code.Shared_Scripts.Protection_Manager;
 using Code.solnonia.Code.Login;
 using Code.solnonia.Code.Network;
-using GameDataEditor;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Util;
-using Assets.Code.Cache;
 using Code.solnonia.Code.Cache.Users;
 using Assets.Code.Network;
 using Assets.Code.Player;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Globals;
-using Assets.Code.Cache;
-using Assets.Code.Cache.Data.Cached_Objects;
 using Code.solnonia.Code.Cache.Users;
 using Assets.Code.Managers;
 using Assets.Code.Player;

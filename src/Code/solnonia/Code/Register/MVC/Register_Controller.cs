@@ -5,15 +5,11 @@ using System.Linq;
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Globals;
 using static Assets.Code.Auxiliary.Util;
-using Assets.Code.Data.Login_Details;
-using Assets.Code.Managers.Lists;
 using static Assets.Code.Network.Comm;
-using Code.solnonia.Scripts.Code.Preferences;
 using Code.solnonia.Code.Login;
 using UnityEngine;
 using LitJson;
 using Code.solnonia.Code.Misc;
-using Code.solnonia.Code.Login.Temp_Login;
 
 namespace Code.solnonia.Code.Register.MVC
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Assets.Code.Auxiliary;
 using static Assets.Code.Auxiliary.Globals;
 using static Assets.Code.Auxiliary.Util;
-using Assets.Code.Data.Login_Details;
 using Assets.Code.Managers;
 using static Assets.Code.Network.Comm;
 using Assets.Code.Player;
@@ -19,10 +18,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Text.RegularExpressions;
 using System;
-using Assets.Code.Auxiliary.Dialog.MVC;
-using Code.solnonia.Code.Preferences;
 using Code.solnonia.Code.Misc;
-using Code.solnonia.Code.Login.Temp_Login;
 
 namespace Code.solnonia.Code.Register.MVC
 {
