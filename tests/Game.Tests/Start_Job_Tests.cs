@@ -1,7 +1,9 @@
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using Player;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -26,7 +28,7 @@ namespace Game.Tests
 
         /// <summary>
         /// From Startpoint: boot, then the splash, which connects to the server that the servers
-        /// file names and goes on to the login scene.
+        /// file names and goes on to the login scene; its bar fills while the login scene loads.
         /// </summary>
         [Fact]
         public void The_start_connects_to_the_server_and_goes_on_to_the_login_scene()
@@ -37,9 +39,15 @@ namespace Game.Tests
             Assert.Contains("scene: boot", Player_Session.Show());
             player.Execute("wait 0.5");
             Assert.Contains("scene: splash", Player_Session.Show());
-            player.Execute("wait 2");
+            var barFilled = false;
+            for (int frame = 0; frame < 60 && !Player_Session.Show().Contains("scene: login"); frame++)
+            {
+                Engine_Loop.Frame();
+                barFilled |= Regex.IsMatch(Player_Session.Show(), @"Loading_Bar  \[Image fill=0\.[1-9]");
+            }
 
             var login = Player_Session.Show();
+            Assert.True(barFilled);
             Assert.Contains("scene: login", login);
             Assert.Contains("prompts: none", login);
             Assert.Contains("user 1 connected", server.Output);

@@ -293,13 +293,16 @@ namespace Assets.Code.Auxiliary
             }
 
             /// <summary>
-            /// True when the text has at least one Hebrew letter (א to ת).
+            /// True when the text has at least one Latin letter (a to z, A to Z).
             /// </summary>
             public static bool ContainsEnglishLetters(string text)
             {
                 return !string.IsNullOrEmpty(text) && text.Any(c => c < 128 && char.IsLetter(c));
             }
 
+            /// <summary>
+            /// True when the text has at least one Hebrew letter (א to ת).
+            /// </summary>
             public static bool ContainsHebrewLetters(string text)
             {
                 return text != null && text.Any(c => c >= FIRST_HEBREW_LETTER && c <= LAST_HEBREW_LETTER);
