@@ -110,10 +110,7 @@ namespace Assets.Code.Player
             if (item == null)
                 return;
 
-            foreach (Avatar_Item.Item_Attachment part in item.Attachments)
-            {
-                _attachments[part.Slot] = part.Attachment;
-            }
+            item.PutOn(_attachments);
         }
 
         /// <summary>

@@ -22,10 +22,7 @@ namespace Assets.Code.Player
                 if (item == null)
                     continue;
 
-                foreach (Avatar_Item.Item_Attachment part in item.Attachments)
-                {
-                    _attachments[part.Slot] = part.Attachment;
-                }
+                item.PutOn(_attachments);
             }
         }
 
