@@ -26,7 +26,7 @@ namespace Player
         /// <summary>
         /// Settings: --data DIR (PlayerPrefs and saved files), --dev (a development build),
         /// --platform NAME (RuntimePlatform), --scenes DIR (the scene lists), --assets DIR (StreamingAssets),
-        /// --verbose (every log line).
+        /// --verbose (every log line, and the stack of each exception).
         /// </summary>
         public void Start(IEnumerable<string> settings)
         {
@@ -38,6 +38,7 @@ namespace Player
             }
             bool verbose = args.Contains("--verbose");
             Engine_Loop.Reset();
+            SmartFoxClientAPI.SmartFoxClient.CloseAll();
             Engine_Settings.DataFolder = Path.GetFullPath(Value("--data", Path.Combine(Path.GetTempPath(), "player-data")));
             Engine_Settings.DevelopmentBuild = args.Contains("--dev");
             Engine_Settings.Platform = Enum.Parse<RuntimePlatform>(Value("--platform", "Android"));
@@ -48,6 +49,8 @@ namespace Player
                 if (verbose || type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
                     _out.WriteLine("[" + type.ToString().ToLowerInvariant() + "] " + message);
             };
+            if (verbose)
+                Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) _out.WriteLine(stack); };
             Engine_Settings.StreamingAssets = Value("--assets", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
             Scene_List.Folder = Value("--scenes", Path.Combine(AppContext.BaseDirectory, "Scenes"));
             Scene_List.BuildOrder = Scenes.ToList();
@@ -85,13 +88,19 @@ namespace Player
             return true;
         }
 
-        /// <summary>An active object by its full path, or by the end of its path.</summary>
+        /// <summary>
+        /// An active object by its full path, or by the end of its path; PATH#N is the N-th (from 0)
+        /// of the objects that share that path, such as the clones of one prefab.
+        /// </summary>
         public static GameObject Find(string path)
         {
+            var hash = path.LastIndexOf('#');
+            var index = 0;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out index)) path = path.Substring(0, hash);
             var live = Engine_Loop.LiveObjects().Where(g => g.activeInHierarchy).ToList();
-            return live.FirstOrDefault(g => g.transform.Path() == path)
-                ?? live.FirstOrDefault(g => g.transform.Path().EndsWith("/" + path))
-                ?? throw new InvalidOperationException("no active object " + path);
+            var exact = live.Where(g => g.transform.Path() == path).ToList();
+            var matches = exact.Count > 0 ? exact : live.Where(g => g.transform.Path().EndsWith("/" + path)).ToList();
+            return matches.Skip(index).FirstOrDefault() ?? throw new InvalidOperationException("no active object " + path);
         }
 
         private static void Click(string path)
@@ -121,14 +130,21 @@ namespace Player
             endEdit.GetType().GetMethod("Invoke", new[] { typeof(string) }).Invoke(endEdit, new object[] { text });
         }
 
+        /// <summary>[PATH] Type.Method ARGS: on the component of the object at PATH, else on the first live one.</summary>
         private static void Call(string rest)
         {
             var parts = rest.Split(' ', 2);
+            GameObject at = null;
+            if (parts[0].Contains('/') || !parts[0].Contains('.'))
+            {
+                at = Find(parts[0]);
+                parts = parts.Length > 1 ? parts[1].Split(' ', 2) : throw new InvalidOperationException("no method after " + parts[0]);
+            }
             var dot = parts[0].LastIndexOf('.');
             var type = Scene_List.FindType(parts[0].Substring(0, dot)) ?? throw new InvalidOperationException("no type " + parts[0]);
             var name = parts[0].Substring(dot + 1);
             var args = parts.Length > 1 ? parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
-            var target = UnityEngine.Object.FindObjectOfType(type) ?? throw new InvalidOperationException("no live " + type.Name);
+            var target = (at != null ? at.GetComponent(type) : UnityEngine.Object.FindObjectOfType(type)) ?? throw new InvalidOperationException("no live " + type.Name);
             var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .FirstOrDefault(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
                 ?? throw new InvalidOperationException("no public method " + parts[0]);

@@ -1,6 +1,7 @@
 // Part of the game's server stand-in (see Program.cs): reads the plain data files of Data/.
 //   users.txt: NAME PASSWORD [KEY=VALUE ...]   (one registered user a line)
-//   zone.txt:  zone NAME / room NAME [max=N] [game] [limbo] [private] [pass=P] [var.KEY=VALUE ...]
+//   zone.txt:  zone NAME / room NAME [max=N] [game] [limbo] [private] [pass=P] [var.KEY=VALUE ...] /
+//              names PREFIX@SUFFIX|SUFFIX ... / censor WORD ...
 // '#' starts a comment line. A VALUE is a number if it reads as one, true/false a boolean, "quoted"
 // always a string (quotes removed), anything else a string. Values hold no spaces.
 using System;
@@ -25,6 +26,10 @@ namespace Server_Stand_In
     {
         public string Name = "AppTriviaYork";
         public readonly List<Room> Rooms = new List<Room>();
+        /// <summary>What sign-up suggests as names: PREFIX@SUFFIX|SUFFIX... (Sign_Up.cs).</summary>
+        public readonly List<string> Names = new List<string>();
+        /// <summary>Words that no new user name may hold.</summary>
+        public readonly List<string> Censor = new List<string>();
     }
 
     public static class Data_Files
@@ -36,19 +41,24 @@ namespace Server_Stand_In
             foreach (var raw in File.ReadAllLines(path))
             {
                 number++;
-                var words = Words(raw);
-                if (words.Length == 0) continue;
-                if (words.Length < 2) throw new FormatException(path + ":" + number + ": NAME PASSWORD expected");
-                var user = new User_Record { Name = words[0], Password = words[1] };
-                for (int i = 2; i < words.Length; i++)
-                {
-                    var (key, value) = Pair(words[i], path, number);
-                    if (key.StartsWith("var.", StringComparison.Ordinal)) user.Variables[key.Substring(4)] = value;
-                    else user.Fields[key] = value;
-                }
-                users.Add(user);
+                if (Words(raw).Length > 0) users.Add(ReadUser(raw, path, number));
             }
             return users;
+        }
+
+        /// <summary>One line of users.txt.</summary>
+        public static User_Record ReadUser(string line, string path = "users.txt", int number = 1)
+        {
+            var words = Words(line);
+            if (words.Length < 2) throw new FormatException(path + ":" + number + ": NAME PASSWORD expected");
+            var user = new User_Record { Name = words[0], Password = words[1] };
+            for (int i = 2; i < words.Length; i++)
+            {
+                var (key, value) = Pair(words[i], path, number);
+                if (key.StartsWith("var.", StringComparison.Ordinal)) user.Variables[key.Substring(4)] = value;
+                else user.Fields[key] = value;
+            }
+            return user;
         }
 
         public static Zone_Settings ReadZone(string path)
@@ -61,6 +71,8 @@ namespace Server_Stand_In
                 var words = Words(raw);
                 if (words.Length == 0) continue;
                 if (words[0] == "zone" && words.Length == 2) zone.Name = words[1];
+                else if (words[0] == "names") zone.Names.AddRange(words[1..]);
+                else if (words[0] == "censor") zone.Censor.AddRange(words[1..]);
                 else if (words[0] == "room" && words.Length >= 2)
                 {
                     var room = new Room { Name = words[1], Static = true };
@@ -80,7 +92,7 @@ namespace Server_Stand_In
                     }
                     zone.Rooms.Add(room);
                 }
-                else throw new FormatException(path + ":" + number + ": 'zone NAME' or 'room NAME ...' expected");
+                else throw new FormatException(path + ":" + number + ": 'zone', 'room', 'names' or 'censor' expected");
             }
             return zone;
         }

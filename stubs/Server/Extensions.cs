@@ -65,6 +65,12 @@ namespace Server_Stand_In
             // Lobby: the client asks for the lobby room after its login answer.
             x.Add("ExtManager", "multi_joinLobby", Lobby.JoinLobby);
 
+            // Sign-up (the login scene's Register_Controller, on its "temp_room" connection).
+            x.Add("ExtManager", "rg_chkName", Sign_Up.CheckName);
+            x.Add("ExtManager", "rg_gNames", Sign_Up.SuggestNames);
+            x.Add("ExtManager", "rg_gPwd", Sign_Up.SuggestPasswords);
+            x.Add("ExtManager", "rg_details", Sign_Up.CreateUser);
+
             // Later issues: the game's commands (rooms and games, turns, answers, results, km, fuel,
             // checkpoints, roadblocks, summary, chat, store...) are added here, one x.Add a command.
         }

@@ -12,7 +12,9 @@
 //                fields (c, sC, sK default to 0), then the room list; the user gets its var.*
 //                variables. A wrong name or password: login_res {res:"incorrect"}; a user already
 //                logged in elsewhere: login_res {res:"alreadyLogin"}; a bad name or zone:
-//                login_res {res:"general"}.
+//                login_res {res:"general"}. A user whose line in users.txt sets res (membersOnly,
+//                banned, banned_for_ever, full...) gets login_res {res, info} with its info, and
+//                is not logged in.
 // A new login on a connection that is logged in replaces the old identity once the new one passes.
 // No room is joined: the client asks for the lobby (ExtManager "multi_joinLobby", Extensions.cs).
 using System;
@@ -92,6 +94,11 @@ namespace Server_Stand_In
                 Refuse(zone, s, "alreadyLogin", "'" + record.Name + "' is already logged in");
                 return;
             }
+            if (record.Fields.TryGetValue("res", out var res))
+            {
+                Refuse(zone, s, res.ToString(), "users.txt refuses '" + record.Name + "'", record.Fields.TryGetValue("info", out var info) ? info : null);
+                return;
+            }
             Start(zone, s, record.Name.ToLowerInvariant(), device);
             s.Record = record;
             foreach (var pair in record.Variables) s.Variables[pair.Key] = pair.Value.DeepClone();
@@ -112,10 +119,12 @@ namespace Server_Stand_In
             s.Send(Json.Message("me", ("id", s.Id), ("name", name)));
         }
 
-        private static void Refuse(Zone zone, Session s, string res, string why)
+        private static void Refuse(Zone zone, Session s, string res, string why, JsonNode info = null)
         {
             Log.Line(s + ": login refused (" + res + "): " + why);
-            zone.SendExtension(s, "login_res", new JsonObject { ["res"] = res });
+            var answer = new JsonObject { ["res"] = res };
+            if (info != null) answer["info"] = info.DeepClone();
+            zone.SendExtension(s, "login_res", answer);
         }
 
         public static string DeviceHash(string device) =>

@@ -66,7 +66,11 @@ namespace Server_Stand_In
             }
 
             Zone zone;
-            try { zone = new Zone(Data_Files.ReadZone(Path.Combine(data, "zone.txt")), Data_Files.ReadUsers(Path.Combine(data, "users.txt"))); }
+            try
+            {
+                zone = new Zone(Data_Files.ReadZone(Path.Combine(data, "zone.txt")), Data_Files.ReadUsers(Path.Combine(data, "users.txt")));
+                zone.UsersFile = Path.Combine(data, "users.txt");
+            }
             catch (Exception ex)
             {
                 Console.Error.WriteLine("cannot read the data files in " + data + ": " + ex.Message);

@@ -16,6 +16,9 @@ namespace Server_Stand_In
         public readonly ManualResetEventSlim Quit = new ManualResetEventSlim();
         public readonly string Name;
         public readonly List<User_Record> Users;
+        /// <summary>Where Users came from: a user made by sign-up is added to it.</summary>
+        public string UsersFile;
+        public readonly Zone_Settings Settings;
         public readonly List<Session> Sessions = new List<Session>();
         public readonly List<Room> Rooms = new List<Room>();
         public readonly Extensions Extensions = new Extensions();
@@ -24,6 +27,7 @@ namespace Server_Stand_In
         public Zone(Zone_Settings settings, List<User_Record> users)
         {
             Name = settings.Name;
+            Settings = settings;
             Users = users;
             foreach (var room in settings.Rooms) AddRoom(room);
             if (Lobby == null) AddRoom(new Room { Name = "l", MaxUsers = 300, Static = true });

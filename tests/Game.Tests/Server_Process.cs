@@ -8,8 +8,8 @@ using System.Threading;
 namespace Game.Tests
 {
     /// <summary>
-    /// The server stand-in run as its own process on a free port, and a copy of the shipped
-    /// StreamingAssets whose servers files point at that port.
+    /// The server stand-in run as its own process on a free port with a fresh copy of its data
+    /// files, and a copy of the shipped StreamingAssets whose servers files point at that port.
     /// </summary>
     public sealed class Server_Process : IDisposable
     {
@@ -17,11 +17,15 @@ namespace Game.Tests
         private readonly List<string> _lines = new List<string>();
 
         public int Port { get; }
+        /// <summary>The server's data folder (users.txt, zone.txt), a copy of the shipped one.</summary>
+        public string Data { get; } = Directory.CreateTempSubdirectory().FullName;
 
         private Server_Process(int port)
         {
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Data")))
+                File.Copy(file, Path.Combine(Data, Path.GetFileName(file)));
             var server = Path.Combine(AppContext.BaseDirectory, "Server.dll");
-            _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" --port {port}")
+            _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" --port {port} --data \"{Data}\"")
             {
                 RedirectStandardOutput = true,
                 RedirectStandardInput = true,
@@ -50,6 +54,14 @@ namespace Game.Tests
         public string Output
         {
             get { lock (_lines) return string.Join("\n", _lines); }
+        }
+
+        /// <summary>Waits (real time, at most the seconds given) until the server has printed the text.</summary>
+        public bool WaitFor(string text, int seconds = 30)
+        {
+            for (var until = DateTime.Now.AddSeconds(seconds); DateTime.Now < until; Thread.Sleep(50))
+                if (Output.Contains(text)) return true;
+            return false;
         }
 
         /// <summary>A copy of the shipped StreamingAssets, its servers files set to the port.</summary>

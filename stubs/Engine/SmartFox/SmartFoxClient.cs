@@ -51,11 +51,20 @@ namespace SmartFoxClientAPI
             public bool Handshaken;
         }
 
-        public SmartFoxClient() { }
+        private static readonly List<SmartFoxClient> Made = new List<SmartFoxClient>();
 
-        public SmartFoxClient(bool debug)
+        public SmartFoxClient() { lock (Made) Made.Add(this); }
+
+        public SmartFoxClient(bool debug) : this()
         {
             this.debug = debug;
+        }
+
+        /// <summary>A new player process: the connections of the one before are gone, with no events.</summary>
+        public static void CloseAll()
+        {
+            lock (Made)
+                foreach (var client in Made) client.Drop(false);
         }
 
         public string GetVersion() => "1.6.6";
@@ -81,6 +90,7 @@ namespace SmartFoxClientAPI
                 _link = link;
             }
             new Thread(() => Run(link, ipAdr, port)) { IsBackground = true, Name = "SmartFox " + ipAdr + ":" + port }.Start();
+            UnityEngine.Engine_Loop.AwaitReply();
         }
 
         /// <summary>Closes the connection; if it was up, onConnectionLost follows, as in SmartFox 1.x.</summary>
@@ -265,6 +275,7 @@ namespace SmartFoxClientAPI
             }
             if (debug) Post(() => SFSEvent.DebugMessage("[ SENT ]: " + line));
             Write(link, line);
+            UnityEngine.Engine_Loop.AwaitReply();
         }
 
         private void Write(Link link, string line)

@@ -17,6 +17,15 @@ namespace UnityEngine
         public static float FrameStep = 0.05f;
         /// <summary>Real milliseconds that each frame waits for work from other threads.</summary>
         public static int NetworkMomentMs = 2;
+        /// <summary>Real milliseconds that the next frame waits instead once a request went out (AwaitReply).</summary>
+        public static int ReplyWaitMs = 250;
+        private static bool _awaitingReply;
+
+        /// <summary>
+        /// A request went out (a connection, a message to a server): the next frame waits for the
+        /// first answer a little longer, so that game time does not run ahead of the network.
+        /// </summary>
+        public static void AwaitReply() => _awaitingReply = true;
 
         private static readonly List<GameObject> Objects = new List<GameObject>();
         private static readonly HashSet<Behaviour> Awoken = new HashSet<Behaviour>();
@@ -44,7 +53,8 @@ namespace UnityEngine
         /// <summary>Destroys every object (OnDisable, OnDestroy) and forgets all state: a new, empty player.</summary>
         public static void Reset()
         {
-            foreach (var g in Objects.ToList())
+            // The scene's objects go first, then those kept across loads, as when the player quits.
+            foreach (var g in Objects.OrderBy(o => o.transform.root.gameObject._dontDestroy).ToList())
                 foreach (var c in g._components.ToList())
                     if (!c._destroyed) Guard(() => DestroyComponent(c));
             foreach (var g in Objects.ToList())
@@ -416,7 +426,9 @@ namespace UnityEngine
         /// </summary>
         public static void Frame()
         {
-            if (MainThread.TryTake(out var first, NetworkMomentMs))
+            var wait = _awaitingReply ? ReplyWaitMs : NetworkMomentMs;
+            _awaitingReply = false;
+            if (MainThread.TryTake(out var first, wait))
             {
                 Guard(first);
                 while (MainThread.TryTake(out var next)) Guard(next);

@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Player;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// A job run from the player's start: the server stand-in (its own process), and the player in
+    /// this process started against it; commands as the player takes them.
+    /// </summary>
+    public sealed class Game_Run : IDisposable
+    {
+        public readonly Server_Process Server;
+        public readonly string Assets;
+        /// <summary>The player's data folder: PlayerPrefs and the saved users.</summary>
+        public readonly string Data;
+        /// <summary>What the player printed: command errors, error logs, opened URLs.</summary>
+        public readonly StringWriter Output = new StringWriter();
+        private Player_Session _player;
+
+        public Game_Run(Server_Process server = null)
+        {
+            Server = server ?? Server_Process.Start();
+            Assets = Server_Process.Assets(Server.Port);
+            Data = Directory.CreateTempSubdirectory().FullName;
+            Restart();
+        }
+
+        /// <summary>Starts the player anew (boot, splash, login) with the same data folder.</summary>
+        public void Restart()
+        {
+            // A new process would start with a new player of its own and no key of a connection.
+            global::Assets.Code.Auxiliary.Globals.Player.Myself = new global::Assets.Code.Player.Me();
+            global::Assets.Code.Network.Comm.Get.RandomKey = null;
+            _player = new Player_Session(Output);
+            _player.Start(new[] { "--data", Data, "--assets", Assets });
+        }
+
+        /// <summary>Carries out the commands; returns what show prints after them.</summary>
+        public string Do(params string[] commands)
+        {
+            foreach (var command in commands) _player.Execute(command);
+            return Player_Session.Show();
+        }
+
+        public void Dispose() => Server.Dispose();
+    }
+
+    /// <summary>A second player, in a process of its own, running a script against the same server.</summary>
+    public sealed class Player_Process : IDisposable
+    {
+        private readonly Process _process;
+
+        public Player_Process(string assets, params string[] script)
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllLines(file, script);
+            var player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
+            var data = Directory.CreateTempSubdirectory().FullName;
+            _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{player}\" --data \"{data}\" --assets \"{assets}\" --script \"{file}\"")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            });
+            _process.OutputDataReceived += (sender, line) => { };
+            _process.BeginOutputReadLine();
+        }
+
+        public void Dispose()
+        {
+            if (!_process.HasExited) _process.Kill();
+            _process.WaitForExit();
+            _process.Dispose();
+        }
+    }
+}
