@@ -64,6 +64,7 @@ namespace Server_Stand_In
         {
             // Lobby: the client asks for the lobby room after its login answer.
             x.Add("ExtManager", "multi_joinLobby", Lobby.JoinLobby);
+            x.Add("ExtManager", "multi_join", Lobby.JoinGame);
 
             // Sign-up (the login scene's Register_Controller, on its "temp_room" connection).
             x.Add("ExtManager", "rg_chkName", Sign_Up.CheckName);
@@ -73,17 +74,6 @@ namespace Server_Stand_In
 
             // Later issues: the game's commands (rooms and games, turns, answers, results, km, fuel,
             // checkpoints, roadblocks, summary, chat, store...) are added here, one x.Add a command.
-        }
-    }
-
-    /// <summary>The lobby room "l".</summary>
-    public static class Lobby
-    {
-        /// <summary>Joins the user to "l", leaving its other rooms; joinKO if the lobby is full.</summary>
-        public static void JoinLobby(Request r)
-        {
-            if (!r.Zone.JoinRoom(r.User, r.Zone.Lobby))
-                r.Reply("joinKO", new JsonObject { ["res"] = "full" });
         }
     }
 }

@@ -31,11 +31,15 @@ namespace Server_Stand_In
         public static string Str(JsonObject o, string name) =>
             o[name] is JsonValue v && v.TryGetValue(out string s) ? s : null;
 
-        public static int Int(JsonObject o, string name, int otherwise = -1)
+        public static int Int(JsonObject o, string name, int otherwise = -1) => Number(o[name], otherwise);
+
+        /// <summary>A number, or a string that reads as one; else otherwise.</summary>
+        public static int Number(JsonNode node, int otherwise = 0)
         {
-            if (o[name] is JsonValue v)
+            if (node is JsonValue v)
             {
                 if (v.TryGetValue(out int i)) return i;
+                if (v.TryGetValue(out long l)) return (int)l;
                 if (v.TryGetValue(out double d)) return (int)d;
                 if (v.TryGetValue(out string s) && int.TryParse(s, out i)) return i;
             }

@@ -19,6 +19,14 @@ namespace Server_Stand_In
         public bool Static;
         public readonly Dictionary<string, JsonNode> Variables = new Dictionary<string, JsonNode>();
         public readonly List<Session> Users = new List<Session>();
+        /// <summary>A game room's kind (york, london, gameshow), its owner and whether its game began.</summary>
+        public string Kind;
+        public Session Owner;
+        public bool Started;
+        /// <summary>Where the game goes (the rooms list's t), once its driver chose it.</summary>
+        public string Destination;
+        /// <summary>The names that a private game room's owner invited (the rooms list's p).</summary>
+        public readonly List<string> Invited = new List<string>();
 
         public bool IsFull => Users.Count >= MaxUsers;
 

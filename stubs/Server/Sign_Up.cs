@@ -113,7 +113,7 @@ namespace Server_Stand_In
                 r.Reply("rg_details_res", new JsonObject { ["err"] = error });
                 return;
             }
-            var id = r.Zone.Users.Select(u => u.Variables.TryGetValue("i", out var i) ? (int)i.GetValue<long>() : 100).DefaultIfEmpty(100).Max() + 1;
+            var id = r.Zone.Users.Select(u => Json.Number(u.Variables.GetValueOrDefault("i"), 100)).DefaultIfEmpty(100).Max() + 1;
             var color = Json.Int(r.Data, "color", 100);
             var line = name + " " + password + " var.i=" + id + " var.r=1 var.o=0 var.e=" + color + " c=0";
             var record = Data_Files.ReadUser(line);

@@ -240,6 +240,7 @@ namespace Server_Stand_In
             Rooms.Remove(room);
             var line = Json.Message("roomDel", ("room", room.Id)).ToJsonString(Json.Options);
             foreach (var to in LoggedIn) to.Send(line);
+            Server_Stand_In.Lobby.RoomChanged(this, room);
         }
 
         public void SendRoomList(Session to)
@@ -275,6 +276,7 @@ namespace Server_Stand_In
                 if (u != s) u.Send(line);
             CountChanged(room);
             Log.Line(s + " joined " + room);
+            Server_Stand_In.Lobby.RoomChanged(this, room);
             return true;
         }
 
@@ -292,6 +294,7 @@ namespace Server_Stand_In
             CountChanged(room);
             Log.Line(s + " left " + room);
             if (removeEmpty && !room.Static && room.Users.Count == 0 && Rooms.Contains(room)) RemoveRoom(room);
+            else Server_Stand_In.Lobby.RoomChanged(this, room);
         }
 
         private void CountChanged(Room room)
