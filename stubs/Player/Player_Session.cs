@@ -26,6 +26,7 @@ namespace Player
         /// <summary>
         /// Settings: --data DIR (PlayerPrefs and saved files), --dev (a development build),
         /// --platform NAME (RuntimePlatform), --scenes DIR (the scene lists), --assets DIR (StreamingAssets),
+        /// --web HOST:PORT (where web requests go: the server stand-in; none, no network),
         /// --verbose (every log line, and the stack of each exception).
         /// </summary>
         public void Start(IEnumerable<string> settings)
@@ -42,6 +43,9 @@ namespace Player
             Engine_Settings.DataFolder = Path.GetFullPath(Value("--data", Path.Combine(Path.GetTempPath(), "player-data")));
             Engine_Settings.DevelopmentBuild = args.Contains("--dev");
             Engine_Settings.Platform = Enum.Parse<RuntimePlatform>(Value("--platform", "Android"));
+            var web = Value("--web", null)?.Split(':');
+            Engine_Settings.WebHost = web?[0];
+            Engine_Settings.WebPort = web?.Length > 1 ? int.Parse(web[1]) : 80;
             Engine_Settings.Say = line => _out.WriteLine(line);
             PlayerPrefs.Reload();
             Application.Console_Log = (message, type) =>

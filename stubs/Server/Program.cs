@@ -6,7 +6,7 @@
 //   dotnet run --project stubs/Server -- --port 9339 [--data DIR]
 //
 // It listens on 127.0.0.1 (port 0: any free port) and prints "listening on 127.0.0.1:PORT" once
-// ready. Its input takes operator commands (Operator.cs): admin TEXT, kick USER, restart SECONDS,
+// ready; the game's web requests come to the same port as HTTP (Web.cs). Its input takes operator commands (Operator.cs): admin TEXT, kick USER, restart SECONDS,
 // users, rooms, help, quit. When its input closes it keeps running until it is killed.
 //
 // Wire format: one JSON object per line (UTF-8, '\n'), its kind in "t".
@@ -106,7 +106,11 @@ namespace Server_Stand_In
                 TcpClient tcp;
                 try { tcp = listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
-                new Session(zone, tcp).Start();
+                new Thread(() =>
+                {
+                    if (Web.IsHttp(tcp)) Web.Serve(zone, tcp);
+                    else new Session(zone, tcp).Start();
+                }) { IsBackground = true, Name = "connection" }.Start();
             }
         }
     }

@@ -34,7 +34,7 @@ namespace Game.Tests
             global::Assets.Code.Auxiliary.Globals.Player.Myself = new global::Assets.Code.Player.Me();
             global::Assets.Code.Network.Comm.Get.RandomKey = null;
             _player = new Player_Session(Output);
-            _player.Start(new[] { "--data", Data, "--assets", Assets });
+            _player.Start(new[] { "--data", Data, "--assets", Assets, "--web", "127.0.0.1:" + Server.Port });
         }
 
         /// <summary>Carries out the commands; returns what show prints after them.</summary>
@@ -52,13 +52,13 @@ namespace Game.Tests
     {
         private readonly Process _process;
 
-        public Player_Process(string assets, params string[] script)
+        public Player_Process(Game_Run run, params string[] script)
         {
             var file = Path.GetTempFileName();
             File.WriteAllLines(file, script);
             var player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
             var data = Directory.CreateTempSubdirectory().FullName;
-            _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{player}\" --data \"{data}\" --assets \"{assets}\" --script \"{file}\"")
+            _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{player}\" --data \"{data}\" --assets \"{run.Assets}\" --web 127.0.0.1:{run.Server.Port} --script \"{file}\"")
             {
                 RedirectStandardOutput = true,
                 UseShellExecute = false,

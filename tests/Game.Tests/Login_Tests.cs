@@ -107,7 +107,7 @@ namespace Game.Tests
         public void Refused_sign_ins_show_what_the_server_refused()
         {
             using var run = new Game_Run();
-            using var other = new Player_Process(run.Assets, LoginForm[0], LoginForm[1], LoginForm[2],
+            using var other = new Player_Process(run, LoginForm[0], LoginForm[1], LoginForm[2],
                 "type Canvas/Login_View/Username tester", "type Canvas/Login_View/Password test1234", "call Login_View.Connect", "wait 600");
             run.Do(LoginForm);
 

@@ -93,6 +93,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            Engine_Loop.AwaitReply();
             Task.Run(async () =>
             {
                 byte[] body = null;
