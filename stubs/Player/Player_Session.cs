@@ -93,15 +93,15 @@ namespace Player
         }
 
         /// <summary>
-        /// An active object by its full path, or by the end of its path; PATH#N is the N-th (from 0)
-        /// of the objects that share that path, such as the clones of one prefab.
+        /// An active object (or any, if asked) by its full path, or by the end of its path; PATH#N is
+        /// the N-th (from 0) of the objects that share that path, such as the clones of one prefab.
         /// </summary>
-        public static GameObject Find(string path)
+        public static GameObject Find(string path, bool inactive = false)
         {
             var hash = path.LastIndexOf('#');
             var index = 0;
             if (hash > 0 && int.TryParse(path.Substring(hash + 1), out index)) path = path.Substring(0, hash);
-            var live = Engine_Loop.LiveObjects().Where(g => g.activeInHierarchy).ToList();
+            var live = Engine_Loop.LiveObjects().Where(g => inactive || g.activeInHierarchy).ToList();
             var exact = live.Where(g => g.transform.Path() == path).ToList();
             var matches = exact.Count > 0 ? exact : live.Where(g => g.transform.Path().EndsWith("/" + path)).ToList();
             return matches.Skip(index).FirstOrDefault() ?? throw new InvalidOperationException("no active object " + path);
@@ -134,14 +134,15 @@ namespace Player
             endEdit.GetType().GetMethod("Invoke", new[] { typeof(string) }).Invoke(endEdit, new object[] { text });
         }
 
-        /// <summary>[PATH] Type.Method ARGS: on the component of the object at PATH, else on the first live one.</summary>
+        /// <summary>[PATH] Type.Method ARGS: on the component of the object at PATH (hidden or not), else on the first live one.</summary>
         private static void Call(string rest)
         {
             var parts = rest.Split(' ', 2);
             GameObject at = null;
             if (parts[0].Contains('/') || !parts[0].Contains('.'))
             {
-                at = Find(parts[0]);
+                // As a button wired in the editor, a path reaches an object that is hidden.
+                at = Find(parts[0], true);
                 parts = parts.Length > 1 ? parts[1].Split(' ', 2) : throw new InvalidOperationException("no method after " + parts[0]);
             }
             var dot = parts[0].LastIndexOf('.');

@@ -1,7 +1,7 @@
 // Part of the game's server stand-in (see Program.cs): reads the plain data files of Data/.
 //   users.txt: NAME PASSWORD [KEY=VALUE ...]   (one registered user a line)
 //   zone.txt:  zone NAME / room NAME [max=N] [game] [limbo] [private] [pass=P] [var.KEY=VALUE ...] /
-//              names PREFIX@SUFFIX|SUFFIX ... / censor WORD ...
+//              names PREFIX@SUFFIX|SUFFIX ... / censor WORD ... / competition START END
 // '#' starts a comment line. A VALUE is a number if it reads as one, true/false a boolean, "quoted"
 // always a string (quotes removed), anything else a string. Values hold no spaces.
 using System;
@@ -28,8 +28,10 @@ namespace Server_Stand_In
         public readonly List<Room> Rooms = new List<Room>();
         /// <summary>What sign-up suggests as names: PREFIX@SUFFIX|SUFFIX... (Sign_Up.cs).</summary>
         public readonly List<string> Names = new List<string>();
-        /// <summary>Words that no new user name may hold.</summary>
+        /// <summary>Words that no new user name and no chat line may hold.</summary>
         public readonly List<string> Censor = new List<string>();
+        /// <summary>The weekly competition's start and end (local time), if zone.txt names one.</summary>
+        public DateTime? CompetitionStart, CompetitionEnd;
     }
 
     public static class Data_Files
@@ -73,6 +75,11 @@ namespace Server_Stand_In
                 if (words[0] == "zone" && words.Length == 2) zone.Name = words[1];
                 else if (words[0] == "names") zone.Names.AddRange(words[1..]);
                 else if (words[0] == "censor") zone.Censor.AddRange(words[1..]);
+                else if (words[0] == "competition" && words.Length == 3)
+                {
+                    zone.CompetitionStart = DateTime.Parse(words[1], CultureInfo.InvariantCulture);
+                    zone.CompetitionEnd = DateTime.Parse(words[2], CultureInfo.InvariantCulture);
+                }
                 else if (words[0] == "room" && words.Length >= 2)
                 {
                     var room = new Room { Name = words[1], Static = true };
@@ -92,7 +99,7 @@ namespace Server_Stand_In
                     }
                     zone.Rooms.Add(room);
                 }
-                else throw new FormatException(path + ":" + number + ": 'zone', 'room', 'names' or 'censor' expected");
+                else throw new FormatException(path + ":" + number + ": 'zone', 'room', 'names', 'censor' or 'competition' expected");
             }
             return zone;
         }

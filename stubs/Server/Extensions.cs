@@ -39,11 +39,8 @@ namespace Server_Stand_In
         private readonly Dictionary<(string extension, string command), Extension_Handler> _handlers =
             new Dictionary<(string, string), Extension_Handler>();
 
-        /// <summary>
-        /// What happens to a public message in a room the sender is in; by default it is relayed to
-        /// everyone in the room. A later issue may replace it (the game's chat answers with "msg").
-        /// </summary>
-        public Action<Zone, Session, Room, string> PublicMessage = (zone, from, room, text) => zone.RelayPublicMessage(from, room, text);
+        /// <summary>What happens to a public message in a room the sender is in: the chat (Chat.cs).</summary>
+        public Action<Zone, Session, Room, string> PublicMessage = Chat.PublicMessage;
 
         public void Add(string extension, string command, Extension_Handler handler) =>
             _handlers[(extension, command)] = handler;
@@ -65,6 +62,11 @@ namespace Server_Stand_In
             // Lobby: the client asks for the lobby room after its login answer.
             x.Add("ExtManager", "multi_joinLobby", Lobby.JoinLobby);
             x.Add("ExtManager", "multi_join", Lobby.JoinGame);
+            x.Add("ExtManager", "msg_e", Chat.CannedLine);
+            x.Add("ExtManager", "multi_sendRequest", Lobby.SendInvitations);
+            x.Add("ExtManager", "multi_requestReply", Lobby.AcceptInvitation);
+            x.Add("ExtManager", "multi_setRequest", Lobby.BlockInvitations);
+            x.Add("ExtManager", "scr_getTop", Lobby.TopScores);
 
             // Sign-up (the login scene's Register_Controller, on its "temp_room" connection).
             x.Add("ExtManager", "rg_chkName", Sign_Up.CheckName);

@@ -15,6 +15,18 @@
 //                              GAME_ALREADY_STARTED_OR_FULL or USER_ALREADY_IN_GAME_ROOM}.
 //   ru ROOM                    to everyone in "l" when a game room is made, its users change, its
 //                              destination is set or its game starts (c 0) or it goes (c 0).
+//   On joining "l" the user also gets chart {pos: its place in the New York table, 0 if none} and
+//   avt_update_coins {c: coins, c4: mikcash}.
+//   multi_sendRequest {g, name}  a private game: g "l" London, else New York; name the invited
+//                              users, "a,b". The sender gets a new game room that lists them (p)
+//                              and joins it; each invited user who is logged in and does not block
+//                              invitations (user variable req "block") gets multi_request {sender, g}.
+//   multi_requestReply {sender, g}  an invited user accepts: it joins the sender's private room while
+//                              that waits; else multi_requestReply_res {err: "NOT_ACTIVE"}.
+//   multi_setRequest {status}  block / unblock invitations: user variable req "block" / "on".
+//   scr_getTop {game}          app_triviayork or app_trivialondon → getTop_res {g, list}: list is
+//                              [{name, userid, score, e}] as JSON text, best first, at most 100,
+//                              from users.txt's topNY / topLD.
 //   ROOM = {ri: room id, nE: the owner's nameExtended, o: the owner's name, r: the owner's rank,
 //           n: "l" London or "y", c: users, t: destination (once set), p: invited names (a
 //           private room)}
@@ -42,7 +54,67 @@ namespace Server_Stand_In
             var list = new JsonArray();
             foreach (var room in r.Zone.Rooms.Where(g => g.Kind != null && !g.Started && g.Owner != null)) list.Add(Entry(room));
             r.Reply("roomList", new JsonObject { ["list"] = list.ToJsonString(Json.Options) });
+            var place = Table(r.Zone, "topNY").FindIndex(u => u == r.User.Record) + 1;
+            r.Reply("chart", new JsonObject { ["pos"] = place.ToString() });
+            var fields = r.User.Record?.Fields;
+            r.Reply("avt_update_coins", new JsonObject { ["c"] = Json.Number(fields?.GetValueOrDefault("c")), ["c4"] = Json.Number(fields?.GetValueOrDefault("d")) });
         }
+
+        /// <summary>The users with a score in the field, best first.</summary>
+        private static List<User_Record> Table(Zone zone, string field) =>
+            zone.Users.Where(u => Json.Number(u.Fields.GetValueOrDefault(field)) > 0)
+                .OrderByDescending(u => Json.Number(u.Fields.GetValueOrDefault(field))).ToList();
+
+        public static void TopScores(Request r)
+        {
+            var game = r.Str("game") ?? "app_triviayork";
+            var field = game == "app_trivialondon" ? "topLD" : "topNY";
+            var list = new JsonArray();
+            foreach (var u in Table(r.Zone, field).Take(100))
+            {
+                var entry = new JsonObject
+                {
+                    ["name"] = u.Name.ToLowerInvariant(),
+                    ["userid"] = Json.Number(u.Variables.GetValueOrDefault("i")),
+                    ["score"] = Json.Number(u.Fields.GetValueOrDefault(field)),
+                };
+                if (u.Variables.TryGetValue("e", out var e)) entry["e"] = e.ToString();
+                list.Add(entry);
+            }
+            r.Reply("getTop_res", new JsonObject { ["g"] = game, ["list"] = list.ToJsonString(Json.Options) });
+        }
+
+        public static void SendInvitations(Request r)
+        {
+            var london = r.Str("g") == "l";
+            var invited = (r.Str("name") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
+            var room = new Room { Name = london ? "apptl" : "apptny", IsGame = true, MaxUsers = 4, Kind = london ? "london" : "york", Owner = r.User };
+            room.Invited.AddRange(invited);
+            r.Zone.AddRoom(room);
+            room.Name += room.Id;
+            Log.Line(r.User + " made private " + room + " for " + string.Join(",", invited));
+            r.Zone.JoinRoom(r.User, room);
+            foreach (var name in invited)
+            {
+                var to = r.Zone.FindUser(name);
+                if (to == null || to.Variables.GetValueOrDefault("req")?.ToString() == "block") continue;
+                r.Zone.SendExtension(to, "multi_request", new JsonObject { ["sender"] = r.User.Name, ["g"] = london ? "l" : "y" });
+            }
+        }
+
+        public static void AcceptInvitation(Request r)
+        {
+            var room = r.Zone.Rooms.FirstOrDefault(g => g.Owner?.Name == r.Str("sender") && g.Invited.Contains(r.User.Name) && !g.Started && !g.IsFull);
+            if (room == null)
+            {
+                r.Reply("multi_requestReply_res", new JsonObject { ["err"] = "NOT_ACTIVE" });
+                return;
+            }
+            r.Zone.JoinRoom(r.User, room);
+        }
+
+        public static void BlockInvitations(Request r) =>
+            r.Zone.SetUserVariables(r.User, new JsonObject { ["req"] = r.Str("status") == "block" ? "block" : "on" });
 
         public static void JoinGame(Request r)
         {

@@ -6,6 +6,7 @@
 // device + device[0] + device[last] + "SALT_PLACEHOLDER"; the hash is checked. Then by <user>:
 //   "temp_room"  a connection for the login screens: answer temp_ok, then the room list.
 //   "TEMP_USER"  a guest: answer logOK {name: "guestN"}, then the room list; user variable guest=true.
+//                logOK and login_res carry the competition of zone.txt (see Competition).
 //   otherwise    a registered user of users.txt (name case does not matter). The password sent is
 //                SHA-256 (lower-case hex, UTF-8) of random key + the password lower-cased with final
 //                Hebrew letters made plain (ך→כ ם→מ ן→נ ף→פ ץ→צ). Answer login_res with the user's
@@ -76,7 +77,7 @@ namespace Server_Stand_In
                 s.IsGuest = true;
                 s.Variables["guest"] = true;
                 Log.Line(s + " logged in as a guest");
-                zone.SendExtension(s, "logOK", new JsonObject { ["name"] = s.Name });
+                zone.SendExtension(s, "logOK", Competition(zone, new JsonObject { ["name"] = s.Name }));
                 zone.SendRoomList(s);
                 return;
             }
@@ -105,8 +106,29 @@ namespace Server_Stand_In
             var answer = new JsonObject { ["c"] = 0, ["sC"] = 0, ["sK"] = 0 };
             foreach (var pair in record.Fields) answer[pair.Key] = pair.Value.DeepClone();
             Log.Line(s + " logged in");
-            zone.SendExtension(s, "login_res", answer);
+            zone.SendExtension(s, "login_res", Competition(zone, answer));
             zone.SendRoomList(s);
+        }
+
+        /// <summary>
+        /// The competition of zone.txt, as the login answers carry it: before it, WKComing (minutes
+        /// to its start), WKstart and WKend; during it, WKActive (minutes to its end) and both
+        /// dates; after it, DFCO.
+        /// </summary>
+        private static JsonObject Competition(Zone zone, JsonObject answer)
+        {
+            var start = zone.Settings.CompetitionStart;
+            var end = zone.Settings.CompetitionEnd;
+            if (start == null || end == null) return answer;
+            var now = DateTime.Now;
+            if (now >= end) answer["DFCO"] = 1;
+            else
+            {
+                answer[now < start ? "WKComing" : "WKActive"] = (int)Math.Ceiling(((now < start ? start : end).Value - now).TotalMinutes);
+                answer["WKstart"] = start.Value.ToString("dd/MM/yyyy HH:mm");
+                answer["WKend"] = end.Value.ToString("dd/MM/yyyy HH:mm");
+            }
+            return answer;
         }
 
         /// <summary>Drops the connection's old identity, if any, and logs it in under this name.</summary>
@@ -124,7 +146,7 @@ namespace Server_Stand_In
             Log.Line(s + ": login refused (" + res + "): " + why);
             var answer = new JsonObject { ["res"] = res };
             if (info != null) answer["info"] = info.DeepClone();
-            zone.SendExtension(s, "login_res", answer);
+            zone.SendExtension(s, "login_res", Competition(zone, answer));
         }
 
         public static string DeviceHash(string device) =>

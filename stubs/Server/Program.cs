@@ -16,7 +16,7 @@
 //   login    {zone, name, pass}                       → me {id, name}, xt answers, rmList (Login.cs)
 //   logout   {}                                       → logout
 //   xt       {ext, cmd, type, room, data}             extension request, routed by Extensions.cs
-//   pubMsg   {room, msg}                              public message to the room
+//   pubMsg   {room, msg}                              public message to the room (Chat.cs)
 //   joinRoom {room | name, pass, leave, old}          → joinOK / joinKO {error}
 //   setUvars {vars}                                   this user's variables (null deletes)
 //   setRvars {room, vars}                             a room's variables (null deletes)
@@ -31,7 +31,6 @@
 //   userGone {room:id, id, name}                      a user left a room this user is in
 //   uVars    {user:{id, name}, vars}                  changed user variables (null: deleted)
 //   rVars    {room:id, vars}                          changed room variables (null: deleted)
-//   pubMsg   {room:id, user:{id, name}, msg}
 //   dmnMsg   {msg}                                    admin message
 //   obj      {user:{id, name}, obj}                   an object sent to this user
 //   logout   {}

@@ -37,6 +37,11 @@ namespace Server_Stand_In
         public string Device;
         public readonly Dictionary<string, JsonNode> Variables = new Dictionary<string, JsonNode>();
         public readonly List<Room> Rooms = new List<Room>();
+        /// <summary>The chat's memory of this user (Chat.cs): censored lines, a ban, the last line and its repeats.</summary>
+        public int CensorStrikes;
+        public bool ChatBanned;
+        public string LastLine;
+        public int Repeats;
 
         public Session(Zone zone, TcpClient tcp)
         {

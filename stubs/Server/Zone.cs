@@ -214,13 +214,6 @@ namespace Server_Stand_In
             return all;
         }
 
-        /// <summary>Relays a public message to everyone in the room, the sender included.</summary>
-        public void RelayPublicMessage(Session from, Room room, string text)
-        {
-            var line = Json.Message("pubMsg", ("room", room.Id), ("user", from.Brief()), ("msg", text)).ToJsonString(Json.Options);
-            foreach (var to in room.Users) to.Send(line);
-        }
-
         // ---- rooms ----
 
         /// <summary>Adds a room (a game room, say) and tells every logged-in user.</summary>
