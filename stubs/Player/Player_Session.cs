@@ -93,18 +93,26 @@ namespace Player
         }
 
         /// <summary>
-        /// An active object (or any, if asked) by its full path, or by the end of its path; PATH#N is
-        /// the N-th (from 0) of the objects that share that path, such as the clones of one prefab.
+        /// An active object (or any, if asked) by its path from a root or from any object along the
+        /// way; NAME#N in the path is the N-th (from 0, in their order) of the objects of that name
+        /// there, such as the clones of one prefab in a list.
         /// </summary>
         public static GameObject Find(string path, bool inactive = false)
         {
-            var hash = path.LastIndexOf('#');
-            var index = 0;
-            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out index)) path = path.Substring(0, hash);
-            var live = Engine_Loop.LiveObjects().Where(g => inactive || g.activeInHierarchy).ToList();
-            var exact = live.Where(g => g.transform.Path() == path).ToList();
-            var matches = exact.Count > 0 ? exact : live.Where(g => g.transform.Path().EndsWith("/" + path)).ToList();
-            return matches.Skip(index).FirstOrDefault() ?? throw new InvalidOperationException("no active object " + path);
+            var live = new HashSet<GameObject>(Engine_Loop.LiveObjects().Where(g => inactive || g.activeInHierarchy));
+            List<GameObject> matches = null;
+            foreach (var segment in path.Split('/'))
+            {
+                var hash = segment.LastIndexOf('#');
+                var index = -1;
+                var name = hash > 0 && int.TryParse(segment.Substring(hash + 1), out index) ? segment.Substring(0, hash) : segment;
+                if (hash <= 0 || name == segment) index = -1;
+                matches = matches == null
+                    ? live.Where(g => g.name == name).OrderBy(g => g.transform.parent == null ? 0 : 1).ToList()
+                    : matches.SelectMany(m => m.transform.Cast<Transform>().Select(t => t.gameObject)).Where(g => g.name == name && live.Contains(g)).ToList();
+                if (index >= 0) matches = matches.Skip(index).Take(1).ToList();
+            }
+            return matches?.FirstOrDefault() ?? throw new InvalidOperationException("no active object " + path);
         }
 
         private static void Click(string path)
@@ -115,10 +123,15 @@ namespace Player
                 var press = c.GetType().GetMethod("Press", System.Type.EmptyTypes);
                 if (press != null) { press.Invoke(c, null); return; }
             }
+            // A pointer's click: down, up, then the click itself.
+            var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            var down = target.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>();
+            var up = target.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>();
             var handlers = target.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>();
-            if (handlers.Length == 0) throw new InvalidOperationException(path + " takes no click");
-            foreach (var h in handlers)
-                h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            if (down.Length + up.Length + handlers.Length == 0) throw new InvalidOperationException(path + " takes no click");
+            foreach (var h in down) h.OnPointerDown(data);
+            foreach (var h in up) h.OnPointerUp(data);
+            foreach (var h in handlers) h.OnPointerClick(data);
         }
 
         private static void TypeInto(string rest)

@@ -37,6 +37,13 @@ namespace Game.Tests
             _player.Start(new[] { "--data", Data, "--assets", Assets, "--web", "127.0.0.1:" + Server.Port });
         }
 
+        /// <summary>From the start to the lobby: the login form, signed in as the user.</summary>
+        public static string[] SignIn(string name, string password) => new[]
+        {
+            "wait 3", "call Login_Manager_View.StartLogin", "type Canvas/Login_View/Username " + name,
+            "type Canvas/Login_View/Password " + password, "call Login_View.Connect", "wait 3",
+        };
+
         /// <summary>Carries out the commands; returns what show prints after them.</summary>
         public string Do(params string[] commands)
         {

@@ -20,10 +20,11 @@ namespace Game.Tests
         /// <summary>The server's data folder (users.txt, zone.txt), a copy of the shipped one.</summary>
         public string Data { get; } = Directory.CreateTempSubdirectory().FullName;
 
-        private Server_Process(int port)
+        private Server_Process(int port, Func<string, string> zone)
         {
             foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Data")))
                 File.Copy(file, Path.Combine(Data, Path.GetFileName(file)));
+            if (zone != null) File.WriteAllText(Path.Combine(Data, "zone.txt"), zone(File.ReadAllText(Path.Combine(Data, "zone.txt"))));
             var server = Path.Combine(AppContext.BaseDirectory, "Server.dll");
             _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" --port {port} --data \"{Data}\"")
             {
@@ -48,8 +49,8 @@ namespace Game.Tests
             }) { IsBackground = true }.Start();
         }
 
-        /// <summary>Starts the server on the given port, 0 for any free one.</summary>
-        public static Server_Process Start(int port = 0) => new Server_Process(port);
+        /// <summary>Starts the server on the given port, 0 for any free one; zone changes its zone.txt.</summary>
+        public static Server_Process Start(int port = 0, Func<string, string> zone = null) => new Server_Process(port, zone);
 
         public string Output
         {

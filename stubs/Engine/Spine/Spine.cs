@@ -269,9 +269,9 @@ namespace Spine
         public Attachment Attachment { get; set; }
     }
 
-    /// <summary>A blank skeleton: no slots unless someone adds them.</summary>
+    /// <summary>A blank skeleton: one slot (its colour is the skeleton's tint), no attachments.</summary>
     public class Skeleton
     {
-        public List<Slot> Slots { get; } = new List<Slot>();
+        public List<Slot> Slots { get; } = new List<Slot> { new Slot() };
     }
 }

@@ -274,6 +274,10 @@ namespace UnityEngine
                     var copy = (IList)Activator.CreateInstance(value.GetType());
                     foreach (var item in list) copy.Add(CopyValue(item, map));
                     return copy;
+                case Events.UnityEventBase e:
+                    var wired = (Events.UnityEventBase)e.Clone();
+                    wired.Retarget(o => o is Object u && map.TryGetValue(u, out var c) ? c : o);
+                    return wired;
                 case ICloneable cl when value.GetType().Assembly == typeof(Object).Assembly: return cl.Clone();
                 default: return value;
             }

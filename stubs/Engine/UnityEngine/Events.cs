@@ -11,6 +11,21 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase : ICloneable
     {
         public abstract object Clone();
+
+        /// <summary>
+        /// For a copy that Instantiate makes: a listener that a list wired to an object of the
+        /// original (a Retargetable target) calls that object's copy instead.
+        /// </summary>
+        internal abstract void Retarget(Func<object, object> copyOf);
+
+        internal static T Retargeted<T>(T listener, Func<object, object> copyOf) where T : Delegate =>
+            listener.Target is Retargetable r ? (T)Delegate.CreateDelegate(typeof(T), r.To(copyOf), listener.Method) : listener;
+    }
+
+    /// <summary>The target of a listener that a scene list wired: it can be moved to an object's copy.</summary>
+    internal abstract class Retargetable
+    {
+        public abstract object To(Func<object, object> copyOf);
     }
 
     public class UnityEvent : UnityEventBase
@@ -25,6 +40,7 @@ namespace UnityEngine.Events
             foreach (var l in _listeners.ToArray()) l();
         }
         public override object Clone() { var c = (UnityEvent)MemberwiseClone(); c._listeners = new List<UnityAction>(_listeners); return c; }
+        internal override void Retarget(Func<object, object> copyOf) => _listeners = _listeners.ConvertAll(l => Retargeted(l, copyOf));
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -38,5 +54,6 @@ namespace UnityEngine.Events
             foreach (var l in _listeners.ToArray()) l(arg0);
         }
         public override object Clone() { var c = (UnityEvent<T0>)MemberwiseClone(); c._listeners = new List<UnityAction<T0>>(_listeners); return c; }
+        internal override void Retarget(Func<object, object> copyOf) => _listeners = _listeners.ConvertAll(l => Retargeted(l, copyOf));
     }
 }
