@@ -124,6 +124,7 @@ namespace Game.Tests
             var invited = run.Do("wait 0.5");
             Assert.Contains("prompts: Prompt_Notification", invited);
             Assert.Contains("noam</color> רוצה לשחק איתך במונית לונדון", invited);
+            Assert.Contains("_roomName  [RTLTextMeshPro \"noam\"]", invited);
 
             Assert.Contains("scene: Trivia_Intro", run.Do("click Prompt_Notification(Clone)/_acceptButton", "wait 3"));
             Assert.True(run.Server.WaitFor("'dana' joined room 2 'apptl2'"));
@@ -186,6 +187,65 @@ namespace Game.Tests
 
             Assert.Equal(Util.Colors.GetSolmevikColor(101).g, first.Avatar.Skeleton.Slots.First().g);
             Assert.Equal(Util.Colors.GetSolmevikColor(100).g, second.Avatar.Skeleton.Slots.First().g);
+        }
+
+        /// <summary>Registered before guests, cab owners first, higher rank first, then by name.</summary>
+        [Fact]
+        public void The_users_list_puts_registered_users_first_then_owners_then_rank()
+        {
+            using var run = new Game_Run();
+            using var noam = new Player_Process(run, Then(Game_Run.SignIn("noam", "abcd1234"), "wait 600"));
+            using var yossi = new Player_Process(run, Then(Game_Run.SignIn("yossi", "moshe99"), "wait 600"));
+            using var guest = new Player_Process(run, "wait 3", "call Login_Manager_View.SignAsGuest", "wait 600");
+            Assert.True(run.Server.WaitFor("'noam' joined room 1 'l'") && run.Server.WaitFor("'yossi' joined room 1 'l'") && run.Server.WaitFor("'guest1' joined room 1 'l'"));
+            var lobby = run.Do(Game_Run.SignIn("dana", "taxi1234"));
+
+            var names = System.Text.RegularExpressions.Regex.Matches(lobby.Substring(0, lobby.IndexOf("    Rooms")),
+                "_userName  \\[RTLTextMeshPro \"(\\w+)\"\\]").Select(m => m.Groups[1].Value);
+            Assert.Equal(new[] { "noam", "dana", "yossi", "guest1" }, names);
+        }
+
+        /// <summary>A private room shows only to its invited users; a room's city sets its price.</summary>
+        [Fact]
+        public void The_rooms_list_hides_others_private_rooms_and_prices_each_city()
+        {
+            using var run = new Game_Run();
+            run.Do(Game_Run.SignIn("tester", "test1234"));
+            using var yossi = new Player_Process(run, Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti york", "wait 600"));
+            using var dana = new Player_Process(run, Then(Game_Run.SignIn("dana", "taxi1234"), "wait 600"));
+            Assert.True(run.Server.WaitFor("'dana' joined room 1 'l'"));
+            using var noam = new Player_Process(run, Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
+                "click Private/List/User_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 600"));
+            Assert.True(run.Server.WaitFor("'yossi' joined room 2") && run.Server.WaitFor("made private room 3 'apptl3' for dana"));
+
+            var lobby = run.Do("wait 1");
+            Assert.Contains("_roomName  [RTLTextMeshPro \"yossi\"]", lobby);
+            Assert.Contains("_mikcashCostText  [RTLTextMeshPro \"30\"]", lobby);
+            Assert.DoesNotContain("_roomName  [RTLTextMeshPro \"noam\"]", lobby);
+        }
+
+        /// <summary>The chat's refusals as the server sends them (msg with err), each with its prompt or message.</summary>
+        [Theory]
+        [InlineData("{\"_cmd\":\"msg\",\"err\":\"chat_floating_warning\"}", "היי, ביקשנו להפסיק להציף!")]
+        [InlineData("{\"_cmd\":\"msg\",\"err\":\"chat_blocked_session\"}", "הצ'אט שלך נחסם ל5- דקות עקב הצפה")]
+        [InlineData("{\"_cmd\":\"msg\",\"err\":\"chat_blocked\"}", "היי, הצ'אט חסום בשעות הלילה.")]
+        [InlineData("{\"_cmd\":\"msg\",\"err\":\"censor_ban_alert\",\"info\":\"2\"}", "בפעם הבאה נאלץ לחסום את הצ'אט שלך עד מחר!")]
+        [InlineData("{\"_cmd\":\"msg\",\"err\":\"chatBlockedTomorrow\"}", "הצ'אט שלך חסום עד מחר")]
+        public void A_chat_refusal_opens_the_agent_with_its_message(string answer, string message)
+        {
+            using var run = new Game_Run();
+            run.Do(Game_Run.SignIn("dana", "taxi1234"));
+            Assets.Code.Network.Comm.Get.OnExtensionResponseEvent(LitJson.JsonMapper.ToObject(new LitJson.JsonReader(answer)));
+            Assert.Contains(message, run.Do("wait 1"));
+        }
+
+        /// <summary>The lobby's own decorations run as it opens: the toolbar's stars light one by one.</summary>
+        [Fact]
+        public void The_toolbars_stars_light_up_as_the_lobby_opens()
+        {
+            using var run = new Game_Run();
+            var lobby = run.Do(Game_Run.SignIn("dana", "taxi1234"));
+            Assert.Matches("Stars  \\[Stars_Manager\\]\\s+Star_1\\s+Star_2\\s+Star_3", lobby);
         }
     }
 }
