@@ -118,6 +118,10 @@ namespace Player
         private static void Click(string path)
         {
             var target = Find(path);
+            Input.Pressed();
+            // A pointer pressed on a selectable selects it first, as in the engine.
+            foreach (var s in target.GetComponents<UnityEngine.UI.Selectable>())
+                if (s.interactable) s.Select();
             foreach (var c in target.GetComponents<Component>())
             {
                 var press = c.GetType().GetMethod("Press", System.Type.EmptyTypes);
@@ -140,6 +144,7 @@ namespace Player
             var path = space < 0 ? rest : rest.Substring(0, space);
             var text = space < 0 ? "" : rest.Substring(space + 1);
             var target = Find(path);
+            Input.Pressed();
             var field = target.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetProperty("text") != null && c.GetType().GetProperty("onEndEdit") != null)
                 ?? throw new InvalidOperationException(path + " is no input field");
             field.GetType().GetProperty("text").SetValue(field, text);

@@ -20,6 +20,8 @@ namespace Server_Stand_In
         public readonly Dictionary<string, JsonNode> Variables = new Dictionary<string, JsonNode>();
         /// <summary>Other KEY=VALUE: fields of the login answer (login_res: c, sC, sK, d, inv…).</summary>
         public readonly Dictionary<string, JsonNode> Fields = new Dictionary<string, JsonNode>();
+        /// <summary>The day that the user last got its daily bonus (dailyb) with a login.</summary>
+        public DateTime BonusDay;
     }
 
     public sealed class Zone_Settings

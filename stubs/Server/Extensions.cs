@@ -67,6 +67,11 @@ namespace Server_Stand_In
             x.Add("ExtManager", "multi_requestReply", Lobby.AcceptInvitation);
             x.Add("ExtManager", "multi_setRequest", Lobby.BlockInvitations);
             x.Add("ExtManager", "scr_getTop", Lobby.TopScores);
+            x.Add("ExtManager", "multi_setSkin", Profile.SetSkin);
+            x.Add("ExtManager", "multi_logoff", Profile.LogOff);
+            x.Add("ExtManager", "multi_rank", Profile.Rate);
+            x.Add("ExtManager", "multi_feedback", Profile.Feedback);
+            x.Add("ExtManager", "ping", Profile.Ping);
 
             // Sign-up (the login scene's Register_Controller, on its "temp_room" connection).
             x.Add("ExtManager", "rg_chkName", Sign_Up.CheckName);

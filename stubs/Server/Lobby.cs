@@ -113,8 +113,11 @@ namespace Server_Stand_In
             r.Zone.JoinRoom(r.User, room);
         }
 
-        public static void BlockInvitations(Request r) =>
+        public static void BlockInvitations(Request r)
+        {
+            Log.Line(r.User + " " + (r.Str("status") == "block" ? "blocks" : "allows") + " invitations");
             r.Zone.SetUserVariables(r.User, new JsonObject { ["req"] = r.Str("status") == "block" ? "block" : "on" });
+        }
 
         public static void JoinGame(Request r)
         {

@@ -10,7 +10,8 @@
 //   otherwise    a registered user of users.txt (name case does not matter). The password sent is
 //                SHA-256 (lower-case hex, UTF-8) of random key + the password lower-cased with final
 //                Hebrew letters made plain (ך→כ ם→מ ן→נ ף→פ ץ→צ). Answer login_res with the user's
-//                fields (c, sC, sK default to 0), then the room list; the user gets its var.*
+//                fields (c, sC, sK default to 0; dailyb only at the day's first login), then the
+//                room list; the user gets its var.*
 //                variables. A wrong name or password: login_res {res:"incorrect"}; a user already
 //                logged in elsewhere: login_res {res:"alreadyLogin"}; a bad name or zone:
 //                login_res {res:"general"}. A user whose line in users.txt sets res (membersOnly,
@@ -73,12 +74,7 @@ namespace Server_Stand_In
 
             if (user == "TEMP_USER")
             {
-                Start(zone, s, "guest" + (++_guests), device);
-                s.IsGuest = true;
-                s.Variables["guest"] = true;
-                Log.Line(s + " logged in as a guest");
-                zone.SendExtension(s, "logOK", Competition(zone, new JsonObject { ["name"] = s.Name }));
-                zone.SendRoomList(s);
+                Guest(zone, s, device);
                 return;
             }
 
@@ -105,8 +101,22 @@ namespace Server_Stand_In
             foreach (var pair in record.Variables) s.Variables[pair.Key] = pair.Value.DeepClone();
             var answer = new JsonObject { ["c"] = 0, ["sC"] = 0, ["sK"] = 0 };
             foreach (var pair in record.Fields) answer[pair.Key] = pair.Value.DeepClone();
+            // The daily bonus (dailyb) comes with the day's first login only.
+            if (record.BonusDay == DateTime.Today) answer.Remove("dailyb");
+            else if (answer["dailyb"] != null) record.BonusDay = DateTime.Today;
             Log.Line(s + " logged in");
             zone.SendExtension(s, "login_res", Competition(zone, answer));
+            zone.SendRoomList(s);
+        }
+
+        /// <summary>Logs the connection in as a new guest: logOK, then the room list.</summary>
+        public static void Guest(Zone zone, Session s, string device)
+        {
+            Start(zone, s, "guest" + (++_guests), device);
+            s.IsGuest = true;
+            s.Variables["guest"] = true;
+            Log.Line(s + " logged in as a guest");
+            zone.SendExtension(s, "logOK", Competition(zone, new JsonObject { ["name"] = s.Name }));
             zone.SendRoomList(s);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Player;
 
 namespace Game.Tests
@@ -43,6 +44,9 @@ namespace Game.Tests
             "wait 3", "call Login_Manager_View.StartLogin", "type Canvas/Login_View/Username " + name,
             "type Canvas/Login_View/Password " + password, "call Login_View.Connect", "wait 3",
         };
+
+        /// <summary>Commands after commands.</summary>
+        public static string[] Then(string[] first, params string[] more) => first.Concat(more).ToArray();
 
         /// <summary>Carries out the commands; returns what show prints after them.</summary>
         public string Do(params string[] commands)

@@ -9,8 +9,6 @@ namespace Game.Tests
     /// <summary>The lobby's jobs, each from the player's start (signed in) against the server stand-in.</summary>
     public class Lobby_Tests
     {
-        private static string[] Then(string[] first, params string[] more) => first.Concat(more).ToArray();
-
         [Fact]
         public void The_lobby_fills_its_toolbar_and_users_and_a_second_player_comes_and_goes()
         {
@@ -22,7 +20,7 @@ namespace Game.Tests
             Assert.Contains("_mikcash  [TextMeshProUGUI \"40\"]", lobby);
             Assert.Equal(2, Globals.Player.Myself._chartPosition);
 
-            using (new Player_Process(run, Then(Game_Run.SignIn("yossi", "moshe99"), "wait 2", "quit")))
+            using (new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "wait 2", "quit")))
             {
                 Assert.True(run.Server.WaitFor("'yossi' joined room 1 'l'"));
                 var both = run.Do("wait 1");
@@ -72,7 +70,7 @@ namespace Game.Tests
         public void A_listed_room_is_joined_from_its_entry()
         {
             using var run = new Game_Run();
-            using var yossi = new Player_Process(run, Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti london", "wait 600"));
+            using var yossi = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti london", "wait 600"));
             Assert.True(run.Server.WaitFor("'yossi' joined room 2 'apptl2'"));
             var lobby = run.Do(Game_Run.SignIn("dana", "taxi1234"));
             Assert.Contains("_roomName  [RTLTextMeshPro \"yossi\"]", lobby);
@@ -86,7 +84,7 @@ namespace Game.Tests
         public void Joining_a_listed_room_without_its_price_opens_the_buy_prompt()
         {
             using var run = new Game_Run();
-            using var yossi = new Player_Process(run, Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti london", "wait 600"));
+            using var yossi = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti london", "wait 600"));
             Assert.True(run.Server.WaitFor("'yossi' joined room 2 'apptl2'"));
             run.Do(Game_Run.SignIn("tester", "test1234"));
 
@@ -108,7 +106,7 @@ namespace Game.Tests
             Assert.DoesNotContain("chat line refused", run.Server.Output);
             var flooded = run.Do("type Lobby/Chat/Bar/Input hello all", "click Lobby/Chat/Bar/Send", "wait 1",
                 "type Lobby/Chat/Bar/Input hi", "type Lobby/Chat/Bar/Input hello all", "click Lobby/Chat/Bar/Send", "wait 1");
-            Assert.Contains("prompts: Prompt_Agent", flooded);
+            Assert.Contains("Prompt_Agent(Clone)", flooded);
             Assert.Contains("היי, ביקשנו להפסיק להציף!", flooded);
         }
 
@@ -118,11 +116,11 @@ namespace Game.Tests
         {
             using var run = new Game_Run();
             run.Do(Game_Run.SignIn("dana", "taxi1234"));
-            using var noam = new Player_Process(run, Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
-                "click Private/List/User_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 600"));
+            using var noam = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
+                "click Private/List/Invite_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 600"));
             Assert.True(run.Server.WaitFor("'noam' joined room 2 'apptl2'"));
             var invited = run.Do("wait 0.5");
-            Assert.Contains("prompts: Prompt_Notification", invited);
+            Assert.Contains("Prompt_Notification(Clone)", invited);
             Assert.Contains("noam</color> רוצה לשחק איתך במונית לונדון", invited);
             Assert.Contains("_roomName  [RTLTextMeshPro \"noam\"]", invited);
 
@@ -137,8 +135,8 @@ namespace Game.Tests
             using var run = new Game_Run();
             run.Do(Game_Run.SignIn("dana", "taxi1234"));
             Assets.Code.Network.Comm.Get.SendExtension("multi_setRequest", new System.Collections.Hashtable { ["status"] = "block" });
-            using (new Player_Process(run, Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
-                "click Private/List/User_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 2", "quit")))
+            using (new Player_Process(run, Game_Run.Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
+                "click Private/List/Invite_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 2", "quit")))
             {
                 Assert.True(run.Server.WaitFor("'noam' disconnected"));
             }
@@ -181,7 +179,7 @@ namespace Game.Tests
         public void The_podium_avatars_wear_their_users_colours()
         {
             using var run = new Game_Run();
-            run.Do(Then(Game_Run.SignIn("dana", "taxi1234"), "call High_Scores_Manager.Show", "wait 1"));
+            run.Do(Game_Run.Then(Game_Run.SignIn("dana", "taxi1234"), "call High_Scores_Manager.Show", "wait 1"));
             var first = GameObject.Find("First").GetComponent<Avatar_Equipp>();
             var second = GameObject.Find("Second").GetComponent<Avatar_Equipp>();
 
@@ -194,8 +192,8 @@ namespace Game.Tests
         public void The_users_list_puts_registered_users_first_then_owners_then_rank()
         {
             using var run = new Game_Run();
-            using var noam = new Player_Process(run, Then(Game_Run.SignIn("noam", "abcd1234"), "wait 600"));
-            using var yossi = new Player_Process(run, Then(Game_Run.SignIn("yossi", "moshe99"), "wait 600"));
+            using var noam = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("noam", "abcd1234"), "wait 600"));
+            using var yossi = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "wait 600"));
             using var guest = new Player_Process(run, "wait 3", "call Login_Manager_View.SignAsGuest", "wait 600");
             Assert.True(run.Server.WaitFor("'noam' joined room 1 'l'") && run.Server.WaitFor("'yossi' joined room 1 'l'") && run.Server.WaitFor("'guest1' joined room 1 'l'"));
             var lobby = run.Do(Game_Run.SignIn("dana", "taxi1234"));
@@ -211,11 +209,11 @@ namespace Game.Tests
         {
             using var run = new Game_Run();
             run.Do(Game_Run.SignIn("tester", "test1234"));
-            using var yossi = new Player_Process(run, Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti york", "wait 600"));
-            using var dana = new Player_Process(run, Then(Game_Run.SignIn("dana", "taxi1234"), "wait 600"));
+            using var yossi = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti york", "wait 600"));
+            using var dana = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("dana", "taxi1234"), "wait 600"));
             Assert.True(run.Server.WaitFor("'dana' joined room 1 'l'"));
-            using var noam = new Player_Process(run, Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
-                "click Private/List/User_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 600"));
+            using var noam = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
+                "click Private/List/Invite_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 600"));
             Assert.True(run.Server.WaitFor("'yossi' joined room 2") && run.Server.WaitFor("made private room 3 'apptl3' for dana"));
 
             var lobby = run.Do("wait 1");

@@ -335,7 +335,11 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKeyUp(KeyCode key) => false;
-        public static bool anyKeyDown => false;
+        private static int _pressedFrame = -1;
+        /// <summary>True in the frame after the player's click or typing.</summary>
+        public static bool anyKeyDown => Time.frameCount == _pressedFrame;
+        /// <summary>The player clicked or typed: the next frame sees a key (or button) pressed.</summary>
+        public static void Pressed() => _pressedFrame = Time.frameCount + 1;
         public static float GetAxis(string axisName) => 0f;
     }
 
