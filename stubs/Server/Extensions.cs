@@ -72,6 +72,8 @@ namespace Server_Stand_In
             x.Add("ExtManager", "multi_rank", Profile.Rate);
             x.Add("ExtManager", "multi_feedback", Profile.Feedback);
             x.Add("ExtManager", "ping", Profile.Ping);
+            x.Add("ExtManager", "multi_error", Profile.Report);
+            x.Add("ExtManager", "us_sendEmail", Profile.Report);
 
             // Sign-up (the login scene's Register_Controller, on its "temp_room" connection).
             x.Add("ExtManager", "rg_chkName", Sign_Up.CheckName);

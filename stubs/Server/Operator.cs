@@ -3,6 +3,9 @@
 //   kick USER        the admin message "You are being kicked!" to that user, then its connection closes
 //   restart SECONDS  a restart notice to every logged-in user: extension response
 //                    {"_cmd":"restart","info":"SECONDS"} (as the client's Server_Restart reads it)
+//   logout USER      the extension response {"_cmd":"logout","platform":"3"} (another device logged
+//                    in as the user: Logged_Out), then the user is logged out
+//   popup USER TEXT  a server exception's popup, {"_cmd":"popup","id":1003,"str1":TEXT}
 //   users, rooms     list who is logged in / the rooms and who is in them
 //   help, quit
 // When the input closes the server keeps running until it is killed.
@@ -60,6 +63,26 @@ namespace Server_Stand_In
                             zone.SendExtension(s, "restart", new JsonObject { ["info"] = seconds.ToString() });
                     Log.Line("restart notice sent: " + seconds + " s");
                     break;
+                case "logout":
+                    lock (zone.Sync)
+                    {
+                        user = zone.FindUser(rest);
+                        if (user == null) { Log.Line("logout: no user '" + rest + "' is logged in"); break; }
+                        zone.SendExtension(user, "logout", new JsonObject { ["platform"] = "3" });
+                        zone.LogOut(user);
+                    }
+                    Log.Line("logged out " + rest);
+                    break;
+                case "popup":
+                    var space = rest.IndexOf(' ');
+                    lock (zone.Sync)
+                    {
+                        user = zone.FindUser(space < 0 ? rest : rest.Substring(0, space));
+                        if (user == null) { Log.Line("popup: no such user"); break; }
+                        zone.SendExtension(user, "popup", new JsonObject { ["id"] = 1003, ["str1"] = space < 0 ? "" : rest.Substring(space + 1) });
+                    }
+                    Log.Line("popup sent");
+                    break;
                 case "users":
                     lock (zone.Sync)
                         foreach (var s in zone.Sessions)
@@ -72,7 +95,7 @@ namespace Server_Stand_In
                             Log.Line(r + " " + r.Users.Count + "/" + r.MaxUsers + ": " + string.Join(", ", r.Users.Select(u => u.Name)));
                     break;
                 case "help":
-                    Log.Line("commands: admin TEXT | kick USER | restart SECONDS | users | rooms | quit");
+                    Log.Line("commands: admin TEXT | kick USER | restart SECONDS | logout USER | popup USER TEXT | users | rooms | quit");
                     break;
                 case "quit":
                     Log.Line("quitting");

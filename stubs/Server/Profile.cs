@@ -8,6 +8,7 @@
 //   multi_rank {num}           the game's rating, 1 to 5 stars → multi_rank_res {res:"ok"}
 //   multi_feedback {content, ctg}  a feedback text → multi_feedback_res {res:"ok"}
 //   ping {}                    keeps the connection: logged, no answer
+//   multi_error {...}, us_sendEmail {email, subject, content}  an error report, an e-mail: logged
 using System.Text.Json.Nodes;
 
 namespace Server_Stand_In
@@ -42,5 +43,7 @@ namespace Server_Stand_In
         }
 
         public static void Ping(Request r) => Log.Line(r.User + " pings");
+
+        public static void Report(Request r) => Log.Line(r.User + " reports " + r.Command + " " + r.Data.ToJsonString(Json.Options));
     }
 }

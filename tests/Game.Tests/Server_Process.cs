@@ -81,11 +81,16 @@ namespace Game.Tests
             return folder;
         }
 
+        /// <summary>Stops the server (a second call does nothing).</summary>
         public void Dispose()
         {
+            if (_stopped) return;
+            _stopped = true;
             if (!_process.HasExited) _process.Kill();
             _process.WaitForExit();
             _process.Dispose();
         }
+
+        private bool _stopped;
     }
 }
