@@ -107,9 +107,12 @@ namespace Player
             return matches.Skip(index).FirstOrDefault() ?? throw new InvalidOperationException("no active object " + path);
         }
 
+        /// <summary>A Button's onClick or a pointer click on the object at PATH, else the OnGUI button of that label.</summary>
         private static void Click(string path)
         {
-            var target = Find(path);
+            GameObject target;
+            try { target = Find(path); }
+            catch (InvalidOperationException) when (GUILayout.Press(path)) { return; }
             foreach (var c in target.GetComponents<Component>())
             {
                 var press = c.GetType().GetMethod("Press", System.Type.EmptyTypes);
@@ -160,7 +163,7 @@ namespace Player
         private static object Convert(System.Type type, string value) =>
             type.IsEnum ? Enum.Parse(type, value) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 
-        /// <summary>The scene, the open prompts and every visible text.</summary>
+        /// <summary>The scene, the open prompts and every visible text, and what OnGUI laid out.</summary>
         public static string Show()
         {
             var sb = new StringBuilder();
@@ -171,6 +174,7 @@ namespace Player
                 .Where(c => c.GetType().Name.Contains("Prompt") || c.GetType().Name.Contains("Popup"))
                 .Select(c => c.GetType().Name).ToList();
             sb.AppendLine("prompts: " + (prompts.Count == 0 ? "none" : string.Join(", ", prompts)));
+            if (GUILayout.Drawn.Count > 0) sb.AppendLine("gui: " + string.Join(" | ", GUILayout.Drawn));
             return sb.ToString();
         }
 

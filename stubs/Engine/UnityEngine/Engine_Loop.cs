@@ -422,7 +422,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: the network's moment and its queued work, Start, Update, coroutines, Invoke,
-        /// LateUpdate, end-of-frame coroutines, then the destroys that are due.
+        /// LateUpdate, OnGUI, end-of-frame coroutines, then the destroys that are due.
         /// </summary>
         public static void Frame()
         {
@@ -453,6 +453,8 @@ namespace UnityEngine
             foreach (var b in Enabled.ToList())
                 if (!b._destroyed && b.isActiveAndEnabled && Started.Contains(b)) Call(b, "LateUpdate");
 
+            GUI_Pass();
+
             InEndOfFrame = true;
             try { RunRoutines(true); }
             finally { InEndOfFrame = false; }
@@ -462,6 +464,14 @@ namespace UnityEngine
                 Doomed.Remove(d);
                 DestroyNow(d.obj);
             }
+        }
+
+        /// <summary>One OnGUI pass over the started behaviours; GUILayout records what it lays out.</summary>
+        public static void GUI_Pass()
+        {
+            GUILayout.Drawn.Clear();
+            foreach (var b in Enabled.ToList())
+                if (!b._destroyed && b.isActiveAndEnabled && Started.Contains(b)) Call(b, "OnGUI");
         }
 
         /// <summary>Work that packages (tweens, animations, loads) do once a frame, after coroutines.</summary>
