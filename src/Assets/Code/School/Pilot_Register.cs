@@ -68,6 +68,7 @@ namespace Assets.Code.School
         /// </summary>
         private void OnEnable()
         {
+            InitializeHandlers();
             SubscribeToResponses();
         }
 
