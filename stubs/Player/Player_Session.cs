@@ -46,6 +46,8 @@ namespace Player
             var web = Value("--web", null)?.Split(':');
             Engine_Settings.WebHost = web?[0];
             Engine_Settings.WebPort = web?.Length > 1 ? int.Parse(web[1]) : 80;
+            // A script's own System.Net requests (past the engine) have no network: their proxy takes no connection.
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:0");
             Engine_Settings.Say = line => _out.WriteLine(line);
             PlayerPrefs.Reload();
             Application.Console_Log = (message, type) =>

@@ -52,6 +52,9 @@ namespace Server_Stand_In
 
         public void Route(Request request)
         {
+            // The debug panel's "Deny Requests" marks every request; the stand-in answers it all the same.
+            if (request.Data["denyRequest"] != null)
+                Log.Line(request.User + ": " + request.Extension + "/" + request.Command + " carries denyRequest");
             if (_handlers.TryGetValue((request.Extension, request.Command), out var handler)) handler(request);
             else Log.Line(request.User + ": no handler for " + request.Extension + "/" + request.Command + " " + request.Data.ToJsonString(Json.Options));
         }
@@ -71,6 +74,9 @@ namespace Server_Stand_In
             x.Add("ExtManager", "rg_gNames", Sign_Up.SuggestNames);
             x.Add("ExtManager", "rg_gPwd", Sign_Up.SuggestPasswords);
             x.Add("ExtManager", "rg_details", Sign_Up.CreateUser);
+
+            // The developer tools: the rank-up test.
+            x.Add("ExtManager", "multi_setRankTemp", Tools.SetRankTemp);
 
             // Later issues: the game's commands (rooms and games, turns, answers, results, km, fuel,
             // checkpoints, roadblocks, summary, chat, store...) are added here, one x.Add a command.

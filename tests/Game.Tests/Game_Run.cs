@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Player;
 
 namespace Game.Tests
@@ -18,9 +19,12 @@ namespace Game.Tests
         /// <summary>What the player printed: command errors, error logs, opened URLs.</summary>
         public readonly StringWriter Output = new StringWriter();
         private Player_Session _player;
+        private readonly string[] _settings;
 
-        public Game_Run(Server_Process server = null)
+        /// <summary>Settings are the player's own beyond data, assets and web (--dev, --platform NAME, --verbose).</summary>
+        public Game_Run(Server_Process server = null, params string[] settings)
         {
+            _settings = settings;
             Server = server ?? Server_Process.Start();
             Assets = Server_Process.Assets(Server.Port);
             Data = Directory.CreateTempSubdirectory().FullName;
@@ -34,7 +38,7 @@ namespace Game.Tests
             global::Assets.Code.Auxiliary.Globals.Player.Myself = new global::Assets.Code.Player.Me();
             global::Assets.Code.Network.Comm.Get.RandomKey = null;
             _player = new Player_Session(Output);
-            _player.Start(new[] { "--data", Data, "--assets", Assets, "--web", "127.0.0.1:" + Server.Port });
+            _player.Start(new[] { "--data", Data, "--assets", Assets, "--web", "127.0.0.1:" + Server.Port }.Concat(_settings));
         }
 
         /// <summary>Carries out the commands; returns what show prints after them.</summary>

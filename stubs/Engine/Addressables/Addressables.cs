@@ -1,6 +1,7 @@
 // Stand-in for the Addressables package: a key or an AssetReference loads a blank asset of the asked
 // type; a key naming a game component type gives a prefab with that component; a key with a list of
-// its own (Scene_List) gives that prefab or scene. Completion comes on a later frame.
+// its own (Scene_List) gives that prefab or scene; an asset path names the prefab by its file's name.
+// Completion comes on a later frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -111,13 +112,12 @@ namespace UnityEngine.AddressableAssets
             Loaded.Add(key);
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
+                // An address that is an asset path names the prefab by its file ("Assets/UI/Prize_Canvas.prefab").
+                var name = key != null && key.Contains('/') ? System.IO.Path.GetFileNameWithoutExtension(key) : key;
                 GameObject prefab;
                 if (Scene_List.Has(key)) prefab = Scene_List.Build(key, true)[0];
-                else
-                {
-                    var component = Scene_List.FindType(key);
-                    prefab = Scene_List.Prefab(component, key);
-                }
+                else if (Scene_List.Has(name)) prefab = Scene_List.Build(name, true)[0];
+                else prefab = Scene_List.Prefab(Scene_List.FindType(name), name);
                 return type == typeof(GameObject) ? (object)prefab : prefab.GetComponent(type);
             }
             return Assets.Blank(type, key);

@@ -1,5 +1,6 @@
 // Stand-in for the Frostweep Google Cloud text to speech plug-in: every synthesis succeeds on the
-// next frame with empty audio, which decodes to a blank clip; no network.
+// next frame with empty audio, which decodes to a blank clip: a second of silence at the sample
+// rate that the request asked for; no network.
 using System;
 using UnityEngine;
 
@@ -48,11 +49,16 @@ namespace FrostweepGames.Plugins.GoogleCloud.TextToSpeech
         public event Action<PostSynthesizeResponse> SynthesizeSuccessEvent;
         public event Action<string> SynthesizeFailedEvent;
 
-        public void Synthesize(string content, VoiceConfig voice, bool ssml, double pitch, double speakingRate, int sampleRateHertz) =>
-            Engine_Loop.Post(() => SynthesizeSuccessEvent?.Invoke(new PostSynthesizeResponse()));
+        private int _sampleRate = 16000;
 
-        /// <summary>A blank clip named "speech".</summary>
+        public void Synthesize(string content, VoiceConfig voice, bool ssml, double pitch, double speakingRate, int sampleRateHertz)
+        {
+            _sampleRate = sampleRateHertz;
+            Engine_Loop.Post(() => SynthesizeSuccessEvent?.Invoke(new PostSynthesizeResponse()));
+        }
+
+        /// <summary>A blank clip named "speech": one second, mono, at the last request's sample rate.</summary>
         public AudioClip GetAudioClipFromBase64(string audioContent, Enumerators.AudioEncoding encoding) =>
-            new AudioClip { name = "speech" };
+            AudioClip.Create("speech", _sampleRate, 1, _sampleRate, false);
     }
 }
