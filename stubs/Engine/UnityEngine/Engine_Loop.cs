@@ -65,6 +65,7 @@ namespace UnityEngine
             Objects.Clear(); Awoken.Clear(); Enabled.Clear(); Started.Clear();
             Routines.Clear(); Doomed.Clear(); Invocations.Clear();
             while (MainThread.TryTake(out _)) { }
+            GUILayout.Drawn.Clear();
             Time.Reset();
         }
 
