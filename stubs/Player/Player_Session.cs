@@ -46,6 +46,8 @@ namespace Player
             var web = Value("--web", null)?.Split(':');
             Engine_Settings.WebHost = web?[0];
             Engine_Settings.WebPort = web?.Length > 1 ? int.Parse(web[1]) : 80;
+            // A script's own System.Net requests (past the engine) have no network: their proxy takes no connection.
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:0");
             Engine_Settings.Say = line => _out.WriteLine(line);
             PlayerPrefs.Reload();
             Application.Console_Log = (message, type) =>
@@ -115,10 +117,13 @@ namespace Player
             return matches?.FirstOrDefault() ?? throw new InvalidOperationException("no active object " + path);
         }
 
+        /// <summary>A Button's onClick or a pointer click on the object at PATH, else the OnGUI button of that label.</summary>
         private static void Click(string path)
         {
-            var target = Find(path);
+            GameObject target;
             Input.Pressed();
+            try { target = Find(path); }
+            catch (InvalidOperationException) when (GUILayout.Press(path)) { return; }
             // A pointer pressed on a selectable selects it first, as in the engine.
             foreach (var s in target.GetComponents<UnityEngine.UI.Selectable>())
                 if (s.interactable) s.Select();
@@ -179,7 +184,7 @@ namespace Player
         private static object Convert(System.Type type, string value) =>
             type.IsEnum ? Enum.Parse(type, value) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 
-        /// <summary>The scene, the open prompts and every visible text.</summary>
+        /// <summary>The scene, the open prompts and every visible text, and what OnGUI laid out.</summary>
         public static string Show()
         {
             var sb = new StringBuilder();
@@ -190,6 +195,7 @@ namespace Player
                 .Where(c => c.GetType().Name.Contains("Prompt") || c.GetType().Name.Contains("Popup"))
                 .Select(c => c.GetType().Name).ToList();
             sb.AppendLine("prompts: " + (prompts.Count == 0 ? "none" : string.Join(", ", prompts)));
+            if (GUILayout.Drawn.Count > 0) sb.AppendLine("gui: " + string.Join(" | ", GUILayout.Drawn));
             return sb.ToString();
         }
 
