@@ -49,6 +49,8 @@ namespace Player
             // A script's own System.Net requests (past the engine) have no network: their proxy takes no connection.
             System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:0");
             Engine_Settings.Say = line => _out.WriteLine(line);
+            _quit = false;
+            Application.quitting += () => _quit = true;
             PlayerPrefs.Reload();
             Application.Console_Log = (message, type) =>
             {
@@ -65,7 +67,9 @@ namespace Player
             SceneManager.LoadScene("boot");
         }
 
-        /// <summary>Carries out one command line; false once the command was quit.</summary>
+        private bool _quit;
+
+        /// <summary>Carries out one command line; false once the command was quit or the game quit (Application.Quit).</summary>
         public bool Execute(string line)
         {
             line = line.Trim();
@@ -91,7 +95,7 @@ namespace Player
             {
                 _out.WriteLine("! " + (ex is TargetInvocationException t ? t.InnerException : ex).Message);
             }
-            return true;
+            return !_quit;
         }
 
         /// <summary>
@@ -127,17 +131,21 @@ namespace Player
             // A pointer pressed on a selectable selects it first, as in the engine.
             foreach (var s in target.GetComponents<UnityEngine.UI.Selectable>())
                 if (s.interactable) s.Select();
-            foreach (var c in target.GetComponents<Component>())
-            {
-                var press = c.GetType().GetMethod("Press", System.Type.EmptyTypes);
-                if (press != null) { press.Invoke(c, null); return; }
-            }
-            // A pointer's click: down, up, then the click itself.
+            // A pointer's click: down, up, then the click itself, to every handler on the object (a
+            // Button's click presses it); an object with none that can be pressed is pressed.
             var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
             var down = target.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>();
             var up = target.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>();
             var handlers = target.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>();
-            if (down.Length + up.Length + handlers.Length == 0) throw new InvalidOperationException(path + " takes no click");
+            if (down.Length + up.Length + handlers.Length == 0)
+            {
+                foreach (var c in target.GetComponents<Component>())
+                {
+                    var press = c.GetType().GetMethod("Press", System.Type.EmptyTypes);
+                    if (press != null) { press.Invoke(c, null); return; }
+                }
+                throw new InvalidOperationException(path + " takes no click");
+            }
             foreach (var h in down) h.OnPointerDown(data);
             foreach (var h in up) h.OnPointerUp(data);
             foreach (var h in handlers) h.OnPointerClick(data);

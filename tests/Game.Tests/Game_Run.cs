@@ -44,7 +44,7 @@ namespace Game.Tests
         /// <summary>From the start to the lobby: the login form, signed in as the user.</summary>
         public static string[] SignIn(string name, string password) => new[]
         {
-            "wait 3", "call Login_Manager_View.StartLogin", "type Canvas/Login_View/Username " + name,
+            "wait 5", "call Login_Manager_View.StartLogin", "type Canvas/Login_View/Username " + name,
             "type Canvas/Login_View/Password " + password, "call Login_View.Connect", "wait 3",
         };
 
@@ -65,6 +65,13 @@ namespace Game.Tests
     public sealed class Player_Process : IDisposable
     {
         private readonly Process _process;
+        private readonly System.Collections.Generic.List<string> _lines = new System.Collections.Generic.List<string>();
+
+        /// <summary>What the player printed so far.</summary>
+        public string Output { get { lock (_lines) return string.Join("\n", _lines); } }
+
+        /// <summary>Whether the player ended within the seconds given (real time).</summary>
+        public bool Ended(int seconds) => _process.WaitForExit(seconds * 1000);
 
         public Player_Process(Game_Run run, params string[] script)
         {
@@ -77,7 +84,7 @@ namespace Game.Tests
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
             });
-            _process.OutputDataReceived += (sender, line) => { };
+            _process.OutputDataReceived += (sender, line) => { if (line.Data != null) lock (_lines) _lines.Add(line.Data); };
             _process.BeginOutputReadLine();
         }
 

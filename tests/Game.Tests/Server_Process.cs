@@ -57,6 +57,13 @@ namespace Game.Tests
             get { lock (_lines) return string.Join("\n", _lines); }
         }
 
+        /// <summary>An operator's command on the server's console (admin, kick, restart...).</summary>
+        public void Command(string line)
+        {
+            _process.StandardInput.WriteLine(line);
+            _process.StandardInput.Flush();
+        }
+
         /// <summary>Waits (real time, at most the seconds given) until the server has printed the text.</summary>
         public bool WaitFor(string text, int seconds = 30)
         {

@@ -64,7 +64,11 @@ namespace SmartFoxClientAPI
         public static void CloseAll()
         {
             lock (Made)
-                foreach (var client in Made) client.Drop(false);
+                foreach (var client in Made)
+                {
+                    client.Drop(false);
+                    client.ResetState();
+                }
         }
 
         public string GetVersion() => "1.6.6";

@@ -18,7 +18,7 @@ namespace UnityEngine
         /// <summary>Real milliseconds that each frame waits for work from other threads.</summary>
         public static int NetworkMomentMs = 2;
         /// <summary>Real milliseconds that the next frame waits instead once a request went out (AwaitReply).</summary>
-        public static int ReplyWaitMs = 250;
+        public static int ReplyWaitMs = 500;
         private static bool _awaitingReply;
 
         /// <summary>
