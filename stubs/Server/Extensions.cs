@@ -74,6 +74,9 @@ namespace Server_Stand_In
             x.Add("ExtManager", "rg_gPwd", Sign_Up.SuggestPasswords);
             x.Add("ExtManager", "rg_details", Sign_Up.CreateUser);
 
+            // The lobby's coins and prizes: the wheel, bought spins, rank-up prizes (Lobby_Coins.cs).
+            Lobby_Coins.Register(x);
+
             // Later issues: the game's commands (rooms and games, turns, answers, results, km, fuel,
             // checkpoints, roadblocks, summary, chat, store...) are added here, one x.Add a command.
         }
