@@ -6,9 +6,10 @@
 // and the rank-up prizes.
 //   multi_spinInit {}          → multi_spinInit_res {list: "SLOT,SLOT-ITEM,..."}: the wheel's rewards,
 //                                less the items the user has
-//   multi_spin {rnd?}          a spin: spin drops by one and a reward of that list, drawn at random,
-//                                is granted → multi_spin_res {gift: its slot, info: its item (if one),
-//                                fspin: 1}; no spin left: multi_spin_res {err: "not_enough_coins"}
+//   multi_spin {rnd?}          a spin: spin drops by one and a reward of that list, drawn at random
+//                                (a development build's rnd is not followed), is granted →
+//                                multi_spin_res {gift: its slot, info: its item (if one), fspin: 1};
+//                                no spin left: multi_spin_res {err: "not_enough_coins"}
 //   multi_buySpin {}           a spin for its price in mikcash → multi_buySpin_res {} and
 //                                avt_update_coins {c, c4}; too little: {err: "not_enough_coins"}
 //   multi_collectPrize {fp, up?}  the user's waiting rank-up prize (prize=1), for its rank (var.r):
@@ -142,6 +143,7 @@ namespace Server_Stand_In
             var u = r.User.Record;
             if (u == null || Field(u, "prize") != 1)
             {
+                Log.Line(r.User + ": no prize waits");
                 r.Reply("multi_collectPrize_res", new JsonObject { ["res"] = "no_prize" });
                 return;
             }

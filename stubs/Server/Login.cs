@@ -107,7 +107,7 @@ namespace Server_Stand_In
             foreach (var pair in record.Fields) answer[pair.Key] = pair.Value.DeepClone();
             Log.Line(s + " logged in");
             zone.SendExtension(s, "login_res", Competition(zone, answer));
-            Lobby_Coins.LoggedIn(zone, s);
+            Lobby_Coins.LoggedIn(zone, s); // what waits for the user: mikcash timer, spin, mikboxes, prize
             zone.SendRoomList(s);
         }
 
