@@ -106,6 +106,7 @@ namespace Server_Stand_In
             else if (answer["dailyb"] != null) record.BonusDay = DateTime.Today;
             Log.Line(s + " logged in");
             zone.SendExtension(s, "login_res", Competition(zone, answer));
+            Lobby_Coins.LoggedIn(zone, s); // what waits for the user: mikcash timer, spin, mikboxes, prize
             zone.SendRoomList(s);
         }
 
