@@ -135,6 +135,19 @@ namespace Game.Tests
             Assert.EndsWith("[quit]", player.Output);
         }
 
+        /// <summary>Settings that force a newer version: the update prompt's button opens the download and quits.</summary>
+        [Fact]
+        public void The_update_prompt_opens_the_download_and_the_player_ends()
+        {
+            using var run = new Game_Run();
+            var settings = System.IO.Path.Combine(run.Assets, "XML", "settings.xml");
+            System.IO.File.WriteAllText(settings, System.IO.File.ReadAllText(settings)
+                .Replace("<forceupdateWIN>false", "<forceupdateWIN>true").Replace("<forceversionWIN>1.0", "<forceversionWIN>1.5"));
+            using var player = new Player_Process(run, "wait 3", "click Prompt_Update_Version(Clone)/_acceptButton", "wait 600");
+            Assert.True(player.Ended(60));
+            Assert.Matches("\\[open url\\] .+\n\\[quit\\]$", player.Output);
+        }
+
         [Fact]
         public void The_loading_screens_show_while_the_lobby_and_a_game_load()
         {
