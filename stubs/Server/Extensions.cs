@@ -72,6 +72,9 @@ namespace Server_Stand_In
             x.Add("ExtManager", "rg_gPwd", Sign_Up.SuggestPasswords);
             x.Add("ExtManager", "rg_details", Sign_Up.CreateUser);
 
+            // The game (Game.cs): intro, turns, answers, upgrades, roadblocks, the end.
+            Game.Register(x);
+
             // Later issues: the game's commands (rooms and games, turns, answers, results, km, fuel,
             // checkpoints, roadblocks, summary, chat, store...) are added here, one x.Add a command.
         }

@@ -6,8 +6,9 @@
 //   multi_join {name, type, nameExtended}
 //                              type is york, london or gameshow. nameExtended names the room's
 //                              owner (a registered user's database id, a guest's name): the user's
-//                              own makes a new game room ("apptny<N>", "apptl<N>", "apptg<N>", four
-//                              seats) with the user in it, for which a user with no cab for that
+//                              own makes a new game room ("apptny<N>_<owner>", "apptl<N>_<owner>",
+//                              "apptg<N>_<owner>": the client reads its owner there; four seats)
+//                              with the user in it, for which a user with no cab for that
 //                              city spends a free game (gln / gll of users.txt); another user's
 //                              names the waiting room that user owns, which the user joins for its
 //                              mikcash price (d: London 10, New York 30). Else joinGameFailed
@@ -72,7 +73,7 @@ namespace Server_Stand_In
                 }
                 var prefix = london ? "apptl" : kind == "gameshow" ? "apptg" : "apptny";
                 var room = r.Zone.AddRoom(new Room { Name = prefix, IsGame = true, MaxUsers = 4, Kind = kind, Owner = r.User });
-                room.Name = prefix + room.Id;
+                room.Name = prefix + room.Id + "_" + owner;
                 Log.Line(r.User + " made " + room);
                 r.Zone.JoinRoom(r.User, room);
                 return;

@@ -268,6 +268,7 @@ namespace Server_Stand_In
             }
             if (leaveOthers)
                 foreach (var other in s.Rooms.ToList()) LeaveRoom(s, other, true);
+            if (room.Kind != null) Game.Seat(this, room, s);
             room.Users.Add(s);
             s.Rooms.Add(room);
             s.Send(Json.Message("joinOK", ("room", room.ToJson(true))));
@@ -288,6 +289,7 @@ namespace Server_Stand_In
         {
             if (!room.Users.Remove(s)) return;
             s.Rooms.Remove(room);
+            if (room.Kind != null) Game.Left(room, s);
             if (tellUser) s.Send(Json.Message("roomLeft", ("room", room.Id)));
             var line = Json.Message("userGone", ("room", room.Id), ("id", s.Id), ("name", s.Name)).ToJsonString(Json.Options);
             foreach (var u in room.Users) u.Send(line);
