@@ -143,6 +143,7 @@ namespace Server_Stand_In
         {
             if (me.Seat != 1 || _phase != Phase.Intro || topic < 1 || topic > 4) return;
             _topic = topic;
+            Log.Line(_room + ": topic " + topic);
             Set("topic", topic.ToString());
         }
 
@@ -350,6 +351,7 @@ namespace Server_Stand_In
                 message["answerLength"] = answer.Length;
             }
             Send("roadblock", message);
+            Log.Line(_room + ": roadblock " + _roadblock.Id);
             After(_data.Times["pause"], RoadblockOpen);
         }
 
@@ -424,6 +426,7 @@ namespace Server_Stand_In
 
         private void IdledOut(Rider x)
         {
+            Log.Line(x.User + " idled out");
             _zone.SendExtension(x.User, "status", new JsonObject { ["status"] = "endGame", ["info"] = "1" });
             Send("msg", new JsonObject { ["id"] = "1", ["userName"] = x.User.Name }, x);
             Out(x);
@@ -431,6 +434,7 @@ namespace Server_Stand_In
 
         private void Leave(Rider me)
         {
+            Log.Line(me.User + " leaves the game");
             if (_phase == Phase.Intro)
             {
                 me.Out = true;
@@ -470,7 +474,6 @@ namespace Server_Stand_In
         {
             Log.Line(_room + ": the game ends (" + code + ")");
             _phase = Phase.Over;
-            _timerGeneration++;
             if (code != 6) Send("status", new JsonObject { ["status"] = "endGame", ["info"] = code.ToString() });
             foreach (var x in Riding) _zone.SendExtension(x.User, "sum", Summary(x));
             Set("status", "ended");

@@ -37,9 +37,9 @@ namespace FrostweepGames.Plugins.GoogleCloud.SpeechRecognition
         public List<Config> configs = new List<Config> { new Config() };
         public int currentConfigIndex;
 
-        /// <summary>The transcript of what was heard.</summary>
+        /// <summary>The transcript of what was heard (empty when nothing was, as the service answers no results).</summary>
         public event Action<string> RecognizeSuccessEvent;
-        /// <summary>Nothing was heard: the reason.</summary>
+        /// <summary>The recognition could not be had (a failed request): the reason.</summary>
         public event Action<string> RecognizeFailedEvent;
 
         public bool IsRecording { get; private set; }
@@ -53,15 +53,13 @@ namespace FrostweepGames.Plugins.GoogleCloud.SpeechRecognition
         public float GetMaxFrame() => GetLastFrame();
 
         /// <summary>
-        /// Takes the next heard text; success or failure is raised on the next frame. The language and
+        /// Takes the next heard text (none: an empty transcript), raised on the next frame. The language and
         /// the expected phrases steer a real recognizer; here the text comes back as it was said.
         /// </summary>
         public void Recognize(string languageCode, string[] contextPhrases)
         {
-            if (Engine_Settings.Heard.TryDequeue(out var text) && !string.IsNullOrWhiteSpace(text))
-                Engine_Loop.Post(() => RecognizeSuccessEvent?.Invoke(text));
-            else
-                Engine_Loop.Post(() => RecognizeFailedEvent?.Invoke("nothing was heard"));
+            var text = Engine_Settings.Heard.TryDequeue(out var heard) ? heard.Trim() : "";
+            Engine_Loop.Post(() => RecognizeSuccessEvent?.Invoke(text));
         }
     }
 }

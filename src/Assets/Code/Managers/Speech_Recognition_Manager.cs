@@ -67,12 +67,14 @@ namespace Assets.Code.Managers
         }
 
         /// <summary>
-        /// The answer's time is the recording's length in milliseconds.
+        /// The answer's time is the recording's length in milliseconds; when nothing was heard the
+        /// answer has no words, and its listeners tell the player so.
         /// </summary>
         private void RecognizeSuccess(string transcript)
         {
             var answer = new Speech_Answer((int)((Time.time - _recordingStarted) * 1000));
-            answer.AddMainAnswer(transcript);
+            if (!string.IsNullOrEmpty(transcript))
+                answer.AddMainAnswer(transcript);
             OnVoiceRecognitionSuccess?.Invoke(answer);
         }
 

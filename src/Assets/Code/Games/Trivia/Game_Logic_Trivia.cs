@@ -199,6 +199,7 @@ namespace Assets.Code.Games.trivia
             
             Comm.Get.OnRoomVariablesUpdateEvent += OnRoomVariablesUpdate;
             Comm.Get.OnConnectionLostEvent += OnConnectionLost;
+            Comm.Get.OnUserLeaveRoomEvent += OnUserLeaveRoom;
         }
 
         protected override void OnDisable()
@@ -207,6 +208,7 @@ namespace Assets.Code.Games.trivia
             
             Comm.Get.OnRoomVariablesUpdateEvent -= OnRoomVariablesUpdate;
             Comm.Get.OnConnectionLostEvent -= OnConnectionLost;
+            Comm.Get.OnUserLeaveRoomEvent -= OnUserLeaveRoom;
 
             // Drops queued board actions so none of them run against a disabled board.
             Executor.Clear();
