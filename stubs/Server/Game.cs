@@ -13,13 +13,17 @@
 //   upgrades: activateUpgrade {upgrade} (the driver's) → up_5050 {removeAnswers}, or msg {id:4,
 //            userName, info} for up_fuel and up_nextQ (a new turn); answerWait → answerWait.
 //   progress: checkpoint {num, coins}; roadblock {status:"init", id, quiz, a (Base64), upgrade, last,
-//            spaceArr, answerLength (London)} then {status:"d"}; answerRoadblock {a} → status
-//            answerRoadblockCorrect, "15" {info:1} (one retry), answerRoadblockIncorrect {info:
-//            hint}, quizTimeout; the last roadblock is the million: winPrize, or "15" {info:2}.
-//   the end: status {status:"endGame", info: 1 idle, 3 the driver left, 5 roadblock failed, 7 no
-//            fuel, 8 the million's time ran out, 10 no more questions}, then sum {c, st, sa, m, b,
-//            hs, mc, f}; exitGame / exit (leaving) → sum; msg {id, userName, info} chat events: 1 a
-//            rider idled out, 2 a passenger left, 12 the driver left (info: the new driver).
+//            spaceArr, answerLength (London)} then {status:"d"}; answerRoadblock {a} (the driver's;
+//            London: typed, mirrored to the passengers as qul {l}) → status answerRoadblockCorrect
+//            (pictures: "16" {info: the answer} first), "15" {info:1} (New York: one retry), then
+//            answerRoadblockIncorrect {info: hint} and the end; the last roadblock is the million:
+//            winPrize, or "15" {info:2} and the end.
+//   the end: status {status:"endGame", info: 1 idle, 5 roadblock failed, 7 no fuel, 8 a roadblock's
+//            time ran out, 10 no more questions}, then sum {c, st, sa, m, b, hs, mc, f}; exitGame /
+//            exit (leaving) → sum; msg {id, userName, info} chat events: 1 a rider idled out, 2 a
+//            passenger left, 4 an upgrade used, 12 the driver left (info: the new driver).
+//   ExtManager: msg_e {id} (a canned line, an emoji) → msg_e {sender, id} to the room (unless the
+//            lobby's chat relays it); multi_endTutorial → the tutorial's coins (questions.txt).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,7 +66,7 @@ namespace Server_Stand_In
         {
             _zone = zone;
             _room = room;
-            _data = Game_Data.Read(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(zone.UsersFile)), "questions.txt"));
+            _data = Game_Data.Read(DataFile(zone));
             _fuel = _data.Fuel;
             _countdown = (int)_data.Times["intro"];
             if (_countdown > 0) After(1, Countdown);
@@ -87,8 +91,35 @@ namespace Server_Stand_In
                 x.Add(extension, "answerRoadblock", r => With(r, (g, me) => g.AnswerRoadblock(me, r.Str("a") ?? "")));
                 x.Add(extension, "exitGame", r => With(r, (g, me) => g.Leave(me)));
                 x.Add(extension, "exit", r => With(r, (g, me) => g.Leave(me)));
+                x.Add(extension, "qul", r => With(r, (g, me) =>
+                {
+                    if (me.Seat != 1 || g._phase != Phase.Roadblock) return;
+                    Log.Line(me.User + " types " + r.Str("l"));
+                    g.Send("qul", new JsonObject { ["l"] = r.Str("l") ?? "" }, me);
+                }));
             }
+            x.Add("ExtManager", "multi_endTutorial", EndTutorial);
+            // A canned line or an emoji to everyone in the sender's room, unless the lobby's chat relays it already.
+            if (!x.Has("ExtManager", "msg_e"))
+                x.Add("ExtManager", "msg_e", r =>
+                {
+                    Log.Line(r.User + " sends msg_e " + r.Data["id"]);
+                    foreach (var to in (r.Room ?? r.User.Rooms.FirstOrDefault())?.Users ?? new List<Session>())
+                        r.Zone.SendExtension(to, "msg_e", new JsonObject { ["sender"] = r.User.Name, ["id"] = r.Data["id"]?.DeepClone() });
+                });
         }
+
+        /// <summary>multi_endTutorial: the tutorial's reward (questions.txt: tutorial COINS) to a registered user.</summary>
+        private static void EndTutorial(Request r)
+        {
+            var fields = r.User.Record?.Fields;
+            if (fields == null) return;
+            var coins = Game_Data.Read(DataFile(r.Zone)).Tutorial;
+            fields["c"] = Json.Number(fields.GetValueOrDefault("c")) + coins;
+            Log.Line(r.User + " ended the tutorial: " + coins + " coins");
+        }
+
+        private static string DataFile(Zone zone) => Path.Combine(Path.GetDirectoryName(Path.GetFullPath(zone.UsersFile)), "questions.txt");
 
         /// <summary>Seats a user who is about to join a game room (its game opens with its first user).</summary>
         public static void Seat(Zone zone, Room room, Session user)
@@ -359,13 +390,13 @@ namespace Server_Stand_In
         {
             if (_phase != Phase.Roadblock) return;
             Send("roadblock", new JsonObject { ["status"] = "d" });
-            var roadblock = _roadblock;
-            After(_data.Times["roadblock"], () => RoadblockTimeUp(roadblock));
+            Log.Line(_room + ": roadblock open");
+            After(_data.Times["roadblock"], () => End(8));
         }
 
         private void AnswerRoadblock(Rider me, string said)
         {
-            if (me.Seat != 1 || _phase != Phase.Roadblock || _roadblock == null) return;
+            if (me.Seat != 1 || _phase != Phase.Roadblock) return;
             var answer = _roadblock.Answers[0];
             var right = London
                 ? Game_Data.Plain(said) == Game_Data.Plain(answer)
@@ -374,52 +405,29 @@ namespace Server_Stand_In
             var last = IsLast(_roadblock);
             if (right && last)
             {
-                _roadblock = null;
                 _coins = 1000000;
                 Send("winPrize");
                 End(6);
             }
             else if (right)
             {
+                if (_topic == 1 && !London) Status("16", answer);
                 Status("answerRoadblockCorrect");
                 if (_roadblock.Upgrade != null && _upgrades.Add(_roadblock.Upgrade)) Set(_roadblock.Upgrade, true);
-                Passed();
+                _phase = Phase.Pause;
+                After(_data.Times["pause"], NextTurn);
             }
             else if (!_retried && !London)
             {
                 _retried = true;
                 Status("15", "1");
             }
-            else if (last)
+            else
             {
-                Status("15", "2");
+                // The last try failed: the game ends (New York shows why first; London shows it on 5).
+                if (!London) Status(last ? "15" : "answerRoadblockIncorrect", last ? "2" : _roadblock.Answers.ElementAtOrDefault(1));
                 End(5);
             }
-            else if (London) End(5);
-            else
-            {
-                Status("answerRoadblockIncorrect", _roadblock.Answers.Length > 1 ? _roadblock.Answers[1] : null);
-                Passed();
-            }
-        }
-
-        private void RoadblockTimeUp(Question roadblock)
-        {
-            if (_phase != Phase.Roadblock || _roadblock != roadblock) return;
-            if (IsLast(roadblock)) End(8);
-            else
-            {
-                Status("quizTimeout");
-                Passed();
-            }
-        }
-
-        /// <summary>The cab goes on after a roadblock, right or wrong.</summary>
-        private void Passed()
-        {
-            _roadblock = null;
-            _phase = Phase.Pause;
-            After(_data.Times["pause"], NextTurn);
         }
 
         // ---- leaving and the end ----

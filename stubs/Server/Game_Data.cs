@@ -2,7 +2,7 @@
 // when a game room opens (so a changed file counts from the next room on), and how an answer is
 // judged against a question. The file's lines (# starts a comment):
 //   time NAME SECONDS      intro, ready, turn, pause, roadblock: the server's timers, in real seconds
-//   fuel N | idle N | km N | fuelup N      the cab's numbers (see the file)
+//   fuel N | idle N | km N | fuelup N | tutorial N     the cab's numbers, the tutorial's coins
 //   upgrade KM NAME        an upgrade the cab gets when it has driven KM (0: with the first turn)
 //   checkpoint KM COINS    a station and the coins the cab has collected when it gets there
 //   bonus STREAK COINS     the team bonus for so many right rounds in a row
@@ -33,7 +33,7 @@ namespace Server_Stand_In
         {
             ["intro"] = 60, ["ready"] = 3, ["turn"] = 20, ["pause"] = 3, ["roadblock"] = 30
         };
-        public int Fuel = 6, Idle = 3, Km = 30, FuelUp = 2;
+        public int Fuel = 6, Idle = 3, Km = 30, FuelUp = 2, Tutorial;
         public readonly List<(int km, string name)> Upgrades = new List<(int, string)>();
         public readonly List<(int km, int coins)> Checkpoints = new List<(int, int)>();
         public readonly List<(int streak, int coins)> Bonuses = new List<(int, int)>();
@@ -58,6 +58,7 @@ namespace Server_Stand_In
                     case "idle": data.Idle = N(1); break;
                     case "km": data.Km = N(1); break;
                     case "fuelup": data.FuelUp = N(1); break;
+                    case "tutorial": data.Tutorial = N(1); break;
                     case "upgrade": data.Upgrades.Add((N(1), w[2])); break;
                     case "checkpoint": data.Checkpoints.Add((N(1), N(2))); break;
                     case "bonus": data.Bonuses.Add((N(1), N(2))); break;

@@ -63,7 +63,7 @@ namespace Game.Tests
         public static string Until(Game_Run run, string text)
         {
             for (var until = System.DateTime.Now.AddSeconds(30); !run.Server.Output.Contains(text); run.Do("wait 0.5"))
-                Assert.True(System.DateTime.Now < until, "the server did not print " + text);
+                Assert.True(System.DateTime.Now < until, "the server did not print " + text + "\n" + run.Server.Output);
             return run.Do("wait 3");
         }
     }

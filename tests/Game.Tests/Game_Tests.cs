@@ -151,9 +151,8 @@ namespace Game.Tests
             Start(run, "york", 3);
             run.Do(Say("blue"));
 
-            Assert.Contains("_desc  [RTLTextMeshPro \"ענו נכונה בשביל לזכות במיליון!\"]", Until(run, ": roadblock 903"));
-            run.Do("wait 5");
-            var won = run.Do(Say("million", "Game/Roadblock/York/Mic_Helper/Record").Then("wait 10"));
+            Assert.Contains("_desc  [RTLTextMeshPro \"ענו נכונה בשביל לזכות במיליון!\"]", Until(run, ": roadblock open"));
+            var won = run.Do(Say("million").Then("wait 10"));
             Assert.Contains("_title  [RTLTextMeshPro \"כל הכבוד! זכיתם במיליון!\"]", won);
             Assert.Contains("Win_Party  [Players_Win_Sequence]", won);
             Assert.Contains("the game ends (6)", run.Server.Output);

@@ -65,6 +65,8 @@ namespace UnityEngine
             Objects.Clear(); Awoken.Clear(); Enabled.Clear(); Started.Clear();
             Routines.Clear(); Doomed.Clear(); Invocations.Clear();
             while (MainThread.TryTake(out _)) { }
+            // A new player has heard nothing yet.
+            Engine_Settings.Heard.Clear();
             Time.Reset();
         }
 
