@@ -63,6 +63,7 @@ namespace Server_Stand_In
         {
             var room = r.Room ?? r.User.Rooms.FirstOrDefault();
             if (room == null) return;
+            Log.Line(r.User + " sends msg_e " + r.Data["id"]);
             foreach (var to in room.Users)
                 r.Zone.SendExtension(to, "msg_e", new JsonObject { ["sender"] = r.User.Name, ["id"] = r.Data["id"]?.DeepClone() });
         }

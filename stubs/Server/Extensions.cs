@@ -88,6 +88,8 @@ namespace Server_Stand_In
             x.Add("ExtManager", "multi_setRankTemp", Tools.SetRankTemp);
             // The lobby's coins and prizes: the wheel, bought spins, rank-up prizes (Lobby_Coins.cs).
             Lobby_Coins.Register(x);
+            // The game (Game.cs): intro, turns, answers, upgrades, roadblocks, the end.
+            Game.Register(x);
 
             // Later issues: the game's commands (rooms and games, turns, answers, results, km, fuel,
             // checkpoints, roadblocks, summary, chat, store...) are added here, one x.Add a command.

@@ -50,7 +50,7 @@ namespace Game.Tests
             var game = run.Do("click Lobby/Play", "wait 0.2", "click Game_Selection/Bg/London", "wait 3");
 
             Assert.Contains("scene: Trivia_Intro", game);
-            Assert.True(run.Server.WaitFor("'dana' joined room 2 'apptl2'"));
+            Assert.True(run.Server.WaitFor("'dana' joined room 2 'apptl2_"));
         }
 
         /// <summary>tester has no cab and no free game: the server refuses the room.</summary>
@@ -71,12 +71,12 @@ namespace Game.Tests
         {
             using var run = new Game_Run();
             using var yossi = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti london", "wait 600"));
-            Assert.True(run.Server.WaitFor("'yossi' joined room 2 'apptl2'"));
+            Assert.True(run.Server.WaitFor("'yossi' joined room 2 'apptl2_"));
             var lobby = run.Do(Game_Run.SignIn("dana", "taxi1234"));
             Assert.Contains("_roomName  [RTLTextMeshPro \"yossi\"]", lobby);
 
             Assert.Contains("scene: Trivia_Intro", run.Do("click Rooms/List/Room_Entry_Panel(Clone)", "wait 3"));
-            Assert.True(run.Server.WaitFor("'dana' joined room 2 'apptl2'"));
+            Assert.True(run.Server.WaitFor("'dana' joined room 2 'apptl2_"));
         }
 
         /// <summary>tester has no mikcash for the room's price: the buy prompt, and nothing is sent.</summary>
@@ -85,7 +85,7 @@ namespace Game.Tests
         {
             using var run = new Game_Run();
             using var yossi = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti london", "wait 600"));
-            Assert.True(run.Server.WaitFor("'yossi' joined room 2 'apptl2'"));
+            Assert.True(run.Server.WaitFor("'yossi' joined room 2 'apptl2_"));
             run.Do(Game_Run.SignIn("tester", "test1234"));
 
             Assert.Contains("prompts: Buy_Missing_Mikcash_Prompt", run.Do("click Rooms/List/Room_Entry_Panel(Clone)", "wait 1"));
@@ -118,14 +118,14 @@ namespace Game.Tests
             run.Do(Game_Run.SignIn("dana", "taxi1234"));
             using var noam = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
                 "click Private/List/Invite_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 600"));
-            Assert.True(run.Server.WaitFor("'noam' joined room 2 'apptl2'"));
+            Assert.True(run.Server.WaitFor("'noam' joined room 2 'apptl2_"));
             var invited = run.Do("wait 0.5");
             Assert.Contains("Prompt_Notification(Clone)", invited);
             Assert.Contains("noam</color> רוצה לשחק איתך במונית לונדון", invited);
             Assert.Contains("_roomName  [RTLTextMeshPro \"noam\"]", invited);
 
             Assert.Contains("scene: Trivia_Intro", run.Do("click Prompt_Notification(Clone)/_acceptButton", "wait 3"));
-            Assert.True(run.Server.WaitFor("'dana' joined room 2 'apptl2'"));
+            Assert.True(run.Server.WaitFor("'dana' joined room 2 'apptl2_"));
         }
 
         /// <summary>One who blocks invitations gets none; an invitation whose game is gone is no longer active.</summary>
@@ -214,7 +214,7 @@ namespace Game.Tests
             Assert.True(run.Server.WaitFor("'dana' joined room 1 'l'"));
             using var noam = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
                 "click Private/List/Invite_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 600"));
-            Assert.True(run.Server.WaitFor("'yossi' joined room 2") && run.Server.WaitFor("made private room 3 'apptl3' for dana"));
+            Assert.True(run.Server.WaitFor("'yossi' joined room 2") && run.Server.WaitFor("made private room 3 'apptl3_103' for dana"));
 
             var lobby = run.Do("wait 1");
             Assert.Contains("_roomName  [RTLTextMeshPro \"yossi\"]", lobby);

@@ -66,6 +66,8 @@ namespace UnityEngine
             Routines.Clear(); Doomed.Clear(); Invocations.Clear();
             while (MainThread.TryTake(out _)) { }
             GUILayout.Drawn.Clear();
+            // A new player has heard nothing yet.
+            Engine_Settings.Heard.Clear();
             Time.Reset();
         }
 
