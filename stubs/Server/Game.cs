@@ -459,11 +459,14 @@ namespace Server_Stand_In
             Out(me);
         }
 
-        /// <summary>A rider's game ends (its summary); a new driver takes the wheel; the last one out ends the game.</summary>
+        /// <summary>
+        /// A rider's game ends (its summary, unless the game's end gave it); a new driver takes the
+        /// wheel; the last one out ends the game.
+        /// </summary>
         private void Out(Rider x)
         {
             x.Out = true;
-            _zone.SendExtension(x.User, "sum", Summary(x));
+            if (_phase != Phase.Over) _zone.SendExtension(x.User, "sum", Summary(x));
             if (x.Seat == 1 && Riding.Any())
             {
                 var next = Riding.First();
