@@ -86,6 +86,7 @@ namespace Server_Stand_In
 
             // The developer tools: the rank-up test.
             x.Add("ExtManager", "multi_setRankTemp", Tools.SetRankTemp);
+            x.Add("ExtManager", "multi_getQuestions", Tools.Questions);
             // The lobby's coins and prizes: the wheel, bought spins, rank-up prizes (Lobby_Coins.cs).
             Lobby_Coins.Register(x);
             // The game (Game.cs): intro, turns, answers, upgrades, roadblocks, the end.

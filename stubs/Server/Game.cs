@@ -111,7 +111,7 @@ namespace Server_Stand_In
             Log.Line(r.User + " ended the tutorial: " + coins + " coins");
         }
 
-        private static string DataFile(Zone zone) => Path.Combine(Path.GetDirectoryName(Path.GetFullPath(zone.UsersFile)), "questions.txt");
+        public static string DataFile(Zone zone) => Path.Combine(Path.GetDirectoryName(Path.GetFullPath(zone.UsersFile)), "questions.txt");
 
         /// <summary>Seats a user who is about to join a game room (its game opens with its first user).</summary>
         public static void Seat(Zone zone, Room room, Session user)

@@ -197,5 +197,20 @@ namespace Game.Tests
             run.Do("call Lobby_Room_Manager.NoSubItem", "wait 1");
             Assert.Contains("[log] analytics: Store Opened upgraded item", run.Output.ToString());
         }
+
+        /// <summary>The question preview lists the server's questions of a city, or its roadblocks, from questions.txt.</summary>
+        [Fact]
+        public void The_question_preview_lists_a_citys_questions_and_its_roadblocks()
+        {
+            using var run = new Game_Run(null, "--dev");
+            run.Do(SignIn);
+            var york = run.Do("call Audio_Question_Loader.LoadNewYorkQuestions false", "wait 1");
+            Assert.Contains("_title  [RTLTextMeshPro \"New York questions\"]", york);
+            Assert.Contains("RTLTextMeshPro \"101. מה רואים בתמונה?\ntaxi\nbus\ntrain\nbicycle\"", york);
+
+            var london = run.Do("call Audio_Question_Loader.LoadLondonQuestions true", "wait 1");
+            Assert.Contains("RTLTextMeshPro \"911. כתבו באנגלית: אוטובוס אדום\nred bus\na London bus\"", london);
+            Assert.DoesNotContain("101.", london);
+        }
     }
 }
