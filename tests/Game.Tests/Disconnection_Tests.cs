@@ -22,6 +22,30 @@ namespace Game.Tests
             Assert.True(again.WaitFor("joined room 1 'l'"));
         }
 
+        /// <summary>In a game the loss is told the same way, and its button leads to the login scene.</summary>
+        [Fact]
+        public void A_connection_lost_in_a_game_prompts_and_leads_to_the_login_scene()
+        {
+            using var run = new Game_Run();
+            Game_Play.Data(run, Game_Play.FourAnswers);
+            Game_Play.Start(run, "york", 3);
+            run.Server.Dispose();
+            Assert.Contains("נותקת מהשרת בשל חוסר פעילות", run.Do("wait 2"));
+            Assert.Contains("scene: login", run.Do("click Prompt_Accept(Clone)/Accept", "wait 3"));
+        }
+
+        /// <summary>Before anyone signed in there is no session to end: a lost connection tells nothing.</summary>
+        [Fact]
+        public void A_connection_lost_before_signing_in_tells_nothing()
+        {
+            using var run = new Game_Run();
+            run.Do("wait 5");
+            run.Server.Dispose();
+            var login = run.Do("wait 2");
+            Assert.Contains("scene: login", login);
+            Assert.Contains("prompts: none", login);
+        }
+
         [Fact]
         public void Switching_user_from_the_profile_goes_back_to_the_login_scene()
         {
