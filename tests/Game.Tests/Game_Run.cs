@@ -34,9 +34,11 @@ namespace Game.Tests
         /// <summary>Starts the player anew (boot, splash, login) with the same data folder.</summary>
         public void Restart()
         {
-            // A new process would start with a new player of its own, no key of a connection and an
-            // executor that runs (a run that ended while a scene loaded leaves it paused).
+            // A new process would start with a new player of its own, no game played (no feedback
+            // prompt), no key of a connection and an executor that runs (a run that ended while a
+            // scene loaded leaves it paused).
             global::Assets.Code.Auxiliary.Globals.Player.Myself = new global::Assets.Code.Player.Me();
+            global::Assets.Code.Auxiliary.Globals.ShowGameFeedback = false;
             global::Assets.Code.Network.Comm.Get.RandomKey = null;
             global::Assets.Code.Managers.Executor.Clear();
             global::Assets.Code.Managers.Executor.Resume();
