@@ -1,5 +1,5 @@
 // Stand-in for the engine's player: builds the boot scene, runs frames in simulated time and carries
-// out typed commands (click, type, call, say, wait, show, quit) as a person or the editor would.
+// out typed commands (click, type, call, say, key, wait, show, quit) as a person or the editor would.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -88,6 +88,7 @@ namespace Player
                     case "type": TypeInto(rest); break;
                     case "call": Call(rest); break;
                     case "say": Engine_Settings.Heard.Enqueue(rest); break;
+                    case "key": Key(rest); break;
                     default: _out.WriteLine("unknown command: " + verb); break;
                 }
             }
@@ -163,6 +164,14 @@ namespace Player
             field.GetType().GetProperty("text").SetValue(field, text);
             var endEdit = field.GetType().GetProperty("onEndEdit").GetValue(field);
             endEdit.GetType().GetMethod("Invoke", new[] { typeof(string) }).Invoke(endEdit, new object[] { text });
+        }
+
+        /// <summary>NAME (a KeyCode): down in the next frame, up in the frame after; NAME down, NAME up: held until let go.</summary>
+        private static void Key(string rest)
+        {
+            var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var state = parts.Length > 1 ? parts[1] : "";
+            Input.Key(Enum.Parse<KeyCode>(parts[0]), state != "up", state != "down");
         }
 
         /// <summary>[PATH] Type.Method ARGS: on the component of the object at PATH (hidden or not), else on the first live one.</summary>

@@ -327,16 +327,28 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo { public int fullPathHash; }
 
-    public enum KeyCode { Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260, KeypadEnter = 271, RightAlt = 307, LeftAlt = 308 }
+    public enum KeyCode { Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260, KeypadEnter = 271, RightAlt = 307, LeftAlt = 308 }
 
-    /// <summary>The player has no keyboard or mouse: no key is ever down and every axis is at rest.</summary>
+    /// <summary>The player's keys (its key command); no mouse: every axis is at rest.</summary>
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => false;
-        public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKeyUp(KeyCode key) => false;
+        /// <summary>Each key's frames of going down and of going up (int.MaxValue: still held).</summary>
+        internal static readonly Dictionary<KeyCode, (int down, int up)> Keys = new Dictionary<KeyCode, (int down, int up)>();
+        public static bool GetKey(KeyCode key) => Keys.TryGetValue(key, out var k) && k.down <= Time.frameCount && Time.frameCount < k.up;
+        public static bool GetKeyDown(KeyCode key) => Keys.TryGetValue(key, out var k) && k.down == Time.frameCount;
+        public static bool GetKeyUp(KeyCode key) => Keys.TryGetValue(key, out var k) && k.up == Time.frameCount;
+        /// <summary>The player's key command: down in the next frame (held until up unless up too), up in the frame after.</summary>
+        public static void Key(KeyCode key, bool down, bool up)
+        {
+            var next = Time.frameCount + 1;
+            if (down) Pressed();
+            var from = down ? next : Keys.TryGetValue(key, out var k) ? k.down : 0;
+            Keys[key] = (from, !up ? int.MaxValue : down ? next + 1 : next);
+        }
         private static int _pressedFrame = -1;
-        /// <summary>True in the frame after the player's click or typing.</summary>
+        /// <summary>True in the frame after the player's click, typing or key.</summary>
         public static bool anyKeyDown => Time.frameCount == _pressedFrame;
         /// <summary>The player clicked or typed: the next frame sees a key (or button) pressed.</summary>
         public static void Pressed() => _pressedFrame = Time.frameCount + 1;

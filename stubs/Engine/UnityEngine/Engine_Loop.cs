@@ -66,8 +66,9 @@ namespace UnityEngine
             Routines.Clear(); Doomed.Clear(); Invocations.Clear();
             while (MainThread.TryTake(out _)) { }
             GUILayout.Drawn.Clear();
-            // A new player has heard nothing yet.
+            // A new player has heard nothing yet and holds no key.
             Engine_Settings.Heard.Clear();
+            Input.Keys.Clear();
             Time.Reset();
         }
 
