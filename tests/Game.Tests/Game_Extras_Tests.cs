@@ -125,5 +125,24 @@ namespace Game.Tests
             Assert.Contains("_chatToSend  [RTLTextMeshPro \"dana : who drives\"]", chat);
             Assert.Contains("_chatToSend  [RTLTextMeshPro \"dana : nice ride\"]", chat);
         }
+
+        /// <summary>
+        /// Space held holds the microphone; a key typed in the game focuses its chat, where Enter sends
+        /// the line and Space held hands over to the microphone.
+        /// </summary>
+        [Fact]
+        public void Space_holds_the_microphone_and_a_key_typed_focuses_the_chat_where_enter_sends_and_space_hands_over()
+        {
+            using var run = new Game_Run();
+            Data(run, FourAnswers);
+            Start(run, "york", 3);
+            run.Do("key Space down", "say blue", "wait 0.5", "key Space up");
+            Until(run, "'dana' answered blue, right");
+            run.Do("key H", "wait 0.1", "type Game/Chat/Input hello riders", "key Return");
+            Until(run, "says in room 2 'apptny2_101': hello riders");
+            Until(run, ": turn 302");
+            run.Do("key Space down", "wait 0.5", "say whale", "wait 0.5", "key Space up");
+            Until(run, "'dana' answered whale, right");
+        }
     }
 }

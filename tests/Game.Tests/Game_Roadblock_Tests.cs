@@ -9,6 +9,8 @@ namespace Game.Tests
     {
         private const string York = "roadblock york 30 901 | איך אומרים באנגלית תפוח? | apple | a red fruit | up_fuel\n" +
                                     "roadblock york 60 903 | איך אומרים באנגלית מיליון? | million | a thousand thousands\n";
+        private const string London = "q london 1 501 1 | dog | כלב | חתול | סוס | דג\n" +
+                                      "roadblock london 30 911 | כתבו באנגלית: אוטובוס אדום | red bus | a London bus\nroadblock london 60 913 | מיליון | million | a lot\n";
 
         /// <summary>Dana drives; the first round's right answer brings the cab to the roadblock.</summary>
         private static string ToRoadblock(Game_Run run, string city, int topic, string answer, string data)
@@ -73,8 +75,7 @@ namespace Game.Tests
         public void A_typed_roadblock_fills_its_keys_and_is_sent_only_whole(string typed, string judged)
         {
             using var run = new Game_Run();
-            var roadblock = ToRoadblock(run, "london", 1, "כלב", "q london 1 501 1 | dog | כלב | חתול | סוס | דג\n" +
-                "roadblock london 30 911 | כתבו באנגלית: אוטובוס אדום | red bus | a London bus\nroadblock london 60 913 | מיליון | million | a lot\n");
+            var roadblock = ToRoadblock(run, "london", 1, "כלב", London);
             Assert.Contains("_hebrewQuestionText  [RTLTextMeshPro \"כתבו באנגלית: אוטובוס אדום\"]", roadblock);
             Assert.Equal(7, roadblock.Split("Key(Clone)").Length - 1);
 
@@ -83,6 +84,15 @@ namespace Game.Tests
             run.Do("call London_Roadblock_Manager.SendAnswer", "wait 2");
             if (judged == null) Assert.DoesNotContain("answered the roadblock", run.Server.Output);
             else Until(run, judged);
+        }
+
+        [Fact]
+        public void Enter_sends_the_typed_roadblock()
+        {
+            using var run = new Game_Run();
+            ToRoadblock(run, "london", 1, "כלב", London);
+            run.Do("type Game/Roadblock/London/Panel/Input redbus", "key Return");
+            Until(run, "'dana' answered the roadblock redbus, right");
         }
     }
 }

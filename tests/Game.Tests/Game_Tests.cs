@@ -67,6 +67,15 @@ namespace Game.Tests
             Assert.Contains("\"status\":-1", run.Server.Output);
         }
 
+        [Fact]
+        public void Londons_answers_are_sent_by_the_keys_1_to_4()
+        {
+            using var run = new Game_Run();
+            Data(run, "q london 1 501 1 | dog | כלב | חתול | סוס | דג\n");
+            run.Do("key Alpha" + Slot(Start(run, "london", 1), "כלב"));
+            Until(run, "'dana' answered כלב, right");
+        }
+
         [Theory]
         [InlineData("york", 2, "q york 2 201 | מה ההפך של hot? | cold | warm", "warm", "\"warm\"]", "answered warm, wrong")]
         [InlineData("york", 4, "q york 4 401 | העיר שלעולם לא ישנה | new york | boston", "new york", "\"boston\"]", "answered new york, right, 3 stars")]
