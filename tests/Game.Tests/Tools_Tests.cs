@@ -54,6 +54,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Escape_leaves_the_full_screen_for_a_window_of_three_quarters_of_it()
+        {
+            using var run = new Game_Run(null, "--dev");
+            run.Do(SignIn);
+            Assert.Contains("Resolution: 1920x1080", run.Do("click toggle"));
+            Assert.Contains("Resolution: 1440x810", run.Do("key Escape", "wait 1"));
+        }
+
+        [Fact]
         public void The_testing_panels_shortcuts_open_their_prompts_and_prizes_and_the_rank_up_test_sets_the_rank()
         {
             using var run = new Game_Run(null, "--dev");

@@ -192,7 +192,8 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
         public static int sleepTimeout { get; set; }
         public static ScreenOrientation orientation { get; set; }
-        public static Resolution[] resolutions => new[] { currentResolution };
+        /// <summary>The monitor's one mode, whatever the window's size.</summary>
+        public static Resolution[] resolutions => new[] { new Resolution { width = 1920, height = 1080 } };
         public static Resolution currentResolution => new Resolution { width = width, height = height };
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
