@@ -98,7 +98,7 @@ namespace Game.Tests
             using var run = new Game_Run();
             Data(run, "time turn 3\nq london 1 501 1 | dog | כלב | חתול | סוס | דג\n" +
                 "roadblock london 30 911 | כתבו באנגלית: אוטובוס אדום | red bus | a London bus\nroadblock london 60 913 | מיליון | million | a lot\n");
-            using var yossi = Yossi(run, "london", Repeat(30, "wait 10", "type Game/Roadblock/London/Panel/Input redbus",
+            using var yossi = Yossi(run, "london", Repeat(100, "wait 10", "type Game/Roadblock/London/Panel/Input redbus",
                 "call London_Roadblock_Manager.KeyPressed", "wait 2", "call Game/Roadblock/London London_Roadblock_Manager.SendAnswer"));
             var turn = Join(run);
             run.Do("call Trivia_Board.SendAnswerButtonClick " + (79 + Slot(turn, "כלב")));

@@ -8,8 +8,12 @@ namespace Game.Tests
     /// <summary>The game's tests' steps: the server's game data, signing in, a game from the lobby, speaking.</summary>
     public static class Game_Play
     {
-        /// <summary>Short server timers (real seconds) and a small cab, before a test's questions.</summary>
-        public const string Fast = "time intro 0\ntime ready 1\ntime turn 30\ntime pause 0.3\ntime roadblock 30\nfuel 3\nkm 30\n";
+        /// <summary>
+        /// Short server timers (real seconds) and a small cab, before a test's questions. The pause
+        /// between rounds is long enough, on a slow machine too, that a round's end is read before
+        /// the next turn comes, and that the last microphone has hidden before the next one shows.
+        /// </summary>
+        public const string Fast = "time intro 0\ntime ready 1\ntime turn 30\ntime pause 5\ntime roadblock 30\nfuel 3\nkm 30\n";
 
         public const string FourAnswers = "q york 3 301 | איזה צבע השמיים? | blue | green | red | yellow\n" +
                                           "q york 3 302 | מה החיה הכי גדולה בים? | whale | shark | dolphin | octopus\n" +

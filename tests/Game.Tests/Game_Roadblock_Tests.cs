@@ -30,9 +30,9 @@ namespace Game.Tests
 
             Assert.Contains("זו לא התשובה, יש לכם עוד ניסיון אחד...", run.Do(Say("pear").Then("wait 1")));
             run.Do("wait 3");
-            var passed = run.Do(Say("apple").Then("wait 3"));
+            run.Do(Say("apple"));
+            var passed = Until(run, "'dana' answered the roadblock apple, right");
             Assert.Contains("_answer  [TextMeshProUGUI \"apple\"]", passed);
-            Assert.Contains("'dana' answered the roadblock apple, right", run.Server.Output);
             Assert.Contains("קיבלתם שדרוג תוספת דלק, בחרו מתי להפעיל אותו", passed);
             Assert.Contains("_hebrewQuestionText  [RTLTextMeshPro \"?מה החיה הכי גדולה בים\"]", Until(run, ": turn 302"));
         }
@@ -59,9 +59,8 @@ namespace Game.Tests
             ToRoadblock(run, "york", 1, "taxi", "q york 1 101 | מה רואים בתמונה? | taxi | bus | train | bicycle\nq york 1 102 | מה רואים בתמונה? | bridge | tunnel\n" + York);
             Assert.True(run.Server.WaitFor("http GET /apps/taxiyork/pictures/901.jpg", 5));
 
-            var passed = run.Do(Say("apple").Then("wait 2"));
-            Assert.Contains("'dana' answered the roadblock apple, right", run.Server.Output);
-            Assert.Contains("_answer  [TextMeshProUGUI \"apple\"]", passed);
+            run.Do(Say("apple"));
+            Assert.Contains("_answer  [TextMeshProUGUI \"apple\"]", Until(run, "'dana' answered the roadblock apple, right"));
             Until(run, ": turn 102");
         }
 

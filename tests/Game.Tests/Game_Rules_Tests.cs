@@ -33,7 +33,8 @@ namespace Game.Tests
             using var run = new Game_Run();
             Data(run, FourAnswers);
             var turn = Start(run, "york", 3);
-            run.Do(Say(said).Then("wait 3"));
+            run.Do(Say(said));
+            Until(run, "results");
 
             var entry = Player_Session.Find("Game/Modes/Four/Answer" + Slot(turn, answer) + "/_button");
             Assert.Equal(sprite, entry.GetComponent<Image>().sprite.name);

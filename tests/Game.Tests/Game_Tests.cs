@@ -48,11 +48,13 @@ namespace Game.Tests
             Assert.Contains("_errorMessage  [RTLTextMeshPro \"מה שאמרת אינו חלק מהתשובות. נסו שוב\"]", run.Do(Say("purple")));
             Assert.DoesNotContain("answered", run.Server.Output);
 
-            var result = run.Do(Say("blu"));
+            run.Do(Say("blu"));
+            Assert.True(run.Server.WaitFor("results", 5));
+            var result = run.Do("wait 1");
             Assert.Contains("'dana' answered blue, right, 2 stars", run.Server.Output);
             Assert.Contains("results {\"answers\":[{\"status\":1,\"userId\":2,\"stars\":2}]", run.Server.Output);
             Assert.Contains("_points  [TextMeshProUGUI \"+10\"]", result);
-            Assert.Contains("Meter  [Speech_Meter]", run.Do("wait 1"));
+            Assert.Contains("Meter  [Speech_Meter]", result);
         }
 
         [Fact]
@@ -117,11 +119,14 @@ namespace Game.Tests
             Data(run, FourAnswers + "checkpoint 90 500\nbonus 3 100\n");
             Start(run, "york", 3);
 
-            Assert.Contains("_distanceText  [RTLTextMeshPro \"60 ק\"מ לתחנה הבאה\"]", run.Do(Say("blue").Then("wait 2")));
+            run.Do(Say("blue"));
+            Assert.Contains("_distanceText  [RTLTextMeshPro \"60 ק\"מ לתחנה הבאה\"]", Until(run, "results"));
             Until(run, ": turn 302");
             run.Do(Say("whale"));
             Until(run, ": turn 303");
-            var checkpoint = run.Do(Say("eight").Then("wait 12"));
+            run.Do(Say("eight"));
+            Until(run, "answered eight");
+            var checkpoint = run.Do("wait 7");
             Assert.Contains("_progressionText  [TextMeshProUGUI \"3/5\"]", checkpoint);
             Assert.Contains("_bonusText  [RTLTextMeshPro \"זכיתם ב- <color=#FFD600>100 מטבעות מיקמק</color>\"]", checkpoint);
             Assert.Contains("_coins  [TextMeshProUGUI \"500\"]", checkpoint);
