@@ -79,6 +79,8 @@ namespace Game.Tests
             Assert.Contains("השם שבחרתם תפוס. הנה הצעה לשם אחר", taken);
             Assert.Matches("Suggested_Name_Button\\(Clone\\)  \\[Suggested_Name_Button\\]\\s+_name  \\[RTLTextMeshPro \"dana\\d\\d\"\\]", taken);
 
+            // An approved suggestion, then back to the name: the name typed after it is checked anew.
+            run.Do("call Suggested_Name_Button.SelectName", "call Register_View.CreatePassword", "wait 0.5", "call Register_View.ReturnToUsername");
             var password = run.Do("type Canvas/Register_View/Name_Panel/Name shira7", "call Register_View.CreatePassword", "wait 1");
             Assert.Contains("היי <b>shira7</b>", password);
             var same = run.Do("type Canvas/Register_View/Password_Panel/Password shira7x", "call Register_View.CreateAccount");
