@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Code.Auxiliary;
-using TMPro;
 using Xunit;
 using static Game.Tests.Game_Play;
 
@@ -99,14 +98,14 @@ namespace Game.Tests
             Data(run, "time turn 3\nq london 1 501 1 | dog | כלב | חתול | סוס | דג\n" +
                 "roadblock london 30 911 | כתבו באנגלית: אוטובוס אדום | red bus | a London bus\nroadblock london 60 913 | מיליון | million | a lot\n");
             using var yossi = Yossi(run, "london", Repeat(30, "wait 10", "type Game/Roadblock/London/Panel/Input redbus",
-                "call London_Roadblock_Manager.KeyPressed", "wait 2", "call Game/Roadblock/London London_Roadblock_Manager.SendAnswer"));
+                "wait 2", "call Game/Roadblock/London London_Roadblock_Manager.SendAnswer"));
             var turn = Join(run);
             run.Do("call Trivia_Board.SendAnswerButtonClick " + (79 + Slot(turn, "כלב")));
 
             Assert.Equal(7, Until(run, ": roadblock open").Split("Key(Clone)").Length - 1);
             Until(run, "'yossi' answered the roadblock redbus, right");
-            var input = UnityEngine.Object.FindObjectsOfType<TMP_InputField>(true).Single(f => f.transform.Path() == "Game/Roadblock/London/Panel/Input");
-            Assert.True(input.text == "redbus", run.Server.Output);
+            var boxes = string.Concat(UnityEngine.Object.FindObjectsOfType<Code.Games.Trivia.Key>().Select(k => k.CurrentLetter));
+            Assert.True(boxes == "redbus", boxes + "\n" + run.Server.Output);
         }
 
         /// <summary>In the game, a typed line and a spoken one go to the room's chat.</summary>

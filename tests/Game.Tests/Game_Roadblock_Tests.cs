@@ -78,7 +78,7 @@ namespace Game.Tests
             Assert.Contains("_hebrewQuestionText  [RTLTextMeshPro \"כתבו באנגלית: אוטובוס אדום\"]", roadblock);
             Assert.Equal(7, roadblock.Split("Key(Clone)").Length - 1);
 
-            var keys = run.Do("type Game/Roadblock/London/Panel/Input " + typed, "call London_Roadblock_Manager.KeyPressed", "wait 1");
+            var keys = run.Do("type Game/Roadblock/London/Panel/Input " + typed, "wait 1");
             foreach (var letter in typed.Replace(" ", "")) Assert.Contains("_key  [RTLTextMeshPro \"" + letter + "\"]", keys);
             run.Do("call London_Roadblock_Manager.SendAnswer", "wait 2");
             if (judged == null) Assert.DoesNotContain("answered the roadblock", run.Server.Output);
