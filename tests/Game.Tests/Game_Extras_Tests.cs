@@ -108,18 +108,20 @@ namespace Game.Tests
             Assert.True(boxes == "redbus", boxes + "\n" + run.Server.Output);
         }
 
-        /// <summary>In the game, a typed line and a spoken one go to the room's chat.</summary>
+        /// <summary>In the game, typed lines (each one, not only the first) and a spoken one go to the room's chat.</summary>
         [Fact]
         public void Typed_and_spoken_lines_go_to_the_games_chat()
         {
             using var run = new Game_Run();
             Data(run, FourAnswers);
             Start(run, "york", 3);
-            run.Do("type Game/Chat/Input/_inputField hello riders", "call Game/Chat/Input Chat_InputField.SendMessage", "wait 1");
+            run.Do("type Game/Chat/Input hello riders", "call Game/Chat/Input Chat_InputField.SendMessage", "wait 1",
+                "type Game/Chat/Input who drives", "call Game/Chat/Input Chat_InputField.SendMessage", "wait 1");
             run.Do(Say("nice ride", "Game/Chat/Bar/Record"));
             var chat = Until(run, "says in room 2 'apptny2_101': nice ride");
 
             Assert.Contains("_chatToSend  [RTLTextMeshPro \"dana : hello riders\"]", chat);
+            Assert.Contains("_chatToSend  [RTLTextMeshPro \"dana : who drives\"]", chat);
             Assert.Contains("_chatToSend  [RTLTextMeshPro \"dana : nice ride\"]", chat);
         }
     }
