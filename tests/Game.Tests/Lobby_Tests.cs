@@ -79,6 +79,20 @@ namespace Game.Tests
             Assert.True(run.Server.WaitFor("'dana' joined room 2 'apptl2_"));
         }
 
+        /// <summary>A listed room that is removed (its only rider gone) drives off the list.</summary>
+        [Fact]
+        public void A_listed_room_that_is_removed_leaves_the_list()
+        {
+            using var run = new Game_Run();
+            var yossi = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti york", "wait 600"));
+            Assert.True(run.Server.WaitFor("'yossi' joined room 2 'apptny2_"));
+            Assert.Contains("Room_Entry_Panel(Clone)", run.Do(Game_Run.SignIn("dana", "taxi1234")));
+
+            yossi.Dispose();
+            Assert.True(run.Server.WaitFor("'yossi' disconnected"));
+            Assert.DoesNotContain("Room_Entry_Panel(Clone)", run.Do("wait 3"));
+        }
+
         /// <summary>tester has no mikcash for the room's price: the buy prompt, and nothing is sent.</summary>
         [Fact]
         public void Joining_a_listed_room_without_its_price_opens_the_buy_prompt()
