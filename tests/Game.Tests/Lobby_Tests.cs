@@ -180,9 +180,10 @@ namespace Game.Tests
             using var run = new Game_Run();
             run.Do(Game_Run.SignIn("dana", "taxi1234"));
             var instructions = run.Do("call Lobby/Profile Profile_Manager.ToggleProfile", "wait 0.5", "call Profile_Manager.CreateInstructions", "wait 1",
-                "click Instructions_Manager(Clone)/London_Tab");
+                "click Instructions_Manager(Clone)/London_Tab", "wait 0.5");
             Assert.Contains("      London\n", instructions);
             Assert.DoesNotContain("New_York", instructions);
+            Assert.Equal("Benny", UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Image>().Single(i => i.name == "_presentor").sprite?.name);
 
             run.Do("call Lobby/Competition_Instructions Competition_Instructions_Manager.Show", "call Competition_Instructions_Manager.TermsAndConditions");
             Assert.Contains("[open url] http://www.solmevik.co.il/jsp/terms_summer.jsp", run.Output.ToString());
