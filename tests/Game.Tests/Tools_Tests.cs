@@ -60,8 +60,8 @@ namespace Game.Tests
             run.Do(SignIn);
             var prompts = run.Do("call Testing_Panel.ShowFreeGamesPanel", "call Testing_Panel.ShowGameFeedback", "call Testing_Panel.ShowGuestConnect",
                 "call Testing_Panel.ShowGameUpdate", "call Testing_Panel.ShowMicExplantation", "wait 0.5");
-            Assert.Contains("Prompt_Game_Feedback, Chat_Explanation_Popup", prompts);
-            Assert.Contains("    Connect_Popup(Clone)\n    Prompt_Game_Update(Clone)\n", prompts);
+            Assert.Contains("Prompt_Game_Feedback, Prompt_Connect, Prompt_Update_Version, Chat_Explanation_Popup", prompts);
+            Assert.Contains("    Present_Container(Clone)  [Free_Present_View]\n", prompts);
 
             var prizes = run.Do("call Testing_Panel.ShowRankUpgrade", "wait 1", "call Testing_Panel.ShowMikboxUpgrade", "wait 1");
             Assert.Contains("_rank  [TextMeshProUGUI \"4\"]\n    _buttonText  [RTLTextMeshPro \"\"]\n    _title  [TextMeshProUGUI \"עלית דרגה!\"]", prizes);
