@@ -59,10 +59,11 @@ namespace Game.Tests
             Start(run, "york", 3);
             const string Emoji = "Game/Emojis/Panel/Content/Emoji";
 
+            // The room sends the emoji back; it shows over the seat (hidden until then) for its animation's second.
             var sent = run.Do("call Game/Seats/Seat0 Player_Behaviour.Emoticons", "wait 1", "click " + Emoji + "1/Button",
-                "call Game/Seats/Seat0 Player_Behaviour.Emoticons", "click " + Emoji + "1/Button", "wait 1");
+                "call Game/Seats/Seat0 Player_Behaviour.Emoticons", "click " + Emoji + "1/Button", "wait 0.5");
             Assert.Single(Regex.Matches(run.Server.Output, "sends msg_e 1"));
-            Assert.Matches("Seat0  \\[Player_Behaviour\\](\\n {8,}.*)*\\n        _emoji  \\[SkeletonGraphic\\]", sent);
+            Assert.Matches("Seat0  \\[Player_Behaviour\\](\\n {8,}.*)*\\n        Emoji  \\[SkeletonGraphic\\]", sent);
             run.Do("wait 2", "call Game/Seats/Seat0 Player_Behaviour.Emoticons", "wait 1", "click " + Emoji + "1/Button", "wait 1");
             Assert.Equal(2, Regex.Matches(run.Server.Output, "sends msg_e 1").Count);
 
