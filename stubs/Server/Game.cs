@@ -20,7 +20,8 @@
 //            winPrize, or "15" {info:2} and the end.
 //   the end: status {status:"endGame", info: 1 idle, 5 roadblock failed, 7 no fuel, 8 a roadblock's
 //            time ran out, 10 no more questions}, then sum {c, st, sa, m, b, hs, mc, f}; exitGame /
-//            exit (leaving) → sum; msg {id, userName, info} chat events: 1 a rider idled out, 2 a
+//            exit (leaving) → sum (exit, the lobby scene's: then the lobby, as multi_joinLobby
+//            gives it, Lobby.cs); msg {id, userName, info} chat events: 1 a rider idled out, 2 a
 //            passenger left, 4 an upgrade used, 12 the driver left (info: the new driver).
 //   ExtManager: msg_e {id} (a canned line, an emoji) → msg_e {sender, id} to the room (Chat.cs).
 //   multi_endTutorial → the tutorial's coins (questions.txt).
@@ -90,7 +91,7 @@ namespace Server_Stand_In
                 x.Add(extension, "startRoadblock", r => With(r, (g, me) => { if (me.Seat == 1 && g._phase == Phase.Roadblock) g.RoadblockOpen(); }));
                 x.Add(extension, "answerRoadblock", r => With(r, (g, me) => g.AnswerRoadblock(me, r.Str("a") ?? "")));
                 x.Add(extension, "exitGame", r => With(r, (g, me) => g.Leave(me)));
-                x.Add(extension, "exit", r => With(r, (g, me) => g.Leave(me)));
+                x.Add(extension, "exit", r => { With(r, (g, me) => g.Leave(me)); Lobby.JoinLobby(r); });
                 x.Add(extension, "qul", r => With(r, (g, me) =>
                 {
                     if (me.Seat != 1 || g._phase != Phase.Roadblock) return;

@@ -178,5 +178,21 @@ namespace Game.Tests
             Assert.Matches("Score  \\[Increment_Digits\\]\\s+_text  \\[TextMeshProUGUI \"3\"\\]", summary);
             Assert.Contains("scene: l ", run.Do("call Game_End_Summary.ClosePopup", "wait 5"));
         }
+
+        [Fact]
+        public void After_a_game_the_lobby_holds_the_user_with_its_coins_and_a_second_game_starts_from_the_same_sign_in()
+        {
+            using var run = new Game_Run();
+            Data(run, FourAnswers.Split('\n')[0] + "\ncheckpoint 30 500\n");
+            Start(run, "york", 3);
+            run.Do(Say("blue"));
+            Until(run, "the game ends (10)");
+
+            var lobby = run.Do("call Trivia_Board.EndGameSummary", "wait 20", "call Game_End_Summary.ClosePopup", "wait 5");
+            Assert.Contains("_userName  [RTLTextMeshPro \"dana\"]", lobby);
+            Assert.Contains("_coins  [TextMeshProUGUI \"1,000\"]", lobby);
+            run.Do("call Lobby_Room_Manager.EnterRoomMulti york", "wait 3", "call Trivia_Intro_Logic.ChangeTopic 3", "wait 0.5", "call Trivia_Intro_Logic.StartGameNow");
+            Until(run, "apptny3_101': turn 301");
+        }
     }
 }
