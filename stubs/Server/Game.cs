@@ -5,10 +5,11 @@
 //            setLevel {num} (London), start {type}  → startIntro to every rider; ready → start, then
 //            the turns. Room variables: playersPos "userId,seat|..." (seat 1 drives), CM (the
 //            seconds left to pick; at 0 the game starts itself), topic, status, fuel, km, up_*.
-//   a round: PQ {l:[{i}]} (the next question's picture and audio), turn {q, i, l, map, can, a1..a4,
-//            t (London: the question's type)}; answer {a: the words said or the answer tapped, t}
-//            or {num: 1-4} (London) → status {status:"14", info: the slot, d: the stars} or
-//            {status:"13"} (nothing matched); when everyone answered or the time is up: results
+//   a round: PQ {l:[{i}]} (the next question's picture and audio), turn {q, i, l, map, can, a1..a4
+//            (pictures: a1 the right one), t (London: the question's type)}; answer {a: the words
+//            said or the answer tapped, t} or {num: 1-4} (London) → status {status:"14", info: the
+//            slot, d: the stars} or {status:"13"} (nothing matched; pictures: a wrong word, judged
+//            wrong); when everyone answered or the time is up: results
 //            {answers:[{status: 1 right, -1 wrong, 0 none, userId, stars}], stra | strn, strc | strb}.
 //   upgrades: activateUpgrade {upgrade} (the driver's) → up_5050 {removeAnswers}, or msg {id:4,
 //            userName, info} for up_fuel and up_nextQ (a new turn); answerWait → answerWait.
@@ -212,7 +213,8 @@ namespace Server_Stand_In
             }
             _question = _deck.Dequeue();
             var rng = new Random(_question.Id);
-            _order = Enumerable.Range(0, _question.Answers.Length).OrderBy(i => rng.Next()).ToArray();
+            // A picture round keeps the right answer a1: the client shows a1 as right until 13 or 14 names it.
+            _order = Enumerable.Range(0, _question.Answers.Length).OrderBy(i => _topic == 1 && !London ? 0 : rng.Next()).ToArray();
             foreach (var x in Riding) x.Answered = false;
             _extraTime = false;
             var turn = new JsonObject
@@ -247,7 +249,10 @@ namespace Server_Stand_In
             me.Status = _order[index] == 0 ? 1 : -1;
             me.Stars = me.Status == 1 ? stars : 0;
             Log.Line(me.User + " answered " + answers[index] + (me.Status == 1 ? ", right, " + stars + " stars" : ", wrong"));
-            _zone.SendExtension(me.User, "status", new JsonObject { ["status"] = "14", ["info"] = (index + 1).ToString(), ["d"] = stars.ToString() });
+            // A picture round's 14 names the right answer (Picture_Mode_Manager.HighlightAnswer): a wrong
+            // word there is 13, which keeps the right one (can) for the round's end.
+            _zone.SendExtension(me.User, "status", me.Status == -1 && _topic == 1 && !London ? new JsonObject { ["status"] = "13" }
+                : new JsonObject { ["status"] = "14", ["info"] = (index + 1).ToString(), ["d"] = stars.ToString() });
             if (Riding.All(x => x.Answered)) EndRound();
         }
 

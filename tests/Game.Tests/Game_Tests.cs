@@ -194,5 +194,21 @@ namespace Game.Tests
             run.Do("call Lobby_Room_Manager.EnterRoomMulti york", "wait 3", "call Trivia_Intro_Logic.ChangeTopic 3", "wait 0.5", "call Trivia_Intro_Logic.StartGameNow");
             Until(run, "apptny3_101': turn 301");
         }
+
+        /// <summary>A picture round's status 14 names the right answer: a wrong word or silence shows the right one at the round's end.</summary>
+        [Theory]
+        [InlineData("phone", "")]
+        [InlineData(null, "time turn 0.5\n")]
+        public void A_picture_round_shows_its_right_word_at_its_end_after_a_wrong_one_or_none(string said, string cab)
+        {
+            using var run = new Game_Run();
+            Data(run, cab + "q york 1 151 | מה רואים בתמונה? | clock | phone | train\n");
+            Start(run, "york", 1);
+            if (said != null) run.Do(Say(said));
+
+            var end = Until(run, "the game ends (10)");
+            Assert.Contains("_answer  [TextMeshProUGUI \"clock\"]", end);
+            Assert.DoesNotContain("\"phone\"]", end);
+        }
     }
 }
