@@ -210,5 +210,20 @@ namespace Game.Tests
             Assert.Contains("_answer  [TextMeshProUGUI \"clock\"]", end);
             Assert.DoesNotContain("\"phone\"]", end);
         }
+
+        /// <summary>A normal build turns New York's answer buttons off (Answer_Entry.SetButtonState): only the microphone answers.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void A_tap_on_an_answer_answers_in_a_development_build_and_not_in_a_normal_one(bool dev)
+        {
+            using var run = new Game_Run(null, dev ? new[] { "--dev" } : new string[0]);
+            Data(run, FourAnswers);
+            var turn = Start(run, "york", 3);
+            run.Do(new[] { "click Game/Modes/Four/Answer" + Slot(turn, "green") }.Then(Say("blue")));
+
+            Until(run, dev ? "answered green" : "answered blue");
+            Assert.DoesNotContain(dev ? "answered blue" : "answered green", run.Server.Output);
+        }
     }
 }
