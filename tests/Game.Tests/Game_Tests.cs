@@ -177,7 +177,7 @@ namespace Game.Tests
             run.Do(Say("blue"));
 
             Assert.Contains("prompts: Prompt_Game_Leave", run.Do("call Game_Logic_Trivia.LeaveTheGame", "wait 1"));
-            var summary = run.Do("call Prompt_Game_Leave.ExitGame", "wait 20");
+            var summary = run.Do("click Prompt_Game_Leave(Clone)/Frame/Exit", "wait 20");
             Assert.Contains("'dana' leaves the game", run.Server.Output);
             Assert.Contains("Game_End_Summary(Clone)", summary);
             Assert.Matches("Score  \\[Increment_Digits\\]\\s+_text  \\[TextMeshProUGUI \"3\"\\]", summary);

@@ -75,6 +75,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void The_free_games_present_closes_to_the_game_selection_and_the_guest_prompts_register_button_leads_to_sign_up()
+        {
+            using var run = new Game_Run(null, "--dev");
+            run.Do(SignIn);
+            var selection = run.Do("call Testing_Panel.ShowFreeGamesPanel", "wait 1", "click Present_Container(Clone)/Frame/Close", "wait 1");
+            Assert.Contains("Game_Selection  [Game_Selection_Screen]", selection);
+            Assert.DoesNotContain("Present_Container(Clone)", selection);
+
+            var login = run.Do("call Testing_Panel.ShowGuestConnect", "wait 1", "click Connect_Popup(Clone)/Frame/Register", "wait 5");
+            Assert.Contains("scene: login ", login);
+            Assert.Contains("Register_View  [Register_View]", login);
+        }
+
+        [Fact]
         public void Text_to_speech_saves_a_question_and_an_answer_as_wav_files_at_the_asked_rate()
         {
             using var run = new Game_Run(null, "--dev");
