@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Code.Auxiliary;
-using TMPro;
 using Xunit;
 using static Game.Tests.Game_Play;
 
@@ -60,10 +59,11 @@ namespace Game.Tests
             Start(run, "york", 3);
             const string Emoji = "Game/Emojis/Panel/Content/Emoji";
 
+            // The room sends the emoji back; it shows over the seat (hidden until then) for its animation's second.
             var sent = run.Do("call Game/Seats/Seat0 Player_Behaviour.Emoticons", "wait 1", "click " + Emoji + "1/Button",
-                "call Game/Seats/Seat0 Player_Behaviour.Emoticons", "click " + Emoji + "1/Button", "wait 1");
+                "call Game/Seats/Seat0 Player_Behaviour.Emoticons", "click " + Emoji + "1/Button", "wait 0.5");
             Assert.Single(Regex.Matches(run.Server.Output, "sends msg_e 1"));
-            Assert.Matches("Seat0  \\[Player_Behaviour\\](\\n {8,}.*)*\\n        _emoji  \\[SkeletonGraphic\\]", sent);
+            Assert.Matches("Seat0  \\[Player_Behaviour\\](\\n {8,}.*)*\\n        Emoji  \\[SkeletonGraphic\\]", sent);
             run.Do("wait 2", "call Game/Seats/Seat0 Player_Behaviour.Emoticons", "wait 1", "click " + Emoji + "1/Button", "wait 1");
             Assert.Equal(2, Regex.Matches(run.Server.Output, "sends msg_e 1").Count);
 
@@ -98,15 +98,15 @@ namespace Game.Tests
             using var run = new Game_Run();
             Data(run, "time turn 3\nq london 1 501 1 | dog | כלב | חתול | סוס | דג\n" +
                 "roadblock london 30 911 | כתבו באנגלית: אוטובוס אדום | red bus | a London bus\nroadblock london 60 913 | מיליון | million | a lot\n");
-            using var yossi = Yossi(run, "london", Repeat(30, "wait 10", "type Game/Roadblock/London/Panel/Input redbus",
-                "call London_Roadblock_Manager.KeyPressed", "wait 2", "call Game/Roadblock/London London_Roadblock_Manager.SendAnswer"));
+            using var yossi = Yossi(run, "london", Repeat(100, "wait 10", "type Game/Roadblock/London/Panel/Input redbus",
+                "wait 2", "call Game/Roadblock/London London_Roadblock_Manager.SendAnswer"));
             var turn = Join(run);
             run.Do("call Trivia_Board.SendAnswerButtonClick " + (79 + Slot(turn, "כלב")));
 
             Assert.Equal(7, Until(run, ": roadblock open").Split("Key(Clone)").Length - 1);
             Until(run, "'yossi' answered the roadblock redbus, right");
-            var input = UnityEngine.Object.FindObjectsOfType<TMP_InputField>(true).Single(f => f.transform.Path() == "Game/Roadblock/London/Panel/Input");
-            Assert.True(input.text == "redbus", run.Server.Output);
+            var boxes = string.Concat(UnityEngine.Object.FindObjectsOfType<Code.Games.Trivia.Key>().Select(k => k.CurrentLetter));
+            Assert.True(boxes == "redbus", boxes + "\n" + run.Server.Output);
         }
 
         /// <summary>In the game, typed lines (each one, not only the first) and a spoken one go to the room's chat.</summary>

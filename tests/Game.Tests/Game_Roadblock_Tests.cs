@@ -32,9 +32,9 @@ namespace Game.Tests
 
             Assert.Contains("זו לא התשובה, יש לכם עוד ניסיון אחד...", run.Do(Say("pear").Then("wait 1")));
             run.Do("wait 3");
-            var passed = run.Do(Say("apple").Then("wait 3"));
+            run.Do(Say("apple"));
+            var passed = Until(run, "'dana' answered the roadblock apple, right");
             Assert.Contains("_answer  [TextMeshProUGUI \"apple\"]", passed);
-            Assert.Contains("'dana' answered the roadblock apple, right", run.Server.Output);
             Assert.Contains("קיבלתם שדרוג תוספת דלק, בחרו מתי להפעיל אותו", passed);
             Assert.Contains("_hebrewQuestionText  [RTLTextMeshPro \"?מה החיה הכי גדולה בים\"]", Until(run, ": turn 302"));
         }
@@ -61,9 +61,8 @@ namespace Game.Tests
             ToRoadblock(run, "york", 1, "taxi", "q york 1 101 | מה רואים בתמונה? | taxi | bus | train | bicycle\nq york 1 102 | מה רואים בתמונה? | bridge | tunnel\n" + York);
             Assert.True(run.Server.WaitFor("http GET /apps/taxiyork/pictures/901.jpg", 5));
 
-            var passed = run.Do(Say("apple").Then("wait 2"));
-            Assert.Contains("'dana' answered the roadblock apple, right", run.Server.Output);
-            Assert.Contains("_answer  [TextMeshProUGUI \"apple\"]", passed);
+            run.Do(Say("apple"));
+            Assert.Contains("_answer  [TextMeshProUGUI \"apple\"]", Until(run, "'dana' answered the roadblock apple, right"));
             Until(run, ": turn 102");
         }
 
@@ -79,7 +78,7 @@ namespace Game.Tests
             Assert.Contains("_hebrewQuestionText  [RTLTextMeshPro \"כתבו באנגלית: אוטובוס אדום\"]", roadblock);
             Assert.Equal(7, roadblock.Split("Key(Clone)").Length - 1);
 
-            var keys = run.Do("type Game/Roadblock/London/Panel/Input " + typed, "call London_Roadblock_Manager.KeyPressed", "wait 1");
+            var keys = run.Do("type Game/Roadblock/London/Panel/Input " + typed, "wait 1");
             foreach (var letter in typed.Replace(" ", "")) Assert.Contains("_key  [RTLTextMeshPro \"" + letter + "\"]", keys);
             run.Do("call London_Roadblock_Manager.SendAnswer", "wait 2");
             if (judged == null) Assert.DoesNotContain("answered the roadblock", run.Server.Output);

@@ -69,8 +69,8 @@ namespace Game.Tests
             run.Do(SignIn);
             var prompts = run.Do("call Testing_Panel.ShowFreeGamesPanel", "call Testing_Panel.ShowGameFeedback", "call Testing_Panel.ShowGuestConnect",
                 "call Testing_Panel.ShowGameUpdate", "call Testing_Panel.ShowMicExplantation", "wait 0.5");
-            Assert.Contains("Prompt_Game_Feedback, Chat_Explanation_Popup", prompts);
-            Assert.Contains("    Connect_Popup(Clone)\n    Prompt_Game_Update(Clone)\n", prompts);
+            Assert.Contains("Prompt_Game_Feedback, Prompt_Connect, Prompt_Update_Version, Chat_Explanation_Popup", prompts);
+            Assert.Contains("    Present_Container(Clone)  [Free_Present_View]\n", prompts);
 
             var prizes = run.Do("call Testing_Panel.ShowRankUpgrade", "wait 1", "call Testing_Panel.ShowMikboxUpgrade", "wait 1");
             Assert.Contains("_rank  [TextMeshProUGUI \"4\"]\n    _buttonText  [RTLTextMeshPro \"\"]\n    _title  [TextMeshProUGUI \"עלית דרגה!\"]", prizes);
@@ -81,6 +81,20 @@ namespace Game.Tests
             Assert.Equal(4, Globals.Player.Myself._rank);
             Assert.True(Globals.Player.Myself._rankChanged);
             Assert.DoesNotContain("[exception]", run.Output.ToString());
+        }
+
+        [Fact]
+        public void The_free_games_present_closes_to_the_game_selection_and_the_guest_prompts_register_button_leads_to_sign_up()
+        {
+            using var run = new Game_Run(null, "--dev");
+            run.Do(SignIn);
+            var selection = run.Do("call Testing_Panel.ShowFreeGamesPanel", "wait 1", "click Present_Container(Clone)/Frame/Close", "wait 1");
+            Assert.Contains("Game_Selection  [Game_Selection_Screen]", selection);
+            Assert.DoesNotContain("Present_Container(Clone)", selection);
+
+            var login = run.Do("call Testing_Panel.ShowGuestConnect", "wait 1", "click Connect_Popup(Clone)/Frame/Register", "wait 5");
+            Assert.Contains("scene: login ", login);
+            Assert.Contains("Register_View  [Register_View]", login);
         }
 
         [Fact]
