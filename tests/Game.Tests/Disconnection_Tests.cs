@@ -147,6 +147,17 @@ namespace Game.Tests
             Assert.Matches("\"device_uid\":\"player-device-1\"", run.Server.Output);
         }
 
+        /// <summary>A thrown exception's report names the method that threw, read from the engine's form of its stack.</summary>
+        [Fact]
+        public void A_thrown_exceptions_report_names_its_method()
+        {
+            using var run = new Game_Run();
+            run.Do(Game_Run.SignIn("dana", "taxi1234"));
+            run.Do("call Chats_List_Panel.SendAnswerToPlayers abc");
+            Game_Play.Until(run, "'dana' reports multi_error");
+            Assert.Matches("\"method\":\"\\w+", run.Server.Output);
+        }
+
         /// <summary>A player of its own, since quitting ends the player's process.</summary>
         [Fact]
         public void Leaving_the_app_asks_then_the_player_ends()

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -57,13 +58,18 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write(message, LogType.Error);
         public static void LogErrorFormat(string format, params object[] args) => Write(string.Format(format, args), LogType.Error);
         public static void LogException(Exception exception) =>
-            Application.Report(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+            Application.Report(exception.GetType().Name + ": " + exception.Message, Engine_Stack(exception.StackTrace), LogType.Exception);
         public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void Assert(bool condition, object message = null) { if (!condition) Write(message ?? "Assertion failed", LogType.Assert); }
         public static void Break() { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
         private static void Write(object message, LogType type) =>
             Application.Report(message?.ToString() ?? "Null", Environment.StackTrace, type);
+        /// <summary>.NET's stack ("   at A.B.M(T a) in f:line N") in the engine's form ("A.B.M (T a) (at f:N)").</summary>
+        private static string Engine_Stack(string stack) =>
+            Regex.Replace(stack ?? "", @"^\s*at (.+?)\((.*?)\)(?: in (.+):line (\d+))?\r?$",
+                m => m.Groups[1].Value + " (" + m.Groups[2].Value + ")" + (m.Groups[3].Success ? " (at " + m.Groups[3].Value + ":" + m.Groups[4].Value + ")" : ""),
+                RegexOptions.Multiline);
     }
 
     public enum RuntimePlatform
