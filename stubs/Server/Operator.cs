@@ -6,6 +6,8 @@
 //   logout USER      the extension response {"_cmd":"logout","platform":"3"} (another device logged
 //                    in as the user: Logged_Out), then the user is logged out
 //   popup USER TEXT  a server exception's popup, {"_cmd":"popup","id":1003,"str1":TEXT}
+//   object USER KEY=VALUE ...  an object (onObjectReceived) to that user, from no one (a VALUE as in
+//                    users.txt)
 //   users, rooms     list who is logged in / the rooms and who is in them
 //   help, quit
 // When the input closes the server keeps running until it is killed.
@@ -83,6 +85,19 @@ namespace Server_Stand_In
                     }
                     Log.Line("popup sent");
                     break;
+                case "object":
+                    var words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    var obj = new JsonObject();
+                    foreach (var word in words.Skip(1).Where(w => w.IndexOf('=') > 0))
+                        obj[word.Substring(0, word.IndexOf('='))] = Data_Files.Value(word.Substring(word.IndexOf('=') + 1));
+                    lock (zone.Sync)
+                    {
+                        user = zone.FindUser(words.FirstOrDefault() ?? "");
+                        if (user == null) { Log.Line("object: no such user"); break; }
+                        zone.SendObject(user, obj);
+                    }
+                    Log.Line("object sent to " + user + ": " + obj.ToJsonString());
+                    break;
                 case "users":
                     lock (zone.Sync)
                         foreach (var s in zone.Sessions)
@@ -95,7 +110,7 @@ namespace Server_Stand_In
                             Log.Line(r + " " + r.Users.Count + "/" + r.MaxUsers + ": " + string.Join(", ", r.Users.Select(u => u.Name)));
                     break;
                 case "help":
-                    Log.Line("commands: admin TEXT | kick USER | restart SECONDS | logout USER | popup USER TEXT | users | rooms | quit");
+                    Log.Line("commands: admin TEXT | kick USER | restart SECONDS | logout USER | popup USER TEXT | object USER KEY=VALUE ... | users | rooms | quit");
                     break;
                 case "quit":
                     Log.Line("quitting");

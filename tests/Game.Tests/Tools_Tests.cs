@@ -53,6 +53,17 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>An object that the server's operator sends to the user shows its keys and values in the debug panel's log.</summary>
+        [Fact]
+        public void An_object_from_the_server_shows_in_the_debug_panels_log()
+        {
+            using var run = new Game_Run(null, "--dev");
+            run.Do(SignIn);
+            run.Server.Command("object dana score=42");
+            Assert.True(run.Server.WaitFor("object sent"));
+            Assert.Contains("regular: score | 42", run.Do("wait 0.5", "click Log"));
+        }
+
         [Fact]
         public void The_testing_panels_shortcuts_open_their_prompts_and_prizes_and_the_rank_up_test_sets_the_rank()
         {
