@@ -64,6 +64,8 @@ namespace Assets.Code.Managers
                 }
                 Executor.QueueExecution(MoveToIntro);
             }
+            // Back in the lobby, the competition countdown finds the new lobby's texts.
+            else Object_Mapper.FindObjectOfType<Game_Manager>().OnJoinRoom();
         }
 
         private void MoveToIntro()
