@@ -147,7 +147,7 @@ namespace Server_Stand_In
                 r.Reply("multi_collectPrize_res", new JsonObject { ["res"] = "no_prize" });
                 return;
             }
-            var rank = Json.Number(u.Variables.GetValueOrDefault("r")).ToString();
+            var rank = Json.Number(r.User.Variables.GetValueOrDefault("r")).ToString();
             var items = Settings(r.Zone, "prize").FirstOrDefault(p => p[0] == rank)?.Skip(1).Select(int.Parse).ToArray();
             var free = Json.Int(r.Data, "fp");
             var upgraded = r.Data["up"] == null ? (int?)null : Json.Int(r.Data, "up");

@@ -1,10 +1,12 @@
 // Part of the game's server stand-in (see Program.cs): what the game's developer tools ask for.
 //   multi_setRankTemp {id}  (Lobby_Room_Manager.RankUpTest) → the user's rank, its user variable r,
 //                           is id for the rest of the session (uVars to the user and its rooms);
-//                           users.txt keeps the rank it had
+//                           users.txt keeps the rank it had; a higher rank makes its rank-up prize wait
+//                           (prize=1, multi_collectPrize in Lobby_Coins.cs)
 //   multi_getQuestions {questions, quiz, london?}  (Audio_Question_Loader) → getQuestions_res
 //                           {questionList} (the city's questions) or {quizList} (its roadblocks), as
 //                           JSON text: [{i, q, a1, a2...}] from questions.txt, the right answer first
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -16,6 +18,7 @@ namespace Server_Stand_In
         {
             var rank = Json.Int(r.Data, "id");
             if (rank < 1) { Log.Line(r.User + ": multi_setRankTemp without a rank"); return; }
+            if (r.User.Record != null && rank > Json.Number(r.User.Variables.GetValueOrDefault("r"))) r.User.Record.Fields["prize"] = 1;
             r.Zone.SetUserVariables(r.User, new JsonObject { ["r"] = rank });
             Log.Line(r.User + " rank set to " + rank + " until the session ends");
         }

@@ -176,6 +176,18 @@ namespace Game.Tests
             Assert.InRange(Seconds(again), 1, 59);
         }
 
+        /// <summary>The rank-up test raises dana's rank (3) to 5: back in the lobby, that rank's prize waits and is collected.</summary>
+        [Fact]
+        public void A_rank_raised_by_the_rank_up_test_has_its_prize_waiting()
+        {
+            using var run = new Game_Run();
+            run.Do(Game_Run.Then(Game_Run.SignIn("dana", "taxi1234"), "call Lobby_Room_Manager.RankUpTest 5", "wait 2",
+                "call Lobby_Room_Manager.EnterRoomMulti york", "wait 3", "call Trivia_Intro_Logic.BackToLobby", "wait 6",
+                "click " + Prize + "Stage_One/Items/Select_First", "wait 4", "click " + Prize + "Stage_Two/Proceed", "wait 4",
+                "click " + Prize + "Stage_One/Items/Select_Second", "wait 4"));
+            Assert.True(run.Server.WaitFor("'dana' collected the prize of rank 5: 17 and 8"));
+        }
+
         /// <summary>ronit (rank 2) has no cab: the free look (11) is collected alone, and the upgraded one opens the subscription offer in the popup's place.</summary>
         [Fact]
         public void Without_a_cab_only_the_free_look_is_collected_and_the_upgrade_opens_the_subscription_offer()
