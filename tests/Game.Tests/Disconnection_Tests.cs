@@ -46,6 +46,17 @@ namespace Game.Tests
             Assert.Contains("prompts: none", login);
         }
 
+        /// <summary>The saved users' screen's back button hides when the connection is lost.</summary>
+        [Fact]
+        public void The_saved_users_back_button_hides_when_the_connection_is_lost()
+        {
+            using var run = new Game_Run();
+            UnityEngine.Object.FindObjectOfType<Code.solnonia.Code.Cache.Users.Cached_User_Manager>().SaveUser(new Assets.Code.Player.Login_Details("dana", "taxi1234"));
+            Assert.Contains("Back  [Users_Back_Button]", run.Do("wait 3"));
+            run.Server.Dispose();
+            Assert.DoesNotContain("Back  [Users_Back_Button]", run.Do("wait 2"));
+        }
+
         [Fact]
         public void Switching_user_from_the_profile_goes_back_to_the_login_scene()
         {

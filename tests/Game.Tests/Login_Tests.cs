@@ -132,6 +132,18 @@ namespace Game.Tests
             Assert.Contains("login refused (banned)", run.Server.Output);
         }
 
+        /// <summary>The saved users' screen's buttons open the sign-in form (whose back returns to the list) and sign-up.</summary>
+        [Fact]
+        public void The_saved_users_screens_buttons_open_the_sign_in_form_and_sign_up()
+        {
+            using var run = new Game_Run();
+            UnityEngine.Object.FindObjectOfType<Cached_User_Manager>().SaveUser(new Assets.Code.Player.Login_Details("dana", "taxi1234"));
+            Assert.Contains("Login_View  [Login_View]", run.Do("wait 3", "click Canvas/User_Selection_View/Add_Account", "wait 0.2"));
+            var register = run.Do("click Canvas/Top_Bar/Back_Holder/Back", "wait 0.2", "click Canvas/User_Selection_View/Create_Account", "wait 0.2");
+            Assert.Contains("Register_View  [Register_View]", register);
+            Assert.DoesNotContain("User_Selection_View  [User_Selection_View]", register);
+        }
+
         [Fact]
         public void Login_Page_signs_a_guest_in_then_a_registered_user()
         {
