@@ -48,11 +48,13 @@ namespace Game.Tests
             Assert.Contains("_errorMessage  [RTLTextMeshPro \"מה שאמרת אינו חלק מהתשובות. נסו שוב\"]", run.Do(Say("purple")));
             Assert.DoesNotContain("answered", run.Server.Output);
 
-            var result = run.Do(Say("blu"));
+            run.Do(Say("blu"));
+            Assert.True(run.Server.WaitFor("results", 5));
+            var result = run.Do("wait 1");
             Assert.Contains("'dana' answered blue, right, 2 stars", run.Server.Output);
             Assert.Contains("results {\"answers\":[{\"status\":1,\"userId\":2,\"stars\":2}]", run.Server.Output);
             Assert.Contains("_points  [TextMeshProUGUI \"+10\"]", result);
-            Assert.Contains("Meter  [Speech_Meter]", run.Do("wait 1"));
+            Assert.Contains("Meter  [Speech_Meter]", result);
         }
 
         [Fact]
@@ -117,11 +119,14 @@ namespace Game.Tests
             Data(run, FourAnswers + "checkpoint 90 500\nbonus 3 100\n");
             Start(run, "york", 3);
 
-            Assert.Contains("_distanceText  [RTLTextMeshPro \"60 ק\"מ לתחנה הבאה\"]", run.Do(Say("blue").Then("wait 2")));
+            run.Do(Say("blue"));
+            Assert.Contains("_distanceText  [RTLTextMeshPro \"60 ק\"מ לתחנה הבאה\"]", Until(run, "results"));
             Until(run, ": turn 302");
             run.Do(Say("whale"));
             Until(run, ": turn 303");
-            var checkpoint = run.Do(Say("eight").Then("wait 12"));
+            run.Do(Say("eight"));
+            Until(run, "answered eight");
+            var checkpoint = run.Do("wait 7");
             Assert.Contains("_progressionText  [TextMeshProUGUI \"3/5\"]", checkpoint);
             Assert.Contains("_bonusText  [RTLTextMeshPro \"זכיתם ב- <color=#FFD600>100 מטבעות מיקמק</color>\"]", checkpoint);
             Assert.Contains("_coins  [TextMeshProUGUI \"500\"]", checkpoint);
@@ -172,11 +177,58 @@ namespace Game.Tests
             run.Do(Say("blue"));
 
             Assert.Contains("prompts: Prompt_Game_Leave", run.Do("call Game_Logic_Trivia.LeaveTheGame", "wait 1"));
-            var summary = run.Do("call Prompt_Game_Leave.ExitGame", "wait 20");
+            var summary = run.Do("click Prompt_Game_Leave(Clone)/Frame/Exit", "wait 20");
             Assert.Contains("'dana' leaves the game", run.Server.Output);
             Assert.Contains("Game_End_Summary(Clone)", summary);
             Assert.Matches("Score  \\[Increment_Digits\\]\\s+_text  \\[TextMeshProUGUI \"3\"\\]", summary);
             Assert.Contains("scene: l ", run.Do("call Game_End_Summary.ClosePopup", "wait 5"));
+        }
+
+        [Fact]
+        public void After_a_game_the_lobby_holds_the_user_with_its_coins_and_a_second_game_starts_from_the_same_sign_in()
+        {
+            using var run = new Game_Run();
+            Data(run, FourAnswers.Split('\n')[0] + "\ncheckpoint 30 500\n");
+            Start(run, "york", 3);
+            run.Do(Say("blue"));
+            Until(run, "the game ends (10)");
+
+            var lobby = run.Do("call Trivia_Board.EndGameSummary", "wait 20", "call Game_End_Summary.ClosePopup", "wait 5");
+            Assert.Contains("_userName  [RTLTextMeshPro \"dana\"]", lobby);
+            Assert.Contains("_coins  [TextMeshProUGUI \"1,000\"]", lobby);
+            run.Do("call Lobby_Room_Manager.EnterRoomMulti york", "wait 3", "call Trivia_Intro_Logic.ChangeTopic 3", "wait 0.5", "call Trivia_Intro_Logic.StartGameNow");
+            Until(run, "apptny3_101': turn 301");
+        }
+
+        /// <summary>A picture round's status 14 names the right answer: a wrong word or silence shows the right one at the round's end.</summary>
+        [Theory]
+        [InlineData("phone", "")]
+        [InlineData(null, "time turn 0.5\n")]
+        public void A_picture_round_shows_its_right_word_at_its_end_after_a_wrong_one_or_none(string said, string cab)
+        {
+            using var run = new Game_Run();
+            Data(run, cab + "q york 1 151 | מה רואים בתמונה? | clock | phone | train\n");
+            Start(run, "york", 1);
+            if (said != null) run.Do(Say(said));
+
+            var end = Until(run, "the game ends (10)");
+            Assert.Contains("_answer  [TextMeshProUGUI \"clock\"]", end);
+            Assert.DoesNotContain("\"phone\"]", end);
+        }
+
+        /// <summary>A normal build turns New York's answer buttons off (Answer_Entry.SetButtonState): only the microphone answers.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void A_tap_on_an_answer_answers_in_a_development_build_and_not_in_a_normal_one(bool dev)
+        {
+            using var run = new Game_Run(null, dev ? new[] { "--dev" } : new string[0]);
+            Data(run, FourAnswers);
+            var turn = Start(run, "york", 3);
+            run.Do(new[] { "click Game/Modes/Four/Answer" + Slot(turn, "green") }.Then(Say("blue")));
+
+            Until(run, dev ? "answered green" : "answered blue");
+            Assert.DoesNotContain(dev ? "answered blue" : "answered green", run.Server.Output);
         }
     }
 }

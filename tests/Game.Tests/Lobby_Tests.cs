@@ -83,6 +83,20 @@ namespace Game.Tests
             Assert.True(run.Server.WaitFor("'dana' joined room 2 'apptl2_"));
         }
 
+        /// <summary>A listed room that is removed (its only rider gone) drives off the list.</summary>
+        [Fact]
+        public void A_listed_room_that_is_removed_leaves_the_list()
+        {
+            using var run = new Game_Run();
+            var yossi = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "call Lobby_Room_Manager.EnterRoomMulti york", "wait 600"));
+            Assert.True(run.Server.WaitFor("'yossi' joined room 2 'apptny2_"));
+            Assert.Contains("Room_Entry_Panel(Clone)", run.Do(Game_Run.SignIn("dana", "taxi1234")));
+
+            yossi.Dispose();
+            Assert.True(run.Server.WaitFor("'yossi' disconnected"));
+            Assert.DoesNotContain("Room_Entry_Panel(Clone)", run.Do("wait 3"));
+        }
+
         /// <summary>tester has no mikcash for the room's price: the buy prompt, and nothing is sent.</summary>
         [Fact]
         public void Joining_a_listed_room_without_its_price_opens_the_buy_prompt()
@@ -170,9 +184,10 @@ namespace Game.Tests
             using var run = new Game_Run();
             run.Do(Game_Run.SignIn("dana", "taxi1234"));
             var instructions = run.Do("call Lobby/Profile Profile_Manager.ToggleProfile", "wait 0.5", "call Profile_Manager.CreateInstructions", "wait 1",
-                "click Instructions_Manager(Clone)/London_Tab");
+                "click Instructions_Manager(Clone)/London_Tab", "wait 0.5");
             Assert.Contains("      London\n", instructions);
             Assert.DoesNotContain("New_York", instructions);
+            Assert.Equal("Benny", UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Image>().Single(i => i.name == "_presentor").sprite?.name);
 
             run.Do("call Lobby/Competition_Instructions Competition_Instructions_Manager.Show", "call Competition_Instructions_Manager.TermsAndConditions");
             Assert.Contains("[open url] http://www.solmevik.co.il/jsp/terms_summer.jsp", run.Output.ToString());
