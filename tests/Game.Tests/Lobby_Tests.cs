@@ -30,9 +30,9 @@ namespace Game.Tests
             Assert.DoesNotContain("\"yossi\"", run.Do("wait 1"));
         }
 
-        /// <summary>The next lobby (here after switching to a registered user) joined, the countdown shows in its texts again.</summary>
+        /// <summary>Signed in from the lobby, the countdown shows again in the lobby joined after a game.</summary>
         [Fact]
-        public void A_guest_sees_the_competition_count_down_and_the_next_lobby_shows_it_again()
+        public void A_guest_sees_the_competition_count_down_and_again_after_a_game()
         {
             var start = System.DateTime.Now.AddDays(2).AddHours(3).AddMinutes(30);
             using var run = new Game_Run(Server_Process.Start(zone: text => text.Replace("competition 2027-01-03T18:00 2027-01-10T18:00",
@@ -42,8 +42,9 @@ namespace Game.Tests
             Assert.Contains("Days  [Text \"2\"]", lobby);
             Assert.Contains("Hours  [Text \"3\"]", lobby);
 
-            run.Do("call Lobby/Profile Profile_Manager.ToggleProfile", "wait 0.5", "call Profile_Manager.Login", "wait 3");
-            Assert.Contains("Days  [Text \"2\"]", run.Do(Game_Run.SignIn("dana", "taxi1234")));
+            run.Do("call Login_Page.set_UserName dana", "call Login_Page.set_Password taxi1234", "call Login_Page.OnLoginButtonPress", "wait 3",
+                "call Lobby_Room_Manager.EnterRoomMulti york", "wait 3", "call Trivia_Intro_Logic.BackToLobby");
+            Assert.Contains("Days  [Text \"2\"]", Game_Play.Until(run, "'dana' left room 2"));
         }
 
         [Fact]
