@@ -27,6 +27,19 @@ namespace Game.Tests
             return Until(run, ": turn ");
         }
 
+        /// <summary>A four-answer round's speaker fetches its answer's clip once a question; a second press replays it.</summary>
+        [Fact]
+        public void An_answers_speaker_fetches_its_clip_once_a_question()
+        {
+            using var run = new Game_Run();
+            Data(run, "time turn 90\n" + FourAnswers);
+            Start(run, "york", 3);
+            run.Do("click Game/Modes/Four/Answer1/Speaker");
+            Until(run, "_a");
+            run.Do("click Game/Modes/Four/Answer1/Speaker", "wait 2");
+            Assert.Single(Regex.Matches(run.Server.Output, "questions/Regular/\\d+_a"));
+        }
+
         [Fact]
         public void The_tutorial_checks_its_two_questions_on_the_device_rewards_its_end_and_its_play_button_joins_a_real_game()
         {
