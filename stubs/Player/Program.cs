@@ -19,6 +19,8 @@ namespace Player
             {
                 if (!session.Execute(line)) break;
             }
+            // As the engine's player quits: every object goes (OnDisable, OnDestroy).
+            UnityEngine.Engine_Loop.Reset();
             return 0;
         }
     }
