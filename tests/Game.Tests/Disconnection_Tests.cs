@@ -181,16 +181,6 @@ namespace Game.Tests
             Assert.EndsWith("[quit]", player.Output);
         }
 
-        /// <summary>When the player ends, its objects go, and Sfs_Cleaner logs the connection out.</summary>
-        [Fact]
-        public void The_player_ending_logs_the_user_out()
-        {
-            using var run = new Game_Run();
-            using var player = new Player_Process(run, Game_Run.Then(Game_Run.SignIn("yossi", "moshe99"), "quit"));
-            Assert.True(player.Ended(60));
-            Assert.True(run.Server.WaitFor("'yossi' logged out"));
-        }
-
         /// <summary>Settings that force a newer version: the update prompt's button opens the download and quits.</summary>
         [Fact]
         public void The_update_prompt_opens_the_download_and_the_player_ends()

@@ -36,7 +36,8 @@ namespace Game.Tests
         {
             // A new process would start with a new player of its own, no game played (no feedback
             // prompt), no key of a connection and an executor that runs (a run that ended while a
-            // scene loaded leaves it paused).
+            // scene loaded leaves it paused), and a client of its own.
+            New_Client();
             global::Assets.Code.Auxiliary.Globals.Player.Myself = new global::Assets.Code.Player.Me();
             global::Assets.Code.Auxiliary.Globals.ShowGameFeedback = false;
             global::Assets.Code.Network.Comm.Get.RandomKey = null;
@@ -44,6 +45,18 @@ namespace Game.Tests
             global::Assets.Code.Managers.Executor.Resume();
             _player = new Player_Session(Output);
             _player.Start(new[] { "--data", Data, "--assets", Assets, "--web", "127.0.0.1:" + Server.Port }.Concat(_settings));
+        }
+
+        /// <summary>
+        /// The last run's objects gone (its Sfs_Cleaner disposes of the client), a client of its own,
+        /// as a new process starts with.
+        /// </summary>
+        public static void New_Client()
+        {
+            UnityEngine.Engine_Loop.Reset();
+            global::Assets.Code.Network.Comm.Get.Dispose();
+            global::Assets.Code.Network.Comm.Get.CreateNewClient();
+            global::Assets.Code.Network.Comm.Get.Client.debug = false;
         }
 
         /// <summary>From the start to the lobby: the login form, signed in as the user.</summary>

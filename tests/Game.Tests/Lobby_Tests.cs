@@ -25,7 +25,7 @@ namespace Game.Tests
                 Assert.True(run.Server.WaitFor("'yossi' joined room 1 'l'"));
                 var both = run.Do("wait 1");
                 Assert.Matches("_userName  \\[RTLTextMeshPro \"dana\"\\][\\s\\S]*_userName  \\[RTLTextMeshPro \"yossi\"\\]", both);
-                Assert.True(run.Server.WaitFor("'yossi' disconnected"));
+                Assert.True(run.Server.WaitFor("'yossi' logged out"));
             }
             Assert.DoesNotContain("\"yossi\"", run.Do("wait 1"));
         }
@@ -157,7 +157,7 @@ namespace Game.Tests
             using (new Player_Process(run, Game_Run.Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
                 "click Private/List/Invite_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 2", "quit")))
             {
-                Assert.True(run.Server.WaitFor("'noam' disconnected"));
+                Assert.True(run.Server.WaitFor("'noam' logged out"));
             }
             Assert.DoesNotContain("Prompt_Notification", run.Do("wait 0.5"));
 

@@ -12,6 +12,7 @@ namespace Game.Tests
     {
         private static Player_Session Start(string assets)
         {
+            Game_Run.New_Client();
             var player = new Player_Session(new StringWriter());
             player.Start(new[] { "--data", Directory.CreateTempSubdirectory().FullName, "--assets", assets });
             return player;
