@@ -46,6 +46,17 @@ namespace Game.Tests
             Assert.Contains("prompts: none", login);
         }
 
+        /// <summary>The saved users' screen's back button hides when the connection is lost.</summary>
+        [Fact]
+        public void The_saved_users_back_button_hides_when_the_connection_is_lost()
+        {
+            using var run = new Game_Run();
+            UnityEngine.Object.FindObjectOfType<Code.solnonia.Code.Cache.Users.Cached_User_Manager>().SaveUser(new Assets.Code.Player.Login_Details("dana", "taxi1234"));
+            Assert.Contains("Back  [Users_Back_Button]", run.Do("wait 3"));
+            run.Server.Dispose();
+            Assert.DoesNotContain("Back  [Users_Back_Button]", run.Do("wait 2"));
+        }
+
         [Fact]
         public void Switching_user_from_the_profile_goes_back_to_the_login_scene()
         {
@@ -145,6 +156,17 @@ namespace Game.Tests
             Assert.Matches("\"condition\":\"ArgumentException: in the lobby\"", run.Server.Output);
             Assert.Matches("\"type\":\"Exception\"", run.Server.Output);
             Assert.Matches("\"device_uid\":\"player-device-1\"", run.Server.Output);
+        }
+
+        /// <summary>A thrown exception's report names the method that threw, read from the engine's form of its stack.</summary>
+        [Fact]
+        public void A_thrown_exceptions_report_names_its_method()
+        {
+            using var run = new Game_Run();
+            run.Do(Game_Run.SignIn("dana", "taxi1234"));
+            run.Do("call Chats_List_Panel.SendAnswerToPlayers abc");
+            Game_Play.Until(run, "'dana' reports multi_error");
+            Assert.Matches("\"method\":\"\\w+", run.Server.Output);
         }
 
         /// <summary>A player of its own, since quitting ends the player's process.</summary>

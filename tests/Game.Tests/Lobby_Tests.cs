@@ -25,13 +25,14 @@ namespace Game.Tests
                 Assert.True(run.Server.WaitFor("'yossi' joined room 1 'l'"));
                 var both = run.Do("wait 1");
                 Assert.Matches("_userName  \\[RTLTextMeshPro \"dana\"\\][\\s\\S]*_userName  \\[RTLTextMeshPro \"yossi\"\\]", both);
-                Assert.True(run.Server.WaitFor("'yossi' disconnected"));
+                Assert.True(run.Server.WaitFor("'yossi' logged out"));
             }
             Assert.DoesNotContain("\"yossi\"", run.Do("wait 1"));
         }
 
+        /// <summary>Signed in from the lobby, the countdown shows again in the lobby joined after a game.</summary>
         [Fact]
-        public void A_guest_sees_the_competition_count_down()
+        public void A_guest_sees_the_competition_count_down_and_again_after_a_game()
         {
             var start = System.DateTime.Now.AddDays(2).AddHours(3).AddMinutes(30);
             using var run = new Game_Run(Server_Process.Start(zone: text => text.Replace("competition 2027-01-03T18:00 2027-01-10T18:00",
@@ -40,6 +41,10 @@ namespace Game.Tests
 
             Assert.Contains("Days  [Text \"2\"]", lobby);
             Assert.Contains("Hours  [Text \"3\"]", lobby);
+
+            run.Do("call Login_Page.set_UserName dana", "call Login_Page.set_Password taxi1234", "call Login_Page.OnLoginButtonPress", "wait 3",
+                "call Lobby_Room_Manager.EnterRoomMulti york", "wait 3", "call Trivia_Intro_Logic.BackToLobby");
+            Assert.Contains("Days  [Text \"2\"]", Game_Play.Until(run, "'dana' left room 2"));
         }
 
         [Fact]
@@ -152,7 +157,7 @@ namespace Game.Tests
             using (new Player_Process(run, Game_Run.Then(Game_Run.SignIn("noam", "abcd1234"), "wait 1", "call Toggle_Mode.ChangeMode", "wait 1",
                 "click Private/List/Invite_Entry_Panel(Clone)#1/_checkboxPanel", "call Private_Game_Controller.SendGameRequestLondon", "wait 2", "quit")))
             {
-                Assert.True(run.Server.WaitFor("'noam' disconnected"));
+                Assert.True(run.Server.WaitFor("'noam' logged out"));
             }
             Assert.DoesNotContain("Prompt_Notification", run.Do("wait 0.5"));
 
