@@ -30,6 +30,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Tab_goes_from_the_name_to_the_password_where_enter_signs_in()
+        {
+            using var run = new Game_Run();
+            run.Do(LoginForm);
+            Assert.Contains("scene: login ", run.Do("type Canvas/Login_View/Username dana", "type Canvas/Login_View/Password taxi1234", "key Return", "wait 3"));
+            Assert.Contains("scene: l ", run.Do("key Tab", "wait 0.2", "key Return", "wait 3"));
+            Assert.True(run.Server.WaitFor("'dana' joined room 1 'l'"));
+        }
+
+        [Fact]
         public void A_wrong_password_shows_its_message_and_is_not_sent_again_and_an_empty_one_is_caught_before_sending()
         {
             using var run = new Game_Run();
