@@ -16,7 +16,8 @@ namespace Game.Tests
             using var yossi = new Player_Process(run, SignIn("yossi", "moshe99")
                 .Then("call Lobby_Room_Manager.EnterRoomMulti york", "wait 3", "call Trivia_Intro_Logic.ChangeTopic 3",
                     "call Trivia_Intro_Logic.ChangeTopic 1", "wait 150", "call Trivia_Intro_Logic.StartGameNow", "wait 600"));
-            Assert.True(run.Server.WaitFor("'yossi' joined room 2"));
+            // The driver's topic is chosen before the passenger looks at it.
+            Assert.True(run.Server.WaitFor(": topic 1"));
 
             var intro = run.Do("wait 1", "call Room_Entry_Panel.OnRoomButtonClick", "wait 5");
             Assert.Contains("scene: Trivia_Intro", intro);
