@@ -58,6 +58,18 @@ namespace Game.Tests
             Assert.Contains("Meter  [Speech_Meter]", result);
         }
 
+        /// <summary>The player's end destroys the board's objects children first, so the speakers still find the board.</summary>
+        [Fact]
+        public void Quitting_in_a_four_answer_round_sends_no_error_report()
+        {
+            using var run = new Game_Run();
+            Data(run, FourAnswers);
+            Start(run, "york", 3);
+            UnityEngine.Engine_Loop.Reset();
+            Assert.True(run.Server.WaitFor("'dana' logged out"));
+            Assert.DoesNotContain("multi_error", run.Server.Output);
+        }
+
         [Fact]
         public void A_tapped_answer_is_sent_as_its_text_and_only_once()
         {

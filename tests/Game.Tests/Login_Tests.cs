@@ -103,6 +103,34 @@ namespace Game.Tests
             Assert.Equal("shira7", Assert.Single(UnityEngine.Object.FindObjectOfType<Cached_User_Manager>().GetCachedUsers())._username);
         }
 
+        /// <summary>The eye's sprites are loaded by their keys: the eye shows the password, then hides it again.</summary>
+        [Fact]
+        public void The_eye_shows_and_hides_the_typed_password()
+        {
+            using var run = new Game_Run();
+            run.Do(LoginForm);
+            run.Do("type Canvas/Login_View/Password taxi1234");
+            Assert.Contains("Text  [RTLTextMeshPro \"taxi1234\"]", run.Do("call Canvas/Login_View/Password_Status Input_Status_Password_View.ChangeVisibility"));
+            Assert.Contains("Text  [RTLTextMeshPro \"********\"]", run.Do("call Canvas/Login_View/Password_Status Input_Status_Password_View.ChangeVisibility"));
+            Assert.Equal("", run.Output.ToString());
+        }
+
+        [Fact]
+        public void A_suggested_password_shows_in_clear_text_and_creates_the_account()
+        {
+            using var run = new Game_Run();
+            run.Do("wait 3", "call Login_Manager_View.StartRegister", "wait 0.2", "type Canvas/Register_View/Name_Panel/Name shira7",
+                "call Register_View.CreatePassword", "wait 1");
+            var shown = System.Text.RegularExpressions.Regex.Match(run.Do("call Register_View.SuggestPassword", "wait 1"),
+                "Password  \\[TMP_InputField \"(\\w+)\"\\]\\s+Text  \\[RTLTextMeshPro \"(\\w+)\"");
+            Assert.True(shown.Success);
+            Assert.Equal(shown.Groups[1].Value, shown.Groups[2].Value);
+            Assert.Equal("", run.Output.ToString());
+
+            run.Do("call Register_View.CreateAccount", "wait 4");
+            Assert.Contains("shira7 " + shown.Groups[1].Value + " var.i=108", File.ReadAllText(Path.Combine(run.Server.Data, "users.txt")));
+        }
+
         [Fact]
         public void Playing_as_a_guest_reaches_the_lobby_as_a_guest()
         {

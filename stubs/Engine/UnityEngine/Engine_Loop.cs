@@ -53,10 +53,10 @@ namespace UnityEngine
         /// <summary>Destroys every object (OnDisable, OnDestroy) and forgets all state: a new, empty player.</summary>
         public static void Reset()
         {
-            // The scene's objects go first, then those kept across loads, as when the player quits.
-            foreach (var g in Objects.OrderBy(o => o.transform.root.gameObject._dontDestroy).ToList())
-                foreach (var c in g._components.ToList())
-                    if (!c._destroyed) Guard(() => DestroyComponent(c));
+            // The scene's objects go first, then those kept across loads, as when the player quits;
+            // root by root, children first, as a scene change destroys them.
+            foreach (var root in Roots().OrderBy(r => r._dontDestroy).ToList())
+                Guard(() => DestroyNow(root));
             foreach (var g in Objects.ToList())
             {
                 g._destroyed = true;
