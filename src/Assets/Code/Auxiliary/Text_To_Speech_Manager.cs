@@ -100,6 +100,9 @@ namespace Assets.Code.Auxiliary
             SavWav.Save(sb.ToString(), clip);
 
             onTextToSpeechSuccessEvent?.Invoke(clip);
+
+            if (_automaticPlay)
+                onTextToSpeechAutomaticSuccessEvent?.Invoke(clip);
         }
 
         public void SynthesizeFiles(int id, string content, int answerId)
