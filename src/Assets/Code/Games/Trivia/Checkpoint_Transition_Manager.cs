@@ -42,7 +42,7 @@ namespace Assets.Code.Games.Trivia
             {"Splendid!", "It's getting harder, ready?", "Well done, you've made progress"};
 
         private string[] _hunidThousandEnglish = new[]
-            {"אתם גדולים!", "קדימה למיליון!"};
+            {"You're great!", "On to the million!"};
 
         private string[] _halfMilEnglish = new[]
             {"Great! you're almost there", "WOW! you're very close", "WOW!"};
