@@ -13,20 +13,19 @@ namespace Assets.Code.Games.Trivia
 
         /// <summary>
         /// The current count is read back from the label, so the label must hold a plain number
-        /// with comma grouping; an empty label, such as 0 formatted with "#,#", makes Int32.Parse
-        /// throw.
+        /// with comma grouping; an empty label, such as 0 formatted with "#,#", counts as 0.
         /// </summary>
         public void IncrementCoins(int targetCoins)
         {
             var initialScore = _coinsText.text.Replace(",", "");
-            StartCoroutine(ScoreUp(Int32.Parse(initialScore), targetCoins));
+            StartCoroutine(ScoreUp(initialScore.Length == 0 ? 0 : Int32.Parse(initialScore), targetCoins));
         }
 
         private IEnumerator ScoreUp(int initiaScore, int targetScore)
         {
             var addbyamount = 0;
             // The step grows with the target, e.g. 5 up to 1000 and 5000 up to 1,000,000. A target
-            // above 1,000,000 leaves the step at 0 and the loop never ends.
+            // above 1,000,000 uses a step of one two-hundredth of the target, as the tiers below do.
             if (targetScore <= 1000)
                 addbyamount = 5;
             else if (targetScore <= 10000)
@@ -35,6 +34,8 @@ namespace Assets.Code.Games.Trivia
                 addbyamount = 500;
             else if (targetScore <= 1000000)
                 addbyamount = 5000;
+            else
+                addbyamount = targetScore / 200;
             
             for (int i = initiaScore; i < targetScore; i += addbyamount)
             {
