@@ -44,13 +44,19 @@ namespace Assets.Code.Games.Trivia
 
             var foundFuelUp = false;
             var fuelUpIndex = 0;
+            var stillQueued = new List<Fuel_Box>(_fuelUnitsQueue);
+            stillQueued.Reverse();
+            _fuelUnitsQueue.Clear();
+            foreach (var line in stillQueued)
+                if (System.Array.IndexOf(_fuelLines, line) >= fuel)
+                    _fuelUnitsQueue.Push(line);
             // Assumes _fuelLines has at least maxFuel entries.
             for (int i = 0; i < maxFuel; i++)
             {
                 if (fuel <= i)
                 {
                     foundFuelDown = true;
-                    if (_fuelLines[i].Down == false)
+                    if (_fuelLines[i].Down == false && !_fuelUnitsQueue.Contains(_fuelLines[i]))
                     {
                         _fuelLines[i].FuelDownIdle();
                         _fuelUnitsQueue.Push(_fuelLines[i]);
