@@ -879,9 +879,9 @@ namespace Assets.Code.Games.trivia
                 {
                     var fuel = (string)room.GetVariable("fuel");
                     Executor.QueueExecution(_board.UpdateBoardFuelMeter, float.Parse(fuel));
-                    // Returning here skips every remaining changed variable in this update, so a
-                    // fuel change hides any km, position or power-up change in the same batch.
-                    return;
+                    // Moves on to the next changed variable, so km, position and power-up changes
+                    // in the same batch are still applied.
+                    continue;
                 }
 
                 if (variableKey.Equals("km") && variableChanged)
@@ -890,7 +890,7 @@ namespace Assets.Code.Games.trivia
                     _kmAccumilated = Int32.Parse(room.GetVariable("km").ToString());
                     Executor.QueueExecution(_board.UpdateBoardKmMeter,
                         (string) room.GetVariable("km"));
-                    return;
+                    continue;
                 }
 
                 if (variableKey.Equals("playersPos"))
