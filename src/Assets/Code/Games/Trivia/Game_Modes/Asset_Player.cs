@@ -26,6 +26,7 @@ namespace Assets.Code.Games.Trivia.Game_Modes
 		private bool _started;
 		private JsonData _dataStreamTemp;
 		private bool _resetQueueTemp;
+		private int _loadGeneration;
 
 		#endregion
 
@@ -40,9 +41,9 @@ namespace Assets.Code.Games.Trivia.Game_Modes
 			_isPictures = isPictures;
 			if (_isPictures)
 				_pictures = new Queue<Picture_Server>();
+			_started = true;
 			if (_dataStreamTemp != null)
 				SetData(_dataStreamTemp, _resetQueueTemp);
-			_started = true;
 		}
 
 		public void SetData(JsonData dataStream, bool resetQueue)
@@ -97,6 +98,7 @@ namespace Assets.Code.Games.Trivia.Game_Modes
 		/// </summary>
 		private IEnumerator LoadAudioFromServer(int questionId, bool roadblock = false)
 		{
+			int generation = _loadGeneration;
 			string audioUrl = "http://XXX/apps/taxiyork/questions/" +
 			                  ((roadblock == false) ? "Regular" : "Roadblock") + "/" + questionId + "_q.ogg";
 			audioUrl = audioUrl.Replace("XXX", Internet.GetHost());
@@ -108,6 +110,8 @@ namespace Assets.Code.Games.Trivia.Game_Modes
 			if (Globals.General.SOUNDS_DOWNLOAD_DELAY == false)
 				Common.StartWatch();
 			yield return www.SendWebRequest();
+			if (generation != _loadGeneration)
+				yield break;
 
 			if (www.isNetworkError || www.isHttpError)
 			{
@@ -218,6 +222,7 @@ namespace Assets.Code.Games.Trivia.Game_Modes
 			// Pending regular ids and loaded assets are dropped, so only the roadblock question
 			// remains queued.
 			ResetCurrentAudioAnswers();
+			_loadGeneration++;
 			StartCoroutine(LoadAudioFromServer(questionId, true));
 			if (_isPictures)
 				LoadPicturesFromServer(questionId);
