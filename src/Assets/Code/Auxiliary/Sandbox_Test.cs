@@ -166,9 +166,7 @@ namespace Assets.Code.Auxiliary {
 				// AudioSource, so the clip is taken out first.
 				yield return www.Send();
 				
-				// Only network errors are checked; an HTTP error response still goes on to
-				// GetContent.
-				if (www.isNetworkError)
+				if (www.isNetworkError || www.isHttpError)
 				{
 					Debug.Log(www.error);
 				}

@@ -146,12 +146,12 @@ namespace Assets.Code.Games.Trivia.Game_Modes
 
             using (UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(url, AudioType.OGGVORBIS))
             {
-                // Timeout is in seconds; on a network error only the error is logged and no answer
-                // audio plays.
+                // Timeout is in seconds; on a network or HTTP error only the error is logged and no
+                // answer audio plays.
                 www.timeout = 12;
                 yield return www.SendWebRequest();
          
-                if (www.isNetworkError)
+                if (www.isNetworkError || www.isHttpError)
                 {
                     Debug.Log(www.error);
                 }

@@ -332,7 +332,7 @@ namespace Assets.Code.Games.Trivia.Game_Modes
                 }
                 yield return www.SendWebRequest();
 
-                if (www.isNetworkError)
+                if (www.isNetworkError || www.isHttpError)
                 {
                     if (!General.SOUNDS_DOWNLOAD_DELAY)
                     {
