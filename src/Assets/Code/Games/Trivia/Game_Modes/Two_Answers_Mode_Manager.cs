@@ -48,8 +48,8 @@ namespace Assets.Code.Games.Trivia.Game_Modes
         }
 
         /// <summary>
-        /// The first loop runs for the length of answers, but the second runs over all four
-        /// entries. An answers array shorter than four therefore throws IndexOutOfRangeException.
+        /// Both loops run for the length of answers, so a two-answer array fills only the first
+        /// two entries.
         /// </summary>
         public override void SetTutorialQuestion(string question, string[] answers, float delayTime)
         {
@@ -61,7 +61,7 @@ namespace Assets.Code.Games.Trivia.Game_Modes
                 _answers[answer].SetRegular();
             }
 
-            for (int answer = 0; answer < _answers.Length; answer++)
+            for (int answer = 0; answer < answers.Length; answer++)
             {
                 _answers[answer].SetAnswer(answers[answer]);
             }
