@@ -294,6 +294,7 @@ namespace Assets.Code.Games.Trivia
             // Chats arriving during the 2.5 s cooldown are dropped, not queued.
             if (_bubbleReady)
             {
+                _bubbleText.text = chat;
                 _bubbleText.enabled = true;
                 _bubbleAnimator.SetTrigger("start");
                 StartCoroutine(BubbleCooldown());
