@@ -36,6 +36,7 @@ namespace Assets.Code.Games.trivia
         public void EnableUpgrade()
         {
             GetComponent<Button>().interactable = true;
+            GetComponent<Button>().enabled = true;
             GetComponent<Image>().sprite = _enabledButton;
             _powerup.color = _enableColor;
             _buttonImage.color = new Color(0, 0, 0, 1);
