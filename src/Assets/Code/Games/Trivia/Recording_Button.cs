@@ -143,6 +143,7 @@ namespace Assets.Code.Games.Trivia
         private void FailedRecognition()
         {
             _recordingError = true;
+            Object_Mapper.FindObjectOfType<Speech_Recognition_Manager>().OnVoiceRecognitionSuccess -= QuestionAnswered;
             ShowProcess(false);
             _processing = false;
 
@@ -218,11 +219,10 @@ namespace Assets.Code.Games.Trivia
 
             _deltaTime = 0;
             
-            // After a recognition error, the next release only clears the flag and does nothing
-            // else.
-            if (_ready == false || _recordingError == true)
+            // A release clears any recognition error flag; a rejected press does nothing else.
+            _recordingError = false;
+            if (_ready == false)
             {
-                _recordingError = false;
                 return;
             }
 
