@@ -36,10 +36,13 @@ namespace Assets.Code.Games.Trivia
 
         [SerializeField] float pitch = 1.6f;
 
+        [SerializeField] private bool _playAllOnAwake = false;
+
         private void Awake()
         {
-            // Plays every clip in _newestclips at start-up, three seconds apart, at full volume.
-            PlayAllSounds();
+            // When enabled, plays every clip in _newestclips at start-up, three seconds apart, at full volume.
+            if (_playAllOnAwake)
+                PlayAllSounds();
         }
 
         public void PlayAllSounds()
