@@ -21,6 +21,7 @@ namespace Assets.Code.Games.Trivia
             double max = 0;
             int indexOfMax = -1;
             int stars = 0;
+            int indexOfAlternative = -1;
 
             for (var index = 0; index < answers.Count; index++)
             {
@@ -47,9 +48,9 @@ namespace Assets.Code.Games.Trivia
                             .ToLower()
                             .RemoveSpecialCharacters();
                     
-                        if (original == alternative)   
+                        if (original == alternative && indexOfAlternative == -1)   
                         { 
-                            return new Star_Data(2, index + 1, spokenAnswer.Answer);
+                            indexOfAlternative = index;
                         }
                     }
                 }
@@ -83,6 +84,9 @@ namespace Assets.Code.Games.Trivia
                 
             }
 
+
+            if (indexOfAlternative != -1)
+                return new Star_Data(2, indexOfAlternative + 1, spokenAnswer.Answer);
 
             // The index is one-based; 0 with 0 stars means nothing matched.
             if (indexOfMax != -1)
