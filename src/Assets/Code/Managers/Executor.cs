@@ -34,7 +34,10 @@ namespace Assets.Code.Managers
         /// <param name="parameter">Parameter for function to run. Add null if none is necessary</param>
         public static void QueueExecution(Action<object> action, object parameter)
         {
-            ExecutionQueueParam.Push(action, parameter);
+            lock (ExecutionQueueParam)
+            {
+                ExecutionQueueParam.Push(action, parameter);
+            }
         }
 
         /// <summary>
@@ -43,7 +46,10 @@ namespace Assets.Code.Managers
         /// <param name="action">Function.</param>
         public static void QueueExecution(Action action)
         {
-            ExecutionQueueEmpty.Enqueue(action);
+            lock (ExecutionQueueEmpty)
+            {
+                ExecutionQueueEmpty.Enqueue(action);
+            }
         }
 
         public static void ExecuteOnLevelLoad(Action<object> action, object parameter)
@@ -109,8 +115,14 @@ namespace Assets.Code.Managers
         /// </summary>
         public static void Clear()
         {
-            ExecutionQueueParam.Clear();
-            ExecutionQueueEmpty.Clear();
+            lock (ExecutionQueueParam)
+            {
+                ExecutionQueueParam.Clear();
+            }
+            lock (ExecutionQueueEmpty)
+            {
+                ExecutionQueueEmpty.Clear();
+            }
         }
 
         /// <summary>
@@ -120,7 +132,11 @@ namespace Assets.Code.Managers
         {
             // At most one item per frame, so a response handler runs a frame or more after the
             // response arrived.
-            var queue = ExecutionQueueParam.Pop();
+            Execution_Queue.Execution_Action queue;
+            lock (ExecutionQueueParam)
+            {
+                queue = ExecutionQueueParam.Pop();
+            }
 
             if (queue != null)
             {
@@ -133,11 +149,15 @@ namespace Assets.Code.Managers
 
         private void ExecuteEmpty()
         {
-            if (ExecutionQueueEmpty.Count > 0)
+            Action action = null;
+            lock (ExecutionQueueEmpty)
             {
-                var action = ExecutionQueueEmpty.Dequeue();
-                action?.Invoke();
+                if (ExecutionQueueEmpty.Count > 0)
+                {
+                    action = ExecutionQueueEmpty.Dequeue();
+                }
             }
+            action?.Invoke();
         }
         public static void Pause()
         {
