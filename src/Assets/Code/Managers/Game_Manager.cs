@@ -105,7 +105,7 @@ namespace Assets.Code.Managers
         {
             // AppVersion stays 0 when Application.version is not a plain number, for example a
             // three-part version string.
-            _ = float.TryParse(Application.version, out _appVersion);
+            _ = float.TryParse(Application.version, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _appVersion);
 
             if (!General.IS_LIVE_MODE)
             {
