@@ -329,8 +329,8 @@ namespace Assets.Code.Managers.Lobby_Managers
                 JsonData    scores = JsonMapper.ToObject(new JsonReader(Regex.Unescape(jsonData[listObject].ToJson()).Replace("\\","").Remove(0, 1)));
                 List<Highscore> highscoreList = new List<Highscore>();
 
-                // Points at the cached list itself, so new entries are appended to the cache. A
-                // second reply for the same competition without a reset would add duplicates.
+                // Points at the cached list itself, so new entries are appended to the cache. The
+                // cache is emptied first, so a second reply for the same competition replaces it.
                 if (_type == Highscore_Type.London)
                 {
                     highscoreList = _londonHighscores;
@@ -339,6 +339,7 @@ namespace Assets.Code.Managers.Lobby_Managers
                 {
                     highscoreList = _newYorkHighcores;
                 }
+                highscoreList.Clear();
 
                 foreach (JsonData entry in scores)
                 {
@@ -417,7 +418,7 @@ namespace Assets.Code.Managers.Lobby_Managers
         {
             if(jsonDataObject is JsonData jsonData)
             {
-                _londonLoaded = true;
+                _londonLoaded = false;
                 _londonHighscores = new List<Highscore>();
                 
                 string update = (string)jsonData["pos"];
@@ -428,12 +429,12 @@ namespace Assets.Code.Managers.Lobby_Managers
         }
 
         /// <summary>
-        /// Marks New York as loaded while emptying its cache. Until a new list arrives, switching
-        /// to New York shows an empty list.
+        /// Marks New York as not loaded while emptying its cache. Switching to New York then
+        /// requests a new list.
         /// </summary>
         private void NewYorkUpdate(object obj)
         {
-            _newYorkLoaded = true;
+            _newYorkLoaded = false;
             _newYorkHighcores = new List<Highscore>();
         }
         
