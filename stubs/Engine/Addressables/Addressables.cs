@@ -54,6 +54,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             add { var self = this; Op.WhenDone(() => value(self)); }
             remove { }
         }
+        public AsyncOperationHandle<T> Convert<T>() => new AsyncOperationHandle<T>(Op);
         public object Current => null;
         public bool MoveNext() => !IsDone;
         public void Reset() { }
@@ -185,6 +186,7 @@ namespace UnityEngine.AddressableAssets
         public bool IsDone => _op != null && _op.Done;
         public bool IsValid() => _op != null && !_op.Released;
         public Object Asset => _op?.Result as Object;
+        public AsyncOperationHandle OperationHandle => new AsyncOperationHandle(_op);
 
         private AsyncOperationHandle<T> Keep<T>(AsyncOperationHandle<T> handle) { _op = handle.Op; return handle; }
 

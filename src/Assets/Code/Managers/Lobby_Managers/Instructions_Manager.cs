@@ -55,17 +55,18 @@ namespace Assets.Code.Managers.Lobby_Managers
             {
                 _newYorkInstructions.SetActive(false);
                 _londonInstructions.SetActive(true);
-                // Each call starts new loads whose handles are not kept. The sprites are assigned
+                // Each call starts a load, or reuses one a reference already holds, and the handles
+                // are not released. The sprites are assigned
                 // only when the loads complete, so repeated calls can finish in any order.
-                _bennySprite.LoadAssetAsync<Sprite>().Completed += ChangePresentor;
-                _ukSprite.LoadAssetAsync<Sprite>().Completed += ChangeFlag;
+                LoadSprite(_bennySprite, ChangePresentor);
+                LoadSprite(_ukSprite, ChangeFlag);
             }
             else
             {
                 _newYorkInstructions.SetActive(true);
                 _londonInstructions.SetActive(false);
-                _pattySprite.LoadAssetAsync<Sprite>().Completed += ChangePresentor;
-                _usSprite.LoadAssetAsync<Sprite>().Completed += ChangeFlag;
+                LoadSprite(_pattySprite, ChangePresentor);
+                LoadSprite(_usSprite, ChangeFlag);
             }
         }
 
@@ -80,6 +81,14 @@ namespace Assets.Code.Managers.Lobby_Managers
         private void ChangeFlag(AsyncOperationHandle<Sprite> obj)
         {
             _flag.sprite = obj.Result;
+        }
+
+        private static void LoadSprite(AssetReferenceSprite reference, System.Action<AsyncOperationHandle<Sprite>> onLoaded)
+        {
+            AsyncOperationHandle<Sprite> handle = reference.OperationHandle.IsValid()
+                ? reference.OperationHandle.Convert<Sprite>()
+                : reference.LoadAssetAsync<Sprite>();
+            handle.Completed += onLoaded;
         }
     }
 }
