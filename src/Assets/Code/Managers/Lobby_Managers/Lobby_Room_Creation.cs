@@ -52,7 +52,11 @@ namespace Assets.Code.Managers.Lobby_Managers
         /// The join failed, so the pending listener is removed. Otherwise a later unrelated room
         /// join would trigger the scene change.
         /// </summary>
-        private void JoinGameFailed(object obj) { Comm.Get.OnJoinedRoomEvent -= OnReadyForMulti; }
+        private void JoinGameFailed(object obj)
+        {
+            Comm.Get.OnJoinedRoomEvent -= OnReadyForMulti;
+            Executor.QueueExecution(() => Object_Mapper.FindObjectOfType<Room_Manager>().SetSuspension(false));
+        }
 
         #region Multiplayer
         
