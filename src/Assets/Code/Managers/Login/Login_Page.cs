@@ -389,7 +389,7 @@ namespace Assets.Code.Managers.Login
             var cachedUserManager = Object_Mapper.FindObjectOfType<Cached_User_Manager>().GetLastLoggedUserIfExists();
             if (cachedUserManager != null)
             {
-                UserLogin();
+                AutoLogin(cachedUserManager);
                 return;
             }
 
@@ -446,7 +446,7 @@ namespace Assets.Code.Managers.Login
             _isGuestLogin = false;
             isConnecting = true;
 
-            if (IsDigitsOnly(_userName))
+            if (_userName == null || IsDigitsOnly(_userName))
             {
                 Executor.ExecutionQueueParam.Push(new Action<object>(ShowErrorMessage), "שם מיקמק ו/או סיסמה לא נכונים. בדוק ונסה שנית");
                 return;
