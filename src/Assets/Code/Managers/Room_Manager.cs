@@ -75,9 +75,12 @@ namespace Assets.Code.Managers
             if (!General.IS_DENY_JOIN)
             {
                 Object_Mapper.FindObjectOfType<Scene_Traversal>().LastScene = sceneName;
-                // Rooms whose name contains "appt" go to "Trivia_Intro"; any other name passes
-                // null, which makes LoadSceneSequence throw at sceneName.Equals.
-                Object_Mapper.FindObjectOfType<Scene_Traversal>().GoTo(sceneName.Contains("appt") ? "Trivia_Intro" : null);
+                // Rooms whose name contains "appt" go to "Trivia_Intro"; any other name keeps
+                // the current scene.
+                if (sceneName.Contains("appt"))
+                {
+                    Object_Mapper.FindObjectOfType<Scene_Traversal>().GoTo("Trivia_Intro");
+                }
             }
             Object_Mapper.FindObjectOfType<Server_Request_Mediator>().StopTimeout();
         }
