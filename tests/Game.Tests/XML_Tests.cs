@@ -83,6 +83,7 @@ namespace Game.Tests
             Assert.Equal(4, XML.GameshowChat.Count);
             XML.ColorMap.Clear();
             Assert.False(XML.ExtractColorsXml("<colors><version>1</version><item id=\"7\"/></colors>").Success);
+            Assert.True(XML.ExtractColorsXml("<colors><item id=\"8\"><color>ABCDEF</color></item></colors>").Success);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using System.Xml.XPath;
@@ -37,12 +38,13 @@ namespace Assets.Code.Managers
             {
                 XPathDocument xpathDocument = new XPathDocument(xmlStringReader);
                 XPathNavigator xpathNavigator = xpathDocument.CreateNavigator();
-                // The two moves go to the root element and then its first child; the loop's
-                // MoveToNext skips that first child.
+                // The moves go to the root element and then its first element child, which the
+                // loop handles before MoveToNext steps to the following ones.
                 xpathNavigator.MoveToFirstChild();
-                xpathNavigator.MoveToFirstChild();
-                while (xpathNavigator.MoveToNext(XPathNodeType.Element))
+                bool onFirst = xpathNavigator.MoveToChild(XPathNodeType.Element);
+                while (onFirst || xpathNavigator.MoveToNext(XPathNodeType.Element))
                 {
+                    onFirst = false;
                     // An element without a numeric id is still stored, under key "0", because id
                     // defaults to 0.
                     if (!int.TryParse(xpathNavigator.GetAttribute("id", string.Empty), out int id))
@@ -106,14 +108,14 @@ namespace Assets.Code.Managers
 
                     // An unparsable or zero version is treated as absent and does not overwrite
                     // the current value.
-                    _ = float.TryParse(versionNode.InnerXml, out float version);
+                    _ = float.TryParse(versionNode.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out float version);
                     try
                     {
                         if (version != 0)
                         {
                             Object_Mapper.FindObjectOfType<Game_Manager>().VersionXml = version;
                         }
-                        _ = float.TryParse(forceVersionWINNode.InnerXml, out float forceVersionXML);
+                        _ = float.TryParse(forceVersionWINNode.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out float forceVersionXML);
                         if (forceVersionXML != 0)
                         {
                             Object_Mapper.FindObjectOfType<Game_Manager>().ForceVersionXml = forceVersionXML;
