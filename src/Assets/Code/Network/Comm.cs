@@ -214,6 +214,7 @@ namespace Assets.Code.Network
             SFSEvent.onObjectReceived += OnObjectReceived;
             SFSEvent.onLogout += OnLogout;
             SFSEvent.onAdminMessage += OnAdminMessage;
+            SFSEvent.onDebugMessage += OnDebugMessage;
         }
 
         private void UnsubscribeToEvents()
