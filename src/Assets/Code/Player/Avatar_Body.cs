@@ -49,9 +49,8 @@ namespace Assets.Code.Player
 
 		public void RemoveAllItems()
 		{
-			// Starts at index 1, so slot 0 keeps its ItemId. RemoveAllItemsWithoutRepack clears
-			// from index 0.
-			for (var i = 1; i < _avatarEquippedItems.Length; i++)
+			// Starts at index 0, so every slot clears its ItemId, as RemoveAllItemsWithoutRepack does.
+			for (var i = 0; i < _avatarEquippedItems.Length; i++)
 			{
 				_avatarEquippedItems[i].ItemId = 0;
 			}
@@ -59,7 +58,7 @@ namespace Assets.Code.Player
 		}
 
 		/// <summary>
-		/// Same reset as RemoveAllItems, but it clears every slot and skips the repack on the
+		/// Same reset as RemoveAllItems, clearing every slot, but it skips the repack on the
 		/// skeletons.
 		/// </summary>
 		private void RemoveAllItemsWithoutRepack()
