@@ -12,6 +12,7 @@ namespace Assets.Code.UI
         {
             if (!enableAfterDelay)
             {
+                button.interactable = false;
                 return;
             }
 
