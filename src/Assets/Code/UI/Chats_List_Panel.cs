@@ -103,7 +103,7 @@ namespace Assets.Code.UI
         /// <summary>
         /// Counts down only while blocked. When the 300 seconds are up, the block and its prompt
         /// are cleared and the timer is reset for the next block. This applies to blocks from Start
-        /// as well as from server replies.
+        /// as well as from server replies, but never while the stored status is permanently blocked.
         /// </summary>
         private void Update()
         {
@@ -112,7 +112,7 @@ namespace Assets.Code.UI
 
             _timeLeft -= Time.deltaTime;
 
-            if (_timeLeft < 0f)
+            if (_timeLeft < 0f && Globals.Player.Myself._chatStatus != Player.Me.Chat_Status.Blocked_Forever)
             {
                 _blockedMessage = null;
                 _chatBlocked = false;
