@@ -15,10 +15,20 @@ namespace Assets.Code.UI
 		#region Private Monobehaviour Methods
 
 		private Button _button;
+		private bool _isLocked;
 
 		private void Awake()
 		{
 			_button = GetComponent<Button>();
+		}
+
+		private void OnDisable()
+		{
+			if (_isLocked)
+			{
+				_button.interactable = true;
+				_isLocked = false;
+			}
 		}
 
 		#endregion
@@ -30,8 +40,8 @@ namespace Assets.Code.UI
 
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			// The button stays disabled until the coroutine ends, so it stays locked if the object
-			// is disabled mid-wait.
+			// The button stays disabled until the coroutine ends, or until the object is disabled
+			// mid-wait.
 			StartCoroutine(DelayButtonInteractibility());
 		}
 
@@ -39,9 +49,11 @@ namespace Assets.Code.UI
 
 		private IEnumerator DelayButtonInteractibility()
 		{
+			_isLocked = true;
 			_button.interactable = false;
 			yield return new WaitForSeconds(1f);
 			_button.interactable = true;
+			_isLocked = false;
 		}
 	}
 }
