@@ -61,6 +61,7 @@ namespace Assets.Code.UI.Prompts
         public void SetupBuy(Wheel_Toolbar toolbar)
         {
             _toolbar = toolbar;
+            _closeShadow = true;
             _toolbar.ShowShadow();
 
             Show();
@@ -107,7 +108,7 @@ namespace Assets.Code.UI.Prompts
         {
             if (Globals.Player._myself._mikcash < 1000)
             {
-                // Stays false for the rest of this instance's life, so later closes also leave the
+                // Stays false until the next SetupBuy, so this close leaves the
                 // shadow on.
                 _closeShadow = false;
                 Hide();
