@@ -43,6 +43,11 @@ namespace Assets.Code.UI.Prompts
             _buttonText.text = buttonText;
             _xButton.SetActive(includeX);
 
+            _acceptButton.onClick.RemoveAllListeners();
+            _ousideFrameButton.onClick.RemoveAllListeners();
+            _acceptButton.interactable = true;
+            _ousideFrameButton.interactable = true;
+
             // Listeners run in order: the caller's action, then hide, then the button is disabled
             // so a second press cannot repeat the action.
             if (acceptAction != null)
@@ -89,7 +94,7 @@ namespace Assets.Code.UI.Prompts
 
         /// <summary>
         /// Closing goes through Hide, not Destroy, so the object and its listeners remain; each
-        /// Setup call adds more listeners.
+        /// Setup call replaces them.
         /// </summary>
         public void DestroyMessage()
         {
