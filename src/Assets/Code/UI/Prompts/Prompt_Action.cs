@@ -25,6 +25,8 @@ namespace Assets.Code.UI.Prompts
             _buttonText.text = buttonText;
             // The caller's action is added before DestroyMessage so it runs first and the popup
             // closes only after it.
+            _acceptButton.onClick.RemoveAllListeners();
+            _ousideFrameButton.onClick.RemoveAllListeners();
             if (acceptAction != null)
             {
                 _acceptButton.onClick.AddListener(acceptAction);
