@@ -256,6 +256,7 @@ namespace Assets.Code.UI.Prompts
         public void SetupAgent(int counter)
         {
             _counter = counter;
+            _onClickAction = null;
             SetupPopup(GetDescription());
             // Starts with the checking animation; its completion switches to the counter's warning
             // animation.
