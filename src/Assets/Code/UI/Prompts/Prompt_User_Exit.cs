@@ -18,6 +18,9 @@ namespace Assets.Code.UI.Prompts
             _message.text = message;
             // The disconnect action is added without DestroyMessage, so the popup stays open
             // unless the action closes it.
+            _disconnectButton.onClick.RemoveAllListeners();
+            _cancelButton.onClick.RemoveAllListeners();
+            _ousideFrameButton.onClick.RemoveAllListeners();
             _disconnectButton.onClick.AddListener(action);
             _cancelButton.onClick.AddListener(DestroyMessage);
             _ousideFrameButton.onClick.AddListener(DestroyMessage);
