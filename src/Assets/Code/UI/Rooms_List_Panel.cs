@@ -101,6 +101,7 @@ namespace Assets.Code.UI
         public void DeleteAllRooms()
         {
             transform.DestroyChildren();
+            _roomsEntries.Clear();
         }
         
         private void OnUserLeaveRoom(int roomId, int userId, string userName)
