@@ -90,6 +90,7 @@ namespace Assets.Code.UI
         public void DeleteAllUsers()
         {
             transform.DestroyChildren();
+            _usersEntries.Clear();
         }
 
         /// <summary>
