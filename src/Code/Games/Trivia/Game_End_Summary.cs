@@ -218,8 +218,9 @@ namespace Code.Games.Trivia
 
         private void PlayFeedback()
         {
-            _presentor.PlayVoiceTwo(_feedback);
-            StartCoroutine(PopOut(_feedback.length));
+            if (_feedback != null)
+                _presentor.PlayVoiceTwo(_feedback);
+            StartCoroutine(PopOut(_feedback != null ? _feedback.length : 0f));
         }
 
         private void ShowPresentor()
