@@ -52,8 +52,10 @@ namespace Code.solnonia.Code.Login
         {
             // A room-list update is the only signal here that marks the connection as usable.
             _connected = true;
-            // The action is not cleared, so it runs again on every later room-list update.
-            _pendingAction?.Invoke();
+            // The action is cleared before it runs, so later room-list updates do not run it again.
+            var action = _pendingAction;
+            _pendingAction = null;
+            action?.Invoke();
         }
 
         public void OnEnable()
