@@ -201,8 +201,8 @@ namespace Code.solnonia.Code.Register.MVC
         }
 
         /// <summary>
-        /// Handles the "rg_details_res" reply. Any reply without "res" puts the last password into
-        /// the rejected list, even when the error is about the name or a ban.
+        /// Handles the "rg_details_res" reply. A reply without "res" puts the last password into
+        /// the rejected list only when the error is about the password.
         /// </summary>
         public Input_Availability RegisterUserResponse(object jsonDataObject)
         {
@@ -225,11 +225,15 @@ namespace Code.solnonia.Code.Register.MVC
             }
             else
             {
-                if ( _rejectedPasswords == null)
+                if (error == "passwordTooShort" || error == "userNamePasswordTheSame" ||
+                    error == "passwordNotAlphaNumeric" || error == "passwordInvalid")
                 {
-                    _rejectedPasswords = new List<string>();
+                    if ( _rejectedPasswords == null)
+                    {
+                        _rejectedPasswords = new List<string>();
+                    }
+                    _rejectedPasswords.Add(_currentPassword);
                 }
-                _rejectedPasswords.Add(_currentPassword);
 
                 if (error != null)
                 {
