@@ -108,6 +108,7 @@ namespace Code.solnonia.Code.Register.MVC
         public void OnEnable()
         {
             _backButton.transform.parent.parent.gameObject.SetActive(true);
+            _registering = false;
             SubscribeToResponses();
             InitializeHandlers();
             SetNewBackEvent(ReturnToMainScreen);
