@@ -163,7 +163,10 @@ public class Profile_Manager : MonoBehaviour, UI_Behaviour, IResponse_Handler
             g.SetActive( Globals.Player.Myself._cabStatus != Me.CabType.Normal);
         }
         if(_notAppColor)
+        {
             _color = 99;
+            _savedColor = 99;
+        }
         _rank.SetSpriteToImage(Globals.Player.Myself._rank, Globals.Player.Myself._cabStatus == Me.CabType.Normal,"_big");
         _rankText.text = Globals.Player.Myself._rank.ToString();
         _circleColor.color = Globals.Player.Myself._color;
@@ -633,7 +636,7 @@ public class Profile_Manager : MonoBehaviour, UI_Behaviour, IResponse_Handler
                 _colorIndex = -1;
         
         // Wrapping happens only for app colours; at the end of the list with a non-app colour,
-        // _colorsList[_colorIndex] below is read at index Count.
+        // the player's own colour is used instead of a list entry.
         _colorIndex++;
 
         if (_colorIndex == Globals.Player.Myself._colorsList.Count)
@@ -646,7 +649,8 @@ public class Profile_Manager : MonoBehaviour, UI_Behaviour, IResponse_Handler
                 _colorIndex = 0;
         }
 
-        _color = Globals.Player.Myself._colorsList[_colorIndex];
+        if (_colorIndex < Globals.Player.Myself._colorsList.Count)
+            _color = Globals.Player.Myself._colorsList[_colorIndex];
         Color color = Util.Colors.GetSolmevikColor(_color);
         _avatar.SetupAvatarColor(color);
         Sound_Manager.Instance.PlaySound(_equipSound,1f);

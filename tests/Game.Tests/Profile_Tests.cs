@@ -32,6 +32,20 @@ namespace Game.Tests
             Assert.True(Globals.Player.Myself._guest);
         }
 
+        /// <summary>maya's colour is not one of the app's: closing the profile unchanged keeps it, and the colours come back to it after the app's last.</summary>
+        [Fact]
+        public void A_colour_of_ones_own_stays_unless_changed_and_comes_after_the_apps_last()
+        {
+            using var run = new Game_Run();
+            run.Do(Game_Run.SignIn("maya", "maya1234"));
+            run.Do("call Lobby/Profile Profile_Manager.ToggleProfile", "wait 0.5", "call Profile_Manager.ToggleProfile", "wait 0.5",
+                "call Lobby/Profile Profile_Manager.ToggleProfile", "wait 0.5");
+            run.Do(Enumerable.Repeat("call Profile_Manager.ChangeMyColor", 12).Append("call Profile_Manager.ToggleProfile").ToArray());
+            Assert.True(run.Server.WaitFor("'maya' wears 150"));
+            Assert.DoesNotContain("'maya' wears 99", run.Server.Output);
+            Assert.Equal("", run.Output.ToString());
+        }
+
         /// <summary>dana's data grants a daily bonus: its prompt shows at the day's first sign-in only.</summary>
         [Fact]
         public void The_daily_bonus_shows_at_the_days_first_sign_in_only()
