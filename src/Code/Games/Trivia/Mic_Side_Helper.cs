@@ -100,7 +100,7 @@ namespace Code.Games.Trivia
         private void Update()
         {
             // While the chat field has focus, space is typing, not push-to-talk.
-            if (_chatInput.Focused1) return;
+            if (_chatInput.IsFocused) return;
 
             if (Input.GetKeyDown(KeyCode.Space))
             {

@@ -22,7 +22,7 @@ namespace Code.UI.Chats
         private TMP_SelectionCaret _caret;
 
         private bool _changeText;
-        public bool Focused1 => _focused;
+        public bool IsFocused => _focused;
 
         private bool _focused;
         private bool _isHebrew = true;

@@ -45,7 +45,7 @@ namespace Code.UI.Chats
             // Space held longer than HOLD_THRESHHOLD hands control to the microphone and releases
             // the field. Letting go of Space resets the timer, so short taps still type spaces.
             if (_focusedOnInputfield||(Object_Mapper.FindObjectOfType<Chat_InputField>() != null &&
-                                       Object_Mapper.FindObjectOfType<Chat_InputField>().Focused1))
+                                       Object_Mapper.FindObjectOfType<Chat_InputField>().IsFocused))
             {
                 if (Input.GetKey(KeyCode.Space))
                 {

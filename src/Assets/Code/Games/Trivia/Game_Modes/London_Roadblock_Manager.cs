@@ -245,7 +245,7 @@ namespace Assets.Code.Games.Trivia.Game_Modes
             {
                 if (Input.GetKeyDown(keyCode))
                 {
-                    if (!keyCode.ToString().Contains("Mouse") && keyCode != KeyCode.Space && !Object_Mapper.FindObjectOfType<Chat_InputField>().Focused1)
+                    if (!keyCode.ToString().Contains("Mouse") && keyCode != KeyCode.Space && !Object_Mapper.FindObjectOfType<Chat_InputField>().IsFocused)
                     {
                         _inputField.Select();
                         _inputField.ActivateInputField();
