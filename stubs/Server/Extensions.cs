@@ -91,9 +91,6 @@ namespace Server_Stand_In
             Lobby_Coins.Register(x);
             // The game (Game.cs): intro, turns, answers, upgrades, roadblocks, the end.
             Game.Register(x);
-
-            // Later issues: the game's commands (rooms and games, turns, answers, results, km, fuel,
-            // checkpoints, roadblocks, summary, chat, store...) are added here, one x.Add a command.
         }
     }
 }

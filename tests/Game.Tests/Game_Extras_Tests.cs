@@ -6,7 +6,7 @@ using static Game.Tests.Game_Play;
 
 namespace Game.Tests
 {
-    /// <summary>Beyond the rounds (issue 11): the tutorial, emojis, the chat's game events, a roadblock typed with a passenger.</summary>
+    /// <summary>Beyond the rounds: the tutorial, emojis, the chat's game events, a roadblock typed with a passenger.</summary>
     public class Game_Extras_Tests
     {
         /// <summary>A script that repeats the commands (a second player's steps that wait for their moment).</summary>

@@ -4,7 +4,7 @@ using static Game.Tests.Game_Play;
 
 namespace Game.Tests
 {
-    /// <summary>The roadblocks (issue 11): New York's spoken, London's typed, the pictures' one, and how they are judged.</summary>
+    /// <summary>The roadblocks: New York's spoken, London's typed, the pictures' one, and how they are judged.</summary>
     public class Game_Roadblock_Tests
     {
         private const string York = "roadblock york 30 901 | איך אומרים באנגלית תפוח? | apple | a red fruit | up_fuel\n" +

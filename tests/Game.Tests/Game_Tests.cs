@@ -4,7 +4,7 @@ using static Game.Tests.Game_Play;
 
 namespace Game.Tests
 {
-    /// <summary>The game scene's jobs (issue 10), each from the player's start against the server stand-in.</summary>
+    /// <summary>The game scene's jobs, each from the player's start against the server stand-in.</summary>
     public class Game_Tests
     {
         [Fact]
