@@ -161,7 +161,7 @@ namespace Assets.Code.Player
         {
             int cType = 0;
             if (User.GetVariable("o") != null)
-                cType = (int) (double) (object) User.GetVariable("o");
+                cType = (int) (double) User.GetVariable("o");
 
             // Values outside 0 to 4 match no case, so the previous _cabStatus is returned
             // unchanged.
