@@ -44,8 +44,7 @@ namespace Code.UI.Chats
 
             // Space held longer than HOLD_THRESHHOLD hands control to the microphone and releases
             // the field. Letting go of Space resets the timer, so short taps still type spaces.
-            if (_focusedOnInputfield||(Object_Mapper.FindObjectOfType<Chat_InputField>() != null &&
-                                       Object_Mapper.FindObjectOfType<Chat_InputField>().IsFocused))
+            if (_focusedOnInputfield||Object_Mapper.FindObjectOfType<Chat_InputField>()?.IsFocused == true)
             {
                 if (Input.GetKey(KeyCode.Space))
                 {
