@@ -70,7 +70,7 @@ namespace Assets.Code.Games.Trivia
         /// _processing blocks new presses while a recognition is running or recorders are disabled.
         /// _minHeldTime records that Update passed the 0.2 s threshold during this press.
         /// </summary>
-        private bool _processing, _ignoreFirstProcess, _turnEnded, _recordingError, _minHeldTime;
+        private bool _processing, _ignoreFirstProcess, _turnEnded, _minHeldTime;
 
         private System.DateTime _onClickDownTime;
 
@@ -142,7 +142,6 @@ namespace Assets.Code.Games.Trivia
 
         private void FailedRecognition()
         {
-            _recordingError = true;
             Object_Mapper.FindObjectOfType<Speech_Recognition_Manager>().OnVoiceRecognitionSuccess -= QuestionAnswered;
             ShowProcess(false);
             _processing = false;
@@ -219,8 +218,7 @@ namespace Assets.Code.Games.Trivia
 
             _deltaTime = 0;
             
-            // A release clears any recognition error flag; a rejected press does nothing else.
-            _recordingError = false;
+            // A rejected press does nothing else.
             if (_ready == false)
             {
                 return;
