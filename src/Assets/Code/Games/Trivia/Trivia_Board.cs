@@ -532,8 +532,7 @@ namespace Assets.Code.Games.trivia {
 		}
 
 		/// <summary>
-		/// For non-Pictures games this path calls RoadblockPassed on the roadblock manager twice:
-		/// once in the branch and once after it. Pictures games call it once, after
+		/// The roadblock manager's RoadblockPassed runs once; Pictures games call it after
 		/// SuccessPictures.
 		/// </summary>
 		public void RoadblockPassed(bool allPassed = false) {
@@ -543,9 +542,9 @@ namespace Assets.Code.Games.trivia {
 			else {
 				_roadblockManager.SuccessPictures();
 				_gameMode.PicturesRoadblockCorrect();
+				_roadblockManager.RoadblockPassed(allPassed);
 			}
 
-			_roadblockManager.RoadblockPassed(allPassed);
 			var gameType = _gameMode.GetGameName();
 			foreach (var t in _players) {
 				if (!t.IsSeatEmpty()) {
