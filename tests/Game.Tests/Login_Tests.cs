@@ -96,6 +96,12 @@ namespace Game.Tests
             var same = run.Do("type Canvas/Register_View/Password_Panel/Password shira7x", "call Register_View.CreateAccount");
             Assert.Contains("בחרו סיסמה שונה משם המיקמק שלכם", same);
 
+            // A password the server refused is not sent again: its message shows, and another one can be sent.
+            run.Do("type Canvas/Register_View/Password_Panel/Password kite8!", "call Register_View.CreateAccount");
+            Game_Play.Until(run, "refused: passwordInvalid");
+            var again = run.Do("type Canvas/Register_View/Password_Panel/Password kite88", "type Canvas/Register_View/Password_Panel/Password kite8!", "call Register_View.CreateAccount");
+            Assert.Contains("הסיסמה שבחרתם לא תקינה", again);
+
             var lobby = run.Do("type Canvas/Register_View/Password_Panel/Password kite88", "call Register_View.CreateAccount", "wait 4");
             Assert.Contains("scene: l ", lobby);
             Assert.Contains("shira7 kite88 var.i=108", File.ReadAllText(Path.Combine(run.Server.Data, "users.txt")));

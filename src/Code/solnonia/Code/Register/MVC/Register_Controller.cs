@@ -406,15 +406,15 @@ namespace Code.solnonia.Code.Register.MVC
         }
 
         /// <summary>
-        /// A password the server already refused is not sent again; the method then returns without
-        /// feedback, so the caller's registering flag stays set.
+        /// A password the server already refused is not sent again and gets its message at once;
+        /// otherwise the null message tells the view the answer will arrive in RegisterUserResponse.
         /// </summary>
-        public void RegisterNewUser(string password)
+        public Input_Availability RegisterNewUser(string password)
         {
             if (_rejectedPasswords != null && _rejectedPasswords.Contains(password))
             {
                 Debug.LogError("password is in rejected list");
-                return;
+                return new Input_Availability(INVALID_PASSWORD, false);
             }
 
             _currentPassword = password;
@@ -434,6 +434,7 @@ namespace Code.solnonia.Code.Register.MVC
             }
 
             Get.SendExtension("rg_details", hash, "ExtManager", "json");
+            return new Input_Availability(null, false);
         }
 
 

@@ -237,8 +237,8 @@ namespace Code.solnonia.Code.Register.MVC
         }
 
         /// <summary>
-        /// _registering blocks double submits until a failed reply clears it; on success the view
-        /// hides instead.
+        /// _registering blocks double submits until a failed reply, or a password the server already
+        /// refused, clears it; on success the view hides instead.
         /// </summary>
         public void CreateAccount()
         {
@@ -260,7 +260,11 @@ namespace Code.solnonia.Code.Register.MVC
             if (!passed) return;
 
             _registering = true;
-            _controller.RegisterNewUser(_passwordInput.text);
+            Input_Availability availabilityObject = _controller.RegisterNewUser(_passwordInput.text);
+            if (availabilityObject.Message == null) return;
+
+            _registering = false;
+            _passwordMessagesView.ShowMessage(availabilityObject.Message);
         }
 
         public void ReturnToMainScreen()
